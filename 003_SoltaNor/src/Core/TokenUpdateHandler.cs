@@ -1,0 +1,7 @@
+namespace SoltaNor.Core
+{
+	/// <summary>
+	/// Represents the event handler for token changes.
+	/// </summary>
+	public delegate void TokenUpdateHandler(Port port, Token token);
+}

@@ -1,0 +1,10 @@
+namespace SoltaNor.Remoting
+{
+    public interface IRemoteInPort : IRemotePort
+    {
+        bool HasQueue
+        {
+            get;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace SoltaNor.Remoting
+{
+    public interface IRemoteOutPort : IRemotePort
+    {
+        void Fire();
+    }
+}

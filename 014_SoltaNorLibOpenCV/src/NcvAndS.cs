@@ -1,0 +1,68 @@
+using System;
+using SoltaNor.Core;
+using SoltaNor.Ext.Visual;
+using Emgu.CV;
+
+namespace SoltaNor.Lib.OpenCV
+{
+  /// <summary>
+  /// Berechnet eine bitweise Und-Verknüpfung mit einem Skalar.
+  /// </summary>  
+  [NodeInfo("cvAndS", "OpenCV", "Berechnet eine bitweise Und-Verknüpfung mit einem Skalar.")]
+  public class NcvAndS : VisualNode
+  {
+    static NcvAndS()
+    {
+      ImageConverter.Initialize();
+    }
+    
+    private readonly InPort imgIP;
+    private readonly InPort maskIP;
+    private readonly InPort valueIP;
+    private readonly OutPort oP;
+
+    public NcvAndS()
+      : base(true, false)
+    {
+      InPortDataTypeGroup imgTypes = new InPortDataTypeGroup(ImageTypeHelper.allTypes);      
+      imgIP = new InPort(this, "img", imgTypes);
+               
+      maskIP = new InPort(this, "mask", typeof(Image<Gray, Byte>));
+      valueIP = new InPort(this, "value", typeof(ColorType));
+
+      oP = new OutPort(this, "result", imgTypes);
+    }
+
+    protected override void InitVisualization(NodeVisualization nVis)
+    {
+      base.InitVisualization(nVis);
+      valueIP.AttachExtension(new PortVisualization(PortOrientation.Left, 0));
+    }
+
+    public override void Work(TokenSet ts)
+    {
+      // The mask is optional, so its state must not pull the overall state down to Notset.
+      ts.ExcludeFromMinMaxCalculation("mask");
+
+      TokenState state = ts.MinTokenState;
+      IImage img = ts[imgIP].GetValue<IImage>(null);
+      Image<Gray, Byte> mask = ts[maskIP].GetValue<Image<Gray, Byte>>(null);
+      ColorType value = ts[valueIP].GetValue<ColorType>(null);
+
+      // Only image and value are required; unlike the range node the token state is not checked
+      // here.
+      if (img != null && value != null)
+      {
+        IImage res = ImageTypeHelper.CreateImage(img);
+        // With a mask, only pixels where the mask is nonzero are ANDed with the scalar and written
+        // to res.
+        CvInvoke.cvAndS(img.Ptr, value.MCvScalar, res.Ptr, mask != null ? mask.Ptr : IntPtr.Zero);
+        oP.UpdateToken(res, state, ts.StreamOfSet, ts.IndexOfSet);
+      }
+      else
+      {
+        oP.UpdateTokenNotSet(ts.StreamOfSet, ts.IndexOfSet);
+      }
+    }
+  }
+}
