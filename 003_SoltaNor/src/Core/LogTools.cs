@@ -15,27 +15,27 @@ namespace SoltaNor.Core
         /// Each overload prefixes the object with a localized label and relies on its ToString for
         /// the rest; a null argument yields just the label.
         /// </summary>
-        public static string Format(IGraph graph)
+        public static string Format(this IGraph graph)
         {
             return Resources.Graph + ": " + graph;
         }
 
-        public static string Format(INode node)
+        public static string Format(this INode node)
         {
             return Resources.Node + ": " + node;
         }
 
-        public static string Format(IExtension<IGraph> ext)
+        public static string Format(this IExtension<IGraph> ext)
         {
             return Resources.GraphExtension + ": " + ext;
         }
 
-        public static string Format(IExtension<INode> ext)
+        public static string Format(this IExtension<INode> ext)
         {
             return Resources.NodeExtension + ": " + ext;
         }
 
-        public static string Format(Assembly assembly)
+        public static string Format(this Assembly assembly)
         {
             return Resources.Assembly + ": " + assembly.FullName;
         }

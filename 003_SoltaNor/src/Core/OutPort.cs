@@ -29,7 +29,7 @@ namespace SoltaNor.Core {
     /// <param name="parent">Der Knoten, der den Port enthaelt.</param>
     /// <param name="name">Der Name des Ports.</param>
     public OutPort (INode parent, string name)
-      : this(parent, name, null) {
+      : this(parent, name, (Type)null) {
     }
 
 

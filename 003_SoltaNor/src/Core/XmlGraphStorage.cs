@@ -230,7 +230,7 @@ namespace SoltaNor.Core
         /// <param name="o">The o.</param>
         private static void RestoreStaticExtensions<T>(XPathNavigator nav, IExtensible<T> o)
         {
-            var nIt = nav.Select("dn:extension");
+            var nIt = Xml.Select(nav, "dn:extension");
             while (nIt.MoveNext())
             {
                 var id = nIt.Current.SelectSingle("@extensionID").Value;
@@ -256,7 +256,7 @@ namespace SoltaNor.Core
             foreach (var extensionType in extensionTypes)
             {
                 var select = "dn:extension[@type='" + extensionType.FullName + "']";
-                var nIt = nav.Select(select);
+                var nIt = Xml.Select(nav, select);
                 while (nIt.MoveNext())
                 {
                     var type = nIt.Current.SelectSingle("@extensionID").Value; 
@@ -433,7 +433,7 @@ namespace SoltaNor.Core
             // A required library must already be loaded in the AppDomain. It is not loaded on
             // demand here.
             var crtAssemblies = AppDomain.CurrentDomain.GetAssemblies();
-            var assNode = rootNav.Select("//dn:project/dn:dependencies/dn:assembly"); 
+            var assNode = Xml.Select(rootNav, "//dn:project/dn:dependencies/dn:assembly"); 
             // A malformed assembly entry does not stop the scan. It only marks the result as
             // failed, so every problem is logged before returning.
             var assInconsistent = false;
@@ -535,7 +535,7 @@ namespace SoltaNor.Core
         
         private void RestoreNodes(XPathNavigator nav, IGraph graph)
         {
-            var nodeNavs = nav.Select("dn:node");
+            var nodeNavs = Xml.Select(nav, "dn:node");
             while (nodeNavs.MoveNext())
                 RestoreNode(nodeNavs.Current, graph);
         }
@@ -646,11 +646,11 @@ namespace SoltaNor.Core
             do
             {
                 restoredConnections = 0;
-                var nIt = nav.Select("dn:node");
+                var nIt = Xml.Select(nav, "dn:node");
                 while (nIt.MoveNext())
                 {
                     var nId1 = nIt.Current.SelectSingle("@nodeID").ValueAsInt;
-                    var ipIt = nIt.Current.Select("dn:inPort");
+                    var ipIt = Xml.Select(nIt.Current, "dn:inPort");
                     while (ipIt.MoveNext())
                     {
                         var cons = ipIt.Current.SelectSingle("dn:connection");

@@ -114,7 +114,7 @@ namespace SoltaNor.Persistence {
             return nav.Select(exp, Resolver);
         }
 
-        public static XPathNavigator SelectSingle(XPathNavigator nav, string exp) {
+        public static XPathNavigator SelectSingle(this XPathNavigator nav, string exp) {
             return nav.SelectSingleNode(exp, Resolver);
         }
 
@@ -128,7 +128,7 @@ namespace SoltaNor.Persistence {
         /// <param name="w">The current <see cref="XmlWriter"/>.</param>
         /// <param name="name">The name of the element.</param>
         /// <param name="value">The value of the element.</param>
-        public static void El(XmlWriter w, string name, object value) {
+        public static void El(this XmlWriter w, string name, object value) {
             StartEl(w, name);
             Value(w, value);
             EndEl(w);
@@ -139,7 +139,7 @@ namespace SoltaNor.Persistence {
         /// </summary>
         /// <param name="w">The current <see cref="XmlWriter"/>.</param>
         /// <param name="name">The name of the element.</param>
-        public static void StartEl(XmlWriter w, string name) {
+        public static void StartEl(this XmlWriter w, string name) {
             // Every element is written in the dn namespace with the dn prefix; callers give only
             // the local name.
             w.WriteStartElement("dn", name, NS);
@@ -149,7 +149,7 @@ namespace SoltaNor.Persistence {
         /// Ends an element.
         /// </summary>
         /// <param name="w">The current <see cref="XmlWriter"/>.</param>
-        public static void EndEl(XmlWriter w) {
+        public static void EndEl(this XmlWriter w) {
             w.WriteEndElement();
         }
 
@@ -159,7 +159,7 @@ namespace SoltaNor.Persistence {
         /// <param name="w">The current <see cref="XmlWriter"/>.</param>
         /// <param name="name">The name of the attribute.</param>
         /// <param name="value">The value of the attribute.</param>
-        public static void Attr(XmlWriter w, string name, object value) {
+        public static void Attr(this XmlWriter w, string name, object value) {
             // Attributes are written with no namespace.
             w.WriteStartAttribute(name);
             Value(w, value);
