@@ -2,7 +2,6 @@ using SoltaNor.Core;
 using SoltaNor.Ext.Visual;
 using System.Drawing;
 using System.Windows.Forms;
-using SoltaNor.Core.Types;
 using SoltaNor.Persistence;
 
 namespace SoltaNor.Lib
@@ -42,8 +41,8 @@ namespace SoltaNor.Lib
         {
             base.OnInitPortDefaults();
             // Unconnected operands act as stable constants holding the defaults.
-            iPa.UpdateToken(new Token(Operand1DefaultValue, TokenState.StableDuringModelExecution));
-            iPb.UpdateToken(new Token(Operand2DefaultValue, TokenState.StableDuringModelExecution));
+            iPa.UpdateToken(new Token(Operand1DefaultValue, TokenState.Valid));
+            iPb.UpdateToken(new Token(Operand2DefaultValue, TokenState.Valid));
         }
 
         protected override void InitVisualization(NodeVisualization nVis)
@@ -71,8 +70,8 @@ namespace SoltaNor.Lib
                 if (!IsResultValid(a, b, result))
                 {
                     // An invalid result is still sent, but its state is capped at
-                    // OutOfDynamicRange.
-                    minT = Token.Min(minT, TokenState.OutOfDynamicRange);
+                    // Invalid.
+                    minT = Token.Min(minT, TokenState.Invalid);
                 }
                 // Keeps the stream and index of the input set so results stay matched with their
                 // inputs.

@@ -30,8 +30,8 @@ namespace SoltaNor.Lib
       public override void OnInitPortDefaults()
         {
         base.OnInitPortDefaults();
-        iPa.UpdateToken(new Token(Operand1DefaultValue, TokenState.Computed));
-        iPb.UpdateToken(new Token(Operand2DefaultValue, TokenState.Computed));
+        iPa.UpdateToken(new Token(Operand1DefaultValue, TokenState.Valid));
+        iPb.UpdateToken(new Token(Operand2DefaultValue, TokenState.Valid));
         }
 
       protected override void InitVisualization(NodeVisualization nVis)
@@ -59,7 +59,7 @@ namespace SoltaNor.Lib
           // An invalid result is still sent out, but its state is lowered to at most Inval.
           if(!IsResultValid(valA, valB, result))
             {
-            ss = SoltaNor.Core.Token.Min(ss, TokenState.Inval);
+            ss = SoltaNor.Core.Token.Min(ss, TokenState.Invalid);
             }
           oPres.UpdateToken(new Token(result, ss, ts.StreamOfSet, ts.IndexOfSet));
           }

@@ -29,9 +29,9 @@ namespace SoltaNor.Lib
 		public override void OnInitPortDefaults()
 		{
 			base.OnInitPortDefaults();
-			// Seeds the unconnected input with a Calculated token, so the node produces a result
+			// Seeds the unconnected input with a Valid token, so the node produces a result
 			// before anything is wired in.
-			iPvalue.UpdateToken(new Token(OperandDefaultValue, TokenState.Calculated));
+			iPvalue.UpdateToken(new Token(OperandDefaultValue, TokenState.Valid));
 		}
 
 		protected override void InitVisualization(NodeVisualization nVis)
@@ -49,7 +49,7 @@ namespace SoltaNor.Lib
 			TokenState s = ts.MinTokenState;
 			TValue value = ts[iPvalue].GetValue<TValue>(OperandDefaultValue);
 
-			if (s != TokenState.Inaccessible)
+			if (s != TokenState.NotSet)
 			{
 				TResult result = Operation(value);
 				if (!IsValidResult(value, result))

@@ -450,6 +450,16 @@ namespace SoltaNor.Core {
 
 
     /// <summary>
+    /// Ruft ab oder legt fest, ob der Port einen Wert halten muss, bevor der Knoten arbeitet
+    /// (Default true): ein nicht verbundener Pflichteingang ohne Wert haelt den Knoten an.
+    /// </summary>
+    public virtual bool IsMandatory {
+      get { return isMandatory; }
+      set { isMandatory = value; }
+    }
+
+
+    /// <summary>
     /// Ist true, falls ein Token welches auf NotSet steht beim disconnect an diesem Port
     /// angelegt wird. Default ist false. Per Design wird aber man das in den Knoten beeinflussen.
     /// </summary>
@@ -583,6 +593,7 @@ namespace SoltaNor.Core {
     private Type selectedType;
     private OutPort connectedOutPort;
     private bool updateWithNotSetAtDisconnect;
+    private bool isMandatory = true;
     private Queue<Token> queue;
     /// <summary>
     /// The port starts with a NotSet token, so GetCurrentValue returns the default before any

@@ -29,9 +29,9 @@ namespace SoltaNor.Lib.Basic
       CustomAreaPicture = Resources.NGate_pic;
 
       iPvalue.AttachExtension(new PortVisualization(
-                                     PortOrientation.West, 0));
+                                     PortOrientation.LEFT, 0));
       iPtrigger.AttachExtension(new PortVisualization(
-                                     PortOrientation.West, 1));
+                                     PortOrientation.LEFT, 1));
     }
 
     public override void Work(TokenSet ts)

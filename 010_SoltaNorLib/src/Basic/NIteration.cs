@@ -34,12 +34,12 @@ namespace SoltaNor.Lib.Basic
 
     protected override void InitVisualization(NodeVisualization nVis)
     {
-      listIp.AttachExtension( new PortVisualization( PortOrientation.West ) );
-      stepIp.AttachExtension( new PortVisualization( PortOrientation.West, 10 ) );
-      resetIp.AttachExtension( new PortVisualization( PortOrientation.West, 11 ) );
-      itemOp.AttachExtension( new PortVisualization( PortOrientation.East ) );
-      indexOp.AttachExtension( new PortVisualization( PortOrientation.East, 10 ) );
-      endOp.AttachExtension( new PortVisualization( PortOrientation.East, 11 ) );
+      listIp.AttachExtension( new PortVisualization( PortOrientation.LEFT ) );
+      stepIp.AttachExtension( new PortVisualization( PortOrientation.LEFT, 10 ) );
+      resetIp.AttachExtension( new PortVisualization( PortOrientation.LEFT, 11 ) );
+      itemOp.AttachExtension( new PortVisualization( PortOrientation.RIGHT ) );
+      indexOp.AttachExtension( new PortVisualization( PortOrientation.RIGHT, 10 ) );
+      endOp.AttachExtension( new PortVisualization( PortOrientation.RIGHT, 11 ) );
     }
 
     public override void Work(TokenSet ts)
@@ -81,13 +81,13 @@ namespace SoltaNor.Lib.Basic
             
             // The index output is the stream's own sample index, so it counts the items emitted in
             // this stream.
-            indexOp.UpdateToken( new Token( stream.LastPublishedIndex, TokenState.Decided, stream,
+            indexOp.UpdateToken( new Token( stream.LastPublishedIndex, TokenState.Valid, stream,
               stream.LastPublishedIndex ) );
-            itemOp.UpdateToken( new Token( enumerator.Current, TokenState.Decided, stream, stream.LastPublishedIndex ) );
+            itemOp.UpdateToken( new Token( enumerator.Current, TokenState.Valid, stream, stream.LastPublishedIndex ) );
           }
           else
           {
-            endOp.UpdateToken( new Token( ControlTrigger.Instance, TokenState.Decided ) );
+            endOp.UpdateToken( new Token( ControlTrigger.Instance, TokenState.Valid ) );
             // Once exhausted, every further step sends another end trigger until a reset or new
             // list starts over.
             stream.NotifyEndOfStream();

@@ -46,16 +46,16 @@ namespace SoltaNor.Lib.Basic
 
     protected override void InitVisualization(NodeVisualization nVis)
     {
-      listIp.AttachExtension( new PortVisualization( PortOrientation.West ) );
-      toBeginIp.AttachExtension( new PortVisualization( PortOrientation.West, 1 ) );
-      forwardIp.AttachExtension( new PortVisualization( PortOrientation.West, 2 ) );
-      backwardIp.AttachExtension( new PortVisualization( PortOrientation.West, 3 ) );
-      toEndIp.AttachExtension( new PortVisualization( PortOrientation.West, 4 ) );
-      indexIp.AttachExtension( new PortVisualization( PortOrientation.West, 5 ) );
-      itemOp.AttachExtension( new PortVisualization( PortOrientation.East ) );
-      indexOp.AttachExtension( new PortVisualization( PortOrientation.East, 1 ) );
-      countOp.AttachExtension( new PortVisualization( PortOrientation.East, 2 ) );
-      outOfRangeOp.AttachExtension( new PortVisualization( PortOrientation.East, 3 ) );
+      listIp.AttachExtension( new PortVisualization( PortOrientation.LEFT ) );
+      toBeginIp.AttachExtension( new PortVisualization( PortOrientation.LEFT, 1 ) );
+      forwardIp.AttachExtension( new PortVisualization( PortOrientation.LEFT, 2 ) );
+      backwardIp.AttachExtension( new PortVisualization( PortOrientation.LEFT, 3 ) );
+      toEndIp.AttachExtension( new PortVisualization( PortOrientation.LEFT, 4 ) );
+      indexIp.AttachExtension( new PortVisualization( PortOrientation.LEFT, 5 ) );
+      itemOp.AttachExtension( new PortVisualization( PortOrientation.RIGHT ) );
+      indexOp.AttachExtension( new PortVisualization( PortOrientation.RIGHT, 1 ) );
+      countOp.AttachExtension( new PortVisualization( PortOrientation.RIGHT, 2 ) );
+      outOfRangeOp.AttachExtension( new PortVisualization( PortOrientation.RIGHT, 3 ) );
     }
 
     public override void Work(TokenSet ts)
@@ -177,14 +177,14 @@ namespace SoltaNor.Lib.Basic
           stream.NotifyNextSample();
 
           // Index and item share one sample index so downstream nodes can pair them.
-          indexOp.UpdateToken( new Token( index.Value, TokenState.Decided, stream, stream.LastPublishedIndex ) );
-          itemOp.UpdateToken( new Token( list[index.Value], TokenState.Decided, stream, stream.LastPublishedIndex ) );
+          indexOp.UpdateToken( new Token( index.Value, TokenState.Valid, stream, stream.LastPublishedIndex ) );
+          itemOp.UpdateToken( new Token( list[index.Value], TokenState.Valid, stream, stream.LastPublishedIndex ) );
         }
         else
         {
           // The trigger carries no stream; the current stream is ended and the next in-range
           // position opens a new one.
-          outOfRangeOp.UpdateToken( new Token( ControlTrigger.Instance, TokenState.Decided ) );
+          outOfRangeOp.UpdateToken( new Token( ControlTrigger.Instance, TokenState.Valid ) );
           if ( stream != null )
             stream.NotifyEndOfStream();
           stream = null;

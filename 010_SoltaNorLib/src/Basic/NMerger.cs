@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using SoltaNor.Ext.Visual;
 using SoltaNor.Core;
-using SoltaNor.Core.Types;
 
 namespace SoltaNor.Lib.Basic
 {
@@ -38,8 +37,8 @@ namespace SoltaNor.Lib.Basic
         protected override void InitVisualization(NodeVisualization nVis)
         {
             this.CustomAreaPicture = Properties.Resources.NMerger_pic;
-            iPa.AttachExtension(new PortVisualization(PortOrientation.West, 0));
-            iPb.AttachExtension(new PortVisualization(PortOrientation.West, 1));
+            iPa.AttachExtension(new PortVisualization(PortOrientation.LEFT, 0));
+            iPb.AttachExtension(new PortVisualization(PortOrientation.LEFT, 1));
         }
 
         public override void Work(TokenSet ts)

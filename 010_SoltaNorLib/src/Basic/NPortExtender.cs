@@ -29,7 +29,7 @@ namespace SoltaNor.Lib.Basic
         // We can assume that this method is not called unless the node is incompatible with the source's other
         // targets. So return an implicit filter that selects only the current supported data types of this node's
         // inport.
-        if ( iP.IsConnected )
+        if ( iP.IsConnected() )
         {
           selection = iP.SupportedDataType;
           return true;
@@ -45,14 +45,14 @@ namespace SoltaNor.Lib.Basic
       iP.CanHaveQueue = true;
       iP.HasQueue = false;
       IsParallelizable = true;
-      Parallelizing = Parallelizing.OwnThreadIsPrefered;
+      Parallelizing = Parallelizing.SingleThreaded;
 
       AttachExtension( new InPortPersistenceExt() );
     }
 
     private void InPortSupportedDataTypeChangedHandler(object sender, EventArgs e)
     {
-      oP.NotifyTypeSupportChanged( true );
+      oP.NotifyTypeSupportChanged();
     }
 
     private void OutPortConnectionChangeHandler(Port port, int count)

@@ -1,6 +1,5 @@
 using SoltaNor.Ext.Visual;
 using SoltaNor.Core;
-using SoltaNor.Core.Types;
 
 namespace SoltaNor.Lib.Basic
 {
@@ -47,9 +46,9 @@ namespace SoltaNor.Lib.Basic
             UpdateCustomAreaPicture();
 
             // Ports are stacked on the west side as false, true, then cond from top to bottom.
-            iPf.AttachExtension(new PortVisualization(PortOrientation.West, 0));
-            iPt.AttachExtension(new PortVisualization(PortOrientation.West, 1));
-            iPcond.AttachExtension(new PortVisualization(PortOrientation.West, 2));
+            iPf.AttachExtension(new PortVisualization(PortOrientation.LEFT, 0));
+            iPt.AttachExtension(new PortVisualization(PortOrientation.LEFT, 1));
+            iPcond.AttachExtension(new PortVisualization(PortOrientation.LEFT, 2));
         }
 
         private void UpdateCustomAreaPicture()

@@ -25,7 +25,7 @@ namespace SoltaNor.Lib.Basic
       notSetOP = new OutPort(this, "notSetOut", iP);
 
       // Tokens are handled one at a time.
-      Parallelizing = Parallelizing.Disabled;
+      Parallelizing = Parallelizing.Synchron;
     }
 
     public override void Work(TokenSet ts)
@@ -56,9 +56,9 @@ namespace SoltaNor.Lib.Basic
       CustomAreaPicture = Resources.NStatusSplitter_pic;
 
       // Outputs are placed on the east side in the order valid, invalid, notSet.
-      validOP.AttachExtension(new PortVisualization(PortOrientation.East, 0));
-      invalidOP.AttachExtension(new PortVisualization(PortOrientation.East, 1));
-      notSetOP.AttachExtension(new PortVisualization(PortOrientation.East, 2));
+      validOP.AttachExtension(new PortVisualization(PortOrientation.RIGHT, 0));
+      invalidOP.AttachExtension(new PortVisualization(PortOrientation.RIGHT, 1));
+      notSetOP.AttachExtension(new PortVisualization(PortOrientation.RIGHT, 2));
     }
   }
 }

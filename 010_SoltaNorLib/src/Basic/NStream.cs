@@ -63,9 +63,9 @@ namespace SoltaNor.Lib.Basic
     {
       CustomAreaPicture = Resources.NStream_pic;
 
-      iP.AttachExtension( new PortVisualization( PortOrientation.West ) );
-      nameIP.AttachExtension( new PortVisualization( PortOrientation.West, 10 ) );
-      resetIP.AttachExtension( new PortVisualization( PortOrientation.West, 11 ) );
+      iP.AttachExtension( new PortVisualization( PortOrientation.LEFT ) );
+      nameIP.AttachExtension( new PortVisualization( PortOrientation.LEFT, 10 ) );
+      resetIP.AttachExtension( new PortVisualization( PortOrientation.LEFT, 11 ) );
     }
   }
 }

@@ -84,8 +84,8 @@ namespace SoltaNor.Lib.Basic
             base.InitVisualization(nVis);
             nVis.ShowName = false;
 
-            valueIp.AttachExtension(new PortVisualization(PortOrientation.West, 0));
-            valueOp.AttachExtension(new PortVisualization(PortOrientation.East, 0));
+            valueIp.AttachExtension(new PortVisualization(PortOrientation.LEFT, 0));
+            valueOp.AttachExtension(new PortVisualization(PortOrientation.RIGHT, 0));
 
             UpdateDisplaySize(nVis);
         }

@@ -1,6 +1,5 @@
 using SoltaNor.Ext.Visual;
 using SoltaNor.Core;
-using SoltaNor.Core.Types;
 
 namespace SoltaNor.Lib.Basic
 {
@@ -45,20 +44,20 @@ namespace SoltaNor.Lib.Basic
         {
             base.OnInitPortDefaults();
             // Unconnected, cond is a stable false, so data goes to outFalse.
-            iPcond.UpdateToken(new Token(false, TokenState.StableDuringModelExecution));
-            iPsendNS.UpdateToken(new Token(false, TokenState.StableDuringModelExecution));
+            iPcond.UpdateToken(new Token(false, TokenState.Valid));
+            iPsendNS.UpdateToken(new Token(false, TokenState.Valid));
         }
 
         protected override void InitVisualization(NodeVisualization nVis)
         {
             UpdateCustomAreaPicture();
 
-            iPdata.AttachExtension(new PortVisualization(PortOrientation.West, 0));
-            iPcond.AttachExtension(new PortVisualization(PortOrientation.West, 1));
-            iPsendNS.AttachExtension(new PortVisualization(PortOrientation.West, 2));
+            iPdata.AttachExtension(new PortVisualization(PortOrientation.LEFT, 0));
+            iPcond.AttachExtension(new PortVisualization(PortOrientation.LEFT, 1));
+            iPsendNS.AttachExtension(new PortVisualization(PortOrientation.LEFT, 2));
 
-            falseOp.AttachExtension(new PortVisualization(PortOrientation.East, 0));
-            trueOp.AttachExtension(new PortVisualization(PortOrientation.East, 1));
+            falseOp.AttachExtension(new PortVisualization(PortOrientation.RIGHT, 0));
+            trueOp.AttachExtension(new PortVisualization(PortOrientation.RIGHT, 1));
         }
 
         private void UpdateCustomAreaPicture()

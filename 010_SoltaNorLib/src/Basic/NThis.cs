@@ -38,7 +38,7 @@ namespace SoltaNor.Lib.Basic
     public override void Work(TokenSet ts)
     {
       // Sends the current parent graph, which may be null when the node is detached.
-      oP.UpdateToken( Parent, TokenState.Decided );
+      oP.UpdateToken( Parent, TokenState.Valid );
     }
   }
 }

@@ -25,7 +25,7 @@ namespace SoltaNor.Lib.Basic
       indexOP = new OutPort(this, "index", typeof(long));
 
       // Each Work call writes all three outputs from one token, so runs stay sequential.
-      Parallelizing = Parallelizing.Disabled;
+      Parallelizing = Parallelizing.Synchron;
     }
 
     public override void Work(TokenSet ts)

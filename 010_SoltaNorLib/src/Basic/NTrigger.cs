@@ -1,8 +1,6 @@
 using System.Windows.Forms;
 using SoltaNor.Ext.Visual;
-using SoltaNor.Ext.Resource;
 using SoltaNor.Core;
-using SoltaNor.Core.Types;
 using SoltaNor.Persistence;
 
 namespace SoltaNor.Lib.Basic

@@ -29,8 +29,8 @@ namespace SoltaNor.Lib.Basic
     {
       CustomAreaPicture = Resources.NMerger_pic;
 
-      iPa.AttachExtension( new PortVisualization( PortOrientation.West ) );
-      iPb.AttachExtension( new PortVisualization( PortOrientation.West, 1 ) );
+      iPa.AttachExtension( new PortVisualization( PortOrientation.LEFT ) );
+      iPb.AttachExtension( new PortVisualization( PortOrientation.LEFT, 1 ) );
     }
 
     public override void Work(TokenSet ts)

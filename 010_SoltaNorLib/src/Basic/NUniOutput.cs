@@ -5,8 +5,6 @@ using System;
 using SoltaNor.Ext.Visual;
 using SoltaNor.Persistence;
 using System.Windows.Forms;
-using SoltaNor.Dom;
-using SoltaNor.Utils.MetaData;
 using SoltaNor.Lib.Properties;
 
 namespace SoltaNor.Lib.Basic {
@@ -36,7 +34,7 @@ namespace SoltaNor.Lib.Basic {
 			switch (si) {
 				case TokenState.Invalid: return Resources.TokenState_Invalid;
 				case TokenState.NotSet: return Resources.TokenState_NotSet;
-				case TokenState.OK: return Convert.ToString(iP.CurrentTokenValue);
+				case TokenState.Valid: return Convert.ToString(iP.CurrentTokenValue);
 			}
 			return null;
 		}
@@ -49,7 +47,7 @@ namespace SoltaNor.Lib.Basic {
 
 		protected override void PaintCustomArea(Graphics g, RectangleF area, IPaintProperties pp) {
 			// Nothing is drawn until the input has a connection.
-			if (!iP.IsConnected) return;
+			if (!iP.IsConnected()) return;
 
 			using (Font f = new Font(pp.GetFont(ThemeFont.Normal), FontStyle.Underline)) {
 				// The source port name is drawn underlined on the first line, with the value 14 px

@@ -1,4 +1,3 @@
-using SoltaNor.Core.Types;
 using SoltaNor.Ext.Visual;
 using SoltaNor.Core;
 

@@ -43,11 +43,11 @@ namespace SoltaNor.Lib.Mathematics
 		}
 
 		/// <summary>
-		/// The constant is emitted once as a Calculated token; Work never refreshes it.
+		/// The constant is emitted once as a Valid token; Work never refreshes it.
 		/// </summary>
 		public override void OnInitPortDefaults()
 		{
-			oP.UpdateToken(new Token(System.Math.E, TokenState.Calculated));
+			oP.UpdateToken(new Token(System.Math.E, TokenState.Valid));
 		}
 
 		/// <summary>

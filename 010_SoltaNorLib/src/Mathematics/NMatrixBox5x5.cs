@@ -6,8 +6,6 @@ using SoltaNor.Ext.Visual;
 using SoltaNor.Types.Base;
 using SoltaNor.Persistence;
 using SoltaNor.Model;
-using SoltaNor.Dom;
-using SoltaNor.Utils.MetaData;
 using SoltaNor.Lib.Properties;
 using System.Globalization;
 
@@ -41,7 +39,7 @@ namespace SoltaNor.Lib.Mathematics {
 			nVis.ClientHeight = 80;
 			nVis.ShowName = false;
 
-			matrixOP.AttachExtension(new PortVisualization(PortOrientation.Right, 0));
+			matrixOP.AttachExtension(new PortVisualization(PortOrientation.RIGHT, 0));
 		}
 
 		protected override void InitControlPanel(NodeControlPanelExtension ctrlPanelExt) {

@@ -108,14 +108,14 @@ namespace SoltaNor.Lib.Mathematics
 
         protected override void InitVisualization(NodeVisualization nVis)
         {
-            srcIP.AttachExtension(new PortVisualization(PortOrientation.Up, 0));
+            srcIP.AttachExtension(new PortVisualization(PortOrientation.TOP, 0));
 
-            autoMinIP.AttachExtension(new PortVisualization(PortOrientation.Up, 10));
-            autoMaxIP.AttachExtension(new PortVisualization(PortOrientation.Up, 11));
-            inMinIP.AttachExtension(new PortVisualization(PortOrientation.Up, 12));
-            inMaxIP.AttachExtension(new PortVisualization(PortOrientation.Up, 13));
-            outMinIP.AttachExtension(new PortVisualization(PortOrientation.Up, 14));
-            outMaxIP.AttachExtension(new PortVisualization(PortOrientation.Up, 15));
+            autoMinIP.AttachExtension(new PortVisualization(PortOrientation.TOP, 10));
+            autoMaxIP.AttachExtension(new PortVisualization(PortOrientation.TOP, 11));
+            inMinIP.AttachExtension(new PortVisualization(PortOrientation.TOP, 12));
+            inMaxIP.AttachExtension(new PortVisualization(PortOrientation.TOP, 13));
+            outMinIP.AttachExtension(new PortVisualization(PortOrientation.TOP, 14));
+            outMaxIP.AttachExtension(new PortVisualization(PortOrientation.TOP, 15));
         }
 
 

@@ -45,11 +45,11 @@ namespace SoltaNor.Lib.Mathematics
 		}
 
 		/// <summary>
-		/// The constant is pushed once as a Calculated token, because Work never produces a value.
+		/// The constant is pushed once as a Valid token, because Work never produces a value.
 		/// </summary>
 		public override void OnInitPortDefaults()
 		{
-			oP.UpdateToken(new Token(System.Math.PI, TokenState.Calculated));
+			oP.UpdateToken(new Token(System.Math.PI, TokenState.Valid));
 		}
 
 		/// <summary>

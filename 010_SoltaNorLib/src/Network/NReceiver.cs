@@ -90,7 +90,7 @@ namespace SoltaNor.Lib.Network
         {
             TokenState tokenState = ts.MinTokenState;
 
-            if (tokenState != TokenState.SYSTEM)
+            if (tokenState != TokenState.Valid)
                 return;
             Token ipHostToken = ts[this.ipHost];
             string host = ipHostToken.GetValue("localhost", true);
@@ -137,7 +137,7 @@ namespace SoltaNor.Lib.Network
                 HttpListenerRequest request = context.Request;
 
                 TokenState tokenState = (TokenState)Enum.Parse(typeof(TokenState),
-                    GetHeaderValue(request.Headers, "X-DN-TokenState", Enum.GetName(typeof(TokenState), TokenState.INVALID)));
+                    GetHeaderValue(request.Headers, "X-DN-TokenState", Enum.GetName(typeof(TokenState), TokenState.Invalid)));
                 string valueType = GetHeaderValue(request.Headers, "X-DN-ValueType", null);
                 string streamName = GetHeaderValue(request.Headers, "X-DN-StreamName", "null");
                 long index = Int64.Parse(GetHeaderValue(request.Headers, "X-DN-Index", "0"));

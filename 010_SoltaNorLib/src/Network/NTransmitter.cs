@@ -56,10 +56,10 @@ namespace SoltaNor.Lib.Network
 		{
 			base.InitVisualization(nVis);
 
-			ipHost.AttachExtension(new PortVisualization(PortOrientation.North, 0));
-			ipPort.AttachExtension(new PortVisualization(PortOrientation.North, 1));
-			ipChannel.AttachExtension(new PortVisualization(PortOrientation.North, 2));
-			ipData.AttachExtension(new PortVisualization(PortOrientation.South, 0));
+			ipHost.AttachExtension(new PortVisualization(PortOrientation.TOP, 0));
+			ipPort.AttachExtension(new PortVisualization(PortOrientation.TOP, 1));
+			ipChannel.AttachExtension(new PortVisualization(PortOrientation.TOP, 2));
+			ipData.AttachExtension(new PortVisualization(PortOrientation.BOTTOM, 0));
 		}
 
 		public override void Work(TokenSet ts)
@@ -129,17 +129,17 @@ namespace SoltaNor.Lib.Network
 
 			try
 			{
-				TraceVerbose(449, Resources.NTransmitter_NetworkTransmissionStartet);
+				TraceVerbose(449, Resources.NTransmitter_NetworkTransmissionStarted);
 				var webResp = webReq.GetResponse();
 				webResp.Close();
-				TraceVerbose(450, Resources.NTransmitter_SerializationFinished);
+				TraceVerbose(450, Resources.NTransmitter_NetworkTransmissionFinished);
 			}
 			catch (Exception e)
 			{
 				// Errors are traced only while the node sits in a graph with a runtime.
 				if ((Graph != null) && (Graph.Runtime != null))
 				{
-					TraceError(451, Resources.NTransmitter_SerializationFailed, e);
+					TraceError(451, Resources.NTransmitter_NetworkTransmissionFailed, e);
 				}
 				return;
 			}

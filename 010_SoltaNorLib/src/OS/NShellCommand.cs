@@ -45,9 +45,9 @@ namespace SoltaNor.Lib.OS
         {
             base.InitVisualization(nVis);
 
-            ipCommand.AttachExtension(new PortVisualization(PortOrientation.Up, 0));
-            ipArgs.AttachExtension(new PortVisualization(PortOrientation.Up, 10));
-            opProcess.AttachExtension(new PortVisualization(PortOrientation.Down, 0));
+            ipCommand.AttachExtension(new PortVisualization(PortOrientation.TOP, 0));
+            ipArgs.AttachExtension(new PortVisualization(PortOrientation.TOP, 10));
+            opProcess.AttachExtension(new PortVisualization(PortOrientation.BOTTOM, 0));
         }
 
         public override void Work(TokenSet ts)

@@ -2216,5 +2216,663 @@ namespace SoltaNor.Lib.Properties {
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string Group_Imaging {
+            get {
+                return ResourceManager.GetString("Group_Imaging", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string Group_Imaging_Compression {
+            get {
+                return ResourceManager.GetString("Group_Imaging_Compression", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string Group_Imaging_Pattern {
+            get {
+                return ResourceManager.GetString("Group_Imaging_Pattern", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string MIMEType {
+            get {
+                return ResourceManager.GetString("MIMEType", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NARGBMerger_Caption {
+            get {
+                return ResourceManager.GetString("NARGBMerger_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NARGBMerger_Description {
+            get {
+                return ResourceManager.GetString("NARGBMerger_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NARGBSplitter_Caption {
+            get {
+                return ResourceManager.GetString("NARGBSplitter_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NARGBSplitter_Description {
+            get {
+                return ResourceManager.GetString("NARGBSplitter_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NCombine_Caption {
+            get {
+                return ResourceManager.GetString("NCombine_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NCombine_Description {
+            get {
+                return ResourceManager.GetString("NCombine_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NConvolution_Caption {
+            get {
+                return ResourceManager.GetString("NConvolution_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NConvolution_Description {
+            get {
+                return ResourceManager.GetString("NConvolution_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NDynamicRaster_Caption {
+            get {
+                return ResourceManager.GetString("NDynamicRaster_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NDynamicRaster_Description {
+            get {
+                return ResourceManager.GetString("NDynamicRaster_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NDynamicThreshold_Caption {
+            get {
+                return ResourceManager.GetString("NDynamicThreshold_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NDynamicThreshold_Description {
+            get {
+                return ResourceManager.GetString("NDynamicThreshold_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NDynamic_Caption {
+            get {
+                return ResourceManager.GetString("NDynamic_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NDynamic_Description {
+            get {
+                return ResourceManager.GetString("NDynamic_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NFileDrain_Caption {
+            get {
+                return ResourceManager.GetString("NFileDrain_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NFileDrain_CodecFailure {
+            get {
+                return ResourceManager.GetString("NFileDrain_CodecFailure", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NFileDrain_Description {
+            get {
+                return ResourceManager.GetString("NFileDrain_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NFileDrain_SaveError {
+            get {
+                return ResourceManager.GetString("NFileDrain_SaveError", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NFileSource_Caption {
+            get {
+                return ResourceManager.GetString("NFileSource_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NFileSource_Description {
+            get {
+                return ResourceManager.GetString("NFileSource_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NFileSource_ImageLoadError {
+            get {
+                return ResourceManager.GetString("NFileSource_ImageLoadError", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NFreeFunction_Caption {
+            get {
+                return ResourceManager.GetString("NFreeFunction_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NFreeFunction_Description {
+            get {
+                return ResourceManager.GetString("NFreeFunction_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NGlobalSegmentation_Caption {
+            get {
+                return ResourceManager.GetString("NGlobalSegmentation_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NGlobalSegmentation_Description {
+            get {
+                return ResourceManager.GetString("NGlobalSegmentation_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NGreyKey_Caption {
+            get {
+                return ResourceManager.GetString("NGreyKey_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NGreyKey_Description {
+            get {
+                return ResourceManager.GetString("NGreyKey_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NHSB2RGB_Caption {
+            get {
+                return ResourceManager.GetString("NHSB2RGB_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NHSB2RGB_Description {
+            get {
+                return ResourceManager.GetString("NHSB2RGB_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NImagePart_Caption {
+            get {
+                return ResourceManager.GetString("NImagePart_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NImagePart_Description {
+            get {
+                return ResourceManager.GetString("NImagePart_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NImageView2_Caption {
+            get {
+                return ResourceManager.GetString("NImageView2_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NImageView2_DefCaption {
+            get {
+                return ResourceManager.GetString("NImageView2_DefCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NImageView2_Description {
+            get {
+                return ResourceManager.GetString("NImageView2_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NImageView_Caption {
+            get {
+                return ResourceManager.GetString("NImageView_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NImageView_DefCaption {
+            get {
+                return ResourceManager.GetString("NImageView_DefCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NImageView_Description {
+            get {
+                return ResourceManager.GetString("NImageView_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NJpegDecoder_Caption {
+            get {
+                return ResourceManager.GetString("NJpegDecoder_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NJpegDecoder_Description {
+            get {
+                return ResourceManager.GetString("NJpegDecoder_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NJpegEncoder_Caption {
+            get {
+                return ResourceManager.GetString("NJpegEncoder_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NJpegEncoder_Description {
+            get {
+                return ResourceManager.GetString("NJpegEncoder_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NLightCut_Caption {
+            get {
+                return ResourceManager.GetString("NLightCut_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NLightCut_Description {
+            get {
+                return ResourceManager.GetString("NLightCut_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NLookup_Caption {
+            get {
+                return ResourceManager.GetString("NLookup_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NLookup_Description {
+            get {
+                return ResourceManager.GetString("NLookup_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NMessageLoop_Caption {
+            get {
+                return ResourceManager.GetString("NMessageLoop_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NMessageLoop_Description {
+            get {
+                return ResourceManager.GetString("NMessageLoop_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NNeighbourSelect_Caption {
+            get {
+                return ResourceManager.GetString("NNeighbourSelect_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NNeighbourSelect_Description {
+            get {
+                return ResourceManager.GetString("NNeighbourSelect_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NPatternChess_Caption {
+            get {
+                return ResourceManager.GetString("NPatternChess_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NPatternChess_Description {
+            get {
+                return ResourceManager.GetString("NPatternChess_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NPatternNoise_Caption {
+            get {
+                return ResourceManager.GetString("NPatternNoise_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NPatternNoise_Description {
+            get {
+                return ResourceManager.GetString("NPatternNoise_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NPatternSimple_Caption {
+            get {
+                return ResourceManager.GetString("NPatternSimple_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NPatternSimple_Description {
+            get {
+                return ResourceManager.GetString("NPatternSimple_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NRGB2HSB_Caption {
+            get {
+                return ResourceManager.GetString("NRGB2HSB_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NRGB2HSB_Description {
+            get {
+                return ResourceManager.GetString("NRGB2HSB_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NRasterHistoThreshold_Caption {
+            get {
+                return ResourceManager.GetString("NRasterHistoThreshold_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NRasterHistoThreshold_Description {
+            get {
+                return ResourceManager.GetString("NRasterHistoThreshold_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NResampling_Caption {
+            get {
+                return ResourceManager.GetString("NResampling_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NResampling_Description {
+            get {
+                return ResourceManager.GetString("NResampling_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NSFunction_Caption {
+            get {
+                return ResourceManager.GetString("NSFunction_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NSFunction_Description {
+            get {
+                return ResourceManager.GetString("NSFunction_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NStatistik8bit_Caption {
+            get {
+                return ResourceManager.GetString("NStatistik8bit_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NStatistik8bit_Description {
+            get {
+                return ResourceManager.GetString("NStatistik8bit_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NVisualGraph_Caption {
+            get {
+                return ResourceManager.GetString("NVisualGraph_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NVisualGraph_DefCaption {
+            get {
+                return ResourceManager.GetString("NVisualGraph_DefCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string NVisualGraph_Description {
+            get {
+                return ResourceManager.GetString("NVisualGraph_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Icon similar to (Icon).
+        /// </summary>
+        internal static System.Drawing.Icon ImageViewPort {
+            get {
+                object obj = ResourceManager.GetObject("ImageViewPort", resourceCulture);
+                return ((System.Drawing.Icon)(obj));
+            }
+        }
     }
 }

@@ -51,7 +51,7 @@ namespace SoltaNor.Lib.Text
                 var inPort = inPorts[i];
                 // The order value starts at 100 and rises by one per port, so the array order
                 // decides the on-screen order.
-                inPort.AttachExtension(new PortVisualization(PortOrientation.Left, 100 + i));
+                inPort.AttachExtension(new PortVisualization(PortOrientation.LEFT, 100 + i));
             }
         }
 

@@ -12,7 +12,7 @@ namespace SoltaNor.Lib.Imaging.Pattern
 			return new NodeInfoAttribute(
 				Properties.Resources.NPatternNoise_Caption,
 				Properties.Resources.Group_Imaging_Pattern,
-				Properties.Resources.NPatterNoise_Description);
+				Properties.Resources.NPatternNoise_Description);
 		}
 
 		protected override void PatternWork(TokenSet ts, Matrix<byte> pattern)

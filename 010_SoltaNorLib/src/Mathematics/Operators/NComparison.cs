@@ -2,9 +2,6 @@ using System;
 using SoltaNor.Core;
 using SoltaNor.Ext.Visual;
 using System.Windows.Forms;
-using SoltaNor.Dom;
-using SoltaNor.Utils.MetaData;
-using SoltaNor.Core.PortDataTypes;
 using System.Drawing;
 
 namespace SoltaNor.Lib.Mathematics.Operators {
@@ -48,7 +45,7 @@ namespace SoltaNor.Lib.Mathematics.Operators {
 			nVis.ClientWidth = 18;
 
 			// mode visuals
-			iPmode.AttachExtension(new PortVisualization(PortOrientation.Top, 1));
+			iPmode.AttachExtension(new PortVisualization(PortOrientation.TOP, 1));
 		}
 
 		public override void Work(TokenSet ts) {

@@ -42,7 +42,7 @@ namespace SoltaNor.Lib.Mathematics.Operators
 			IComparable a = ts[iPa].GetValue<IComparable>(null);
 			Token t = ts[iPb];
 			
-			if(s != TokenState.Inaccessible && a != null && t.Value != null)
+			if(s != TokenState.NotSet && a != null && t.Value != null)
 			{ //	// 'Range of 't.Value' type is contains in all of legal types, and all of these are equality groups on Value.
                 // For avoiding to create something like hash table, use huristic method [category compare] to get type-correct comparation:
                 int r;

@@ -40,7 +40,7 @@ namespace SoltaNor.Lib.Mathematics.Operators
 			IComparable a = ts[iPa].GetValue<IComparable>(null);
 			Token t = ts[iPb];
 			
-			if(s != TokenState.Inaccessible && a != null && t.Value != null)
+			if(s != TokenState.NotSet && a != null && t.Value != null)
 			{ //	'Same as 'NMaximum'.
                 int r;
                 // b is converted to a's concrete type so the boxed CompareTo receives the same
