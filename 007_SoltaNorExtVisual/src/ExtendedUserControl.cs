@@ -73,8 +73,11 @@ namespace SoltaNor.Ext.Visual {
             if(!IsDisposed) {
                 MSG msg = new MSG();
                 IntPtr hWnd = Handle;
-                while (PeekMessage(ref msg, new HandleRef(this, hWnd), msgMin, msgMax, 1)) {
+                try {
+                    while (PeekMessage(ref msg, new HandleRef(this, hWnd), msgMin, msgMax, 1)) {
+                    }
                 }
+                catch (DllNotFoundException) { }    // Mono has no user32: nothing is removed there
             }
         }
 

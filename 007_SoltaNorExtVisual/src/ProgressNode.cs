@@ -23,9 +23,9 @@ namespace SoltaNor.Ext.Visual
         /// simple constructor, sets the parallelize property to shared.
         /// </summary>
         protected ProgressNode() {
-            // Shared parallelizing is the default for progress nodes; subclasses can still change
+            // Progress nodes run in the one thread shared by single-threaded tasks; subclasses can change
             // it after this constructor.
-            this.Parallelizing = GC.Parallelizing.Shared;
+            this.Parallelizing = GC.Parallelizing.SingleThreaded;
         }
         /// <summary>install the visualization</summary>
         protected override void BeforeUseExtension(string id) {

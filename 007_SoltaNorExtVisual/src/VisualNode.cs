@@ -1,7 +1,6 @@
 using SoltaNor.Core;
 using System.Drawing;
 using SoltaNor.Persistence;
-using SoltaNor.Core.XmlModel;
 using System.Windows.Forms;
 using SoltaNor.Model;
 using SoltaNor.Ext.Visual.Properties;
