@@ -200,7 +200,7 @@ namespace SoltaNor.Service
                             CON.ERRL(ex.Message);
                         // A failed conversion still sets a token, marked as an execution error,
                         // and the loop goes on with the remaining inputs.
-                        sip.UpdateToken(new Token(TokenState.EXECUTION_ERROR));
+                        sip.UpdateToken(new Token(TokenState.Invalid));
                     }
                 }
             }
@@ -234,11 +234,11 @@ namespace SoltaNor.Service
                 CON.WL("Flag changed: " + e.Name + " = " + Enum.GetName(typeof(TokenState), e.State));
             if (!e.Name.Equals(this.ss.ExitFlagName))
                 return;
-            if (ss.ExitCriteria == ExitCriteria.FLAG_VALID && e.State == TokenState.VALID)
+            if (ss.ExitCriteria == ExitCriteria.FLAG_VALID && e.State == TokenState.Valid)
                 this.Stop();
-            else if (ss.ExitCriteria == ExitCriteria.FLAG_INVALID && e.State == TokenState.EXECUTION_ERROR)
+            else if (ss.ExitCriteria == ExitCriteria.FLAG_INVALID && e.State == TokenState.Invalid)
                 this.Stop();
-            else if (ss.ExitCriteria == ExitCriteria.FLAG_NOT_SET && e.State == TokenState.INVALID_NOT_SET)
+            else if (ss.ExitCriteria == ExitCriteria.FLAG_NOT_SET && e.State == TokenState.NotSet)
                 this.Stop();
         }
 

@@ -57,6 +57,15 @@ namespace SoltaNor.Service
                         CON.WL(Properties.Resources.Finished);
                     cc.Run();
                 }
+                else
+                {
+                    CON.ERRL(Properties.Resources.Init_Failed);
+                    if (!ss.NoUI)
+                    {
+                        CON.WL(Properties.Resources.OfferHelp);
+                        CON.Footer();
+                    }
+                }
 
             }
             else
