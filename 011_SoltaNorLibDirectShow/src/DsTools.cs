@@ -282,7 +282,7 @@ namespace SoltaNor.Lib.DirectShow
         public static unsafe RGBImage GrabImage(IntPtr pBuffer, int bufferLength, int width, int height, int line)
         {
             byte* pbyte = (byte*)pBuffer.ToPointer();
-            RGBImage bitmap = new RGBImage(height, width, (byte)0);
+            RGBImage bitmap = new RGBImage(width, height, (byte)0);
             byte[,] R = (byte[,])bitmap.R;
             byte[,] G = (byte[,])bitmap.G;
             byte[,] B = (byte[,])bitmap.B;            
