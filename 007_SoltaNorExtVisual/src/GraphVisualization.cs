@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using SoltaNor.Core;
 using SoltaNor.Model;
 using SoltaNor.Persistence;
@@ -26,6 +27,7 @@ namespace SoltaNor.Ext.Visual {
             private readonly PaintSettings ps;
 
             private Brush bNB, bNF, bNH, bNS, bW, bI, bIT, bS;
+            private readonly Dictionary<ThemeColor, Brush> themeBrushes = new Dictionary<ThemeColor, Brush>();
             Pen pNB, pNF, pNH, pNS, pW, pI, pIT, pS;
 
             public GraphPaintProperties(PaintSettings ps) {
@@ -54,6 +56,7 @@ namespace SoltaNor.Ext.Visual {
                 pI = new Pen(ps.Info, 1);
                 pIT = new Pen(ps.InfoText, 1);
                 pS = new Pen(ps.NodeBorderSelect, 2);
+                themeBrushes.Clear();
             }
 
             public Font Font { get { return ps.DefaultFont; } }
@@ -94,6 +97,31 @@ namespace SoltaNor.Ext.Visual {
             public Color InfoForeground { get { return ps.InfoText; } }
             public Brush InfoForegroundBrush { get { return bIT; } }
             public Pen InfoForegroundPen { get { return pIT; } }
+
+            // The theme values are answered from the paint settings.
+            public Font GetFont(ThemeFont font) { return font == ThemeFont.Text ? ps.InfoFont : ps.DefaultFont; }
+
+            public Color GetColor(ThemeColor color) {
+                switch(color) {
+                    case ThemeColor.Line: return ps.NodeBorder2;
+                    case ThemeColor.LineSelect: return ps.NodeBorderSelect;
+                    case ThemeColor.LineMultiSelect: return ps.SelectedConnection;
+                    case ThemeColor.NoteFill: return ps.Info;
+                    default: return ps.NodeText;
+                }
+            }
+
+            public Brush GetBrush(ThemeColor color) {
+                Brush b;
+                if(!themeBrushes.TryGetValue(color, out b)) {
+                    themeBrushes[color] = b = new SolidBrush(GetColor(color));
+                }
+                return b;
+            }
+
+            public float GetDimension(ThemeDimension dimension) {
+                return dimension == ThemeDimension.LineSelect ? pS.Width : ps.NodeBorderWidth;
+            }
         }
 
         private readonly IPaintProperties pp;

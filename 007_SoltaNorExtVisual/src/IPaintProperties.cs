@@ -61,5 +61,13 @@ namespace SoltaNor.Ext.Visual
 		Brush InfoForegroundBrush { get; }
 
 		Pen InfoForegroundPen { get; }
+
+		Font GetFont(ThemeFont font);
+
+		Color GetColor(ThemeColor color);
+
+		Brush GetBrush(ThemeColor color);
+
+		float GetDimension(ThemeDimension dimension);
 	}
 }

@@ -34,13 +34,13 @@ namespace SoltaNor.Ext.Visual
     	}
     	
     	/// <summary>
-    	/// Returns the measured width rounded up to a whole pixel, e.g. 41.2 becomes 42, so the
-    	/// caption never gets clipped.
+    	/// Returns the measured size with the width rounded up to a whole pixel, e.g. 41.2 becomes
+    	/// 42, so the caption never gets clipped.
     	/// </summary>
-    	private static float MeasureString(string text, Font font)
+    	public static SizeF MeasureString(string text, Font font)
     	{
-    		float width = txtMeasureGraphics.MeasureString(text, font).Width;
-    		return (float)Math.Ceiling(width);
+    		SizeF size = txtMeasureGraphics.MeasureString(text, font);
+    		return new SizeF((float)Math.Ceiling(size.Width), size.Height);
     	}
     	
         /**
@@ -718,7 +718,7 @@ namespace SoltaNor.Ext.Visual
             }
 
             /* Nun die Portvisualisierungen anordnen */
-            captionWidth = MeasureString(g.TypeCaption, SystemFonts.DefaultFont);
+            captionWidth = MeasureString(g.TypeCaption, SystemFonts.DefaultFont).Width;
             
             // Runs after the caption is measured, because ArrangePorts reads Rectangle and
             // Rectangle depends on captionWidth.

@@ -58,7 +58,7 @@ namespace SoltaNor.Ext.Visual
         /// </summary>
         private List<Pin> pins;
 
-        public PortVisualization(PortOrientation orientation, int sortIndex)
+        public PortVisualization(PortOrientation orientation, int sortIndex = 0)
         {
             this.orientation = orientation;
             this.sortIndex = sortIndex;

@@ -11,7 +11,7 @@ namespace SoltaNor.Ext.Visual {
         /// </summary>
         /// <param name="c">control to invoke</param>
         /// <param name="d">method to invoke</param>
-        public static void SaveInvoke(Control c, SimpleMethod d) {
+        public static void SaveInvoke(this Control c, SimpleMethod d) {
             // From another thread, d runs on the control's UI thread and the call blocks until it
             // returns; with a null control, or already on the UI thread, d runs directly on the
             // caller.
@@ -28,7 +28,7 @@ namespace SoltaNor.Ext.Visual {
         /// <param name="c">control to invoke</param>
         /// <param name="d">method to invoke</param>
         /// <param name="v">param</param>
-        public static void SaveInvoke<T>(Control c, GenericDelegate<T> d, T v) {
+        public static void SaveInvoke<T>(this Control c, GenericDelegate<T> d, T v) {
             // This overload also checks IsDisposed; for a disposed control d runs on the calling
             // thread.
             if(c != null && !c.IsDisposed && c.InvokeRequired) {

@@ -17,6 +17,8 @@ namespace SoltaNor.Ext.Visual {
         private readonly bool useControlPanel;
         private NodeControlPanelExtension nodeControlPanelExtension;
 
+        private Image customAreaPicture;
+
         public VisualNode(bool useVisualization, bool useControlPanel) {
             this.useVisualization = useVisualization;
             this.useControlPanel = useControlPanel;
@@ -51,6 +53,12 @@ namespace SoltaNor.Ext.Visual {
         }
 
         private void OnPaintCustomArea(object sender, System.Windows.Forms.PaintEventArgs e) {
+            // The picture is drawn centred first, so PaintCustomArea can draw over it.
+            Image pic = customAreaPicture;
+            if(pic != null) {
+                Rectangle r = e.ClipRectangle;
+                e.Graphics.DrawImage(pic, r.X + (r.Width - pic.Width) / 2, r.Y + (r.Height - pic.Height) / 2, pic.Width, pic.Height);
+            }
             // The area passed is the paint event's clip rectangle, which may be smaller than the
             // whole custom area.
             this.PaintCustomArea(e.Graphics, e.ClipRectangle, nodeVisualization.GraphVisualization.PaintProperties);
@@ -60,6 +68,21 @@ namespace SoltaNor.Ext.Visual {
         /// These repaint helpers do nothing until the visualization exists, so they can be called
         /// before first use.
         /// </summary>
+        /// <summary>
+        /// Picture shown in the custom area; the area grows to hold it.
+        /// </summary>
+        protected Image CustomAreaPicture {
+            get { return customAreaPicture; }
+            set {
+                customAreaPicture = value;
+                if(nodeVisualization != null && value != null) {
+                    nodeVisualization.ClientWidth = System.Math.Max(nodeVisualization.ClientWidth, value.Width);
+                    nodeVisualization.ClientHeight = System.Math.Max(nodeVisualization.ClientHeight, value.Height);
+                }
+                SaveRepaintCustomArea();
+            }
+        }
+
         protected void SaveRepaintCustomArea() {
             if(nodeVisualization!=null) {
                 nodeVisualization.RepaintCustomArea();

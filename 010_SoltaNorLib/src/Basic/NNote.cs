@@ -55,7 +55,7 @@ namespace SoltaNor.Lib.Basic
       nVis.ClientWidth = w;
       nVis.ClientHeight = h;
       nVis.ShowName = false;
-      nVis.PaintHandler = PaintNode;
+      nVis.PaintHandler = (g, v, selected) => PaintNode(g, v, selected, false);
     }
 
     protected override void PaintCustomArea(Graphics g, RectangleF area,
@@ -130,7 +130,7 @@ namespace SoltaNor.Lib.Basic
       {
         text = nec.NoteText;
       }
-      SafeRepaintCustomArea();
+      SaveRepaintCustomArea();
     }
 
     /// <summary>

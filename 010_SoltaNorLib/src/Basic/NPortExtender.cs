@@ -104,7 +104,7 @@ namespace SoltaNor.Lib.Basic
       // Committing also covers the case of an empty set, which the custom area then shows in red.
       ipDataTypeProv.CommitChanges();
 
-      SafeRepaintCustomArea();
+      SaveRepaintCustomArea();
     }
 
     public override void Work(TokenSet ts)

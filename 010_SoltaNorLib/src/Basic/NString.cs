@@ -128,7 +128,7 @@ namespace SoltaNor.Lib.Basic
             }
             // Ports are rearranged because their positions depend on the new client size.
             nVis.ArrangePorts();
-            SafeRepaintNode();
+            SaveRepaintNode();
         }
 
         protected override void PaintCustomArea(Graphics g, RectangleF area, IPaintProperties pp)

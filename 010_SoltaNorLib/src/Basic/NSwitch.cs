@@ -99,7 +99,7 @@ namespace SoltaNor.Lib.Basic
                     lastDecision = descision;
                     if (NodeVisualization != null)
                     {
-                        SafeRepaintCustomArea();
+                        SaveRepaintCustomArea();
                     }
                 }
             }

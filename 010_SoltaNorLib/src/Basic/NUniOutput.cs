@@ -66,7 +66,7 @@ namespace SoltaNor.Lib.Basic {
 		}
 
 		public override void Work(TokenSet ts) {
-			SafeRepaintCustomArea();
+			SaveRepaintCustomArea();
 
 			// lbl is created only in InitControlPanel, so the label is skipped without a control
 			// panel.

@@ -95,7 +95,7 @@ namespace SoltaNor.Lib.Mathematics {
 			// Field edits are already in the matrix; the button repaints, activates and sets
 			// Graph.Dirty.
 			btn.Click += delegate {
-				SafeRepaintCustomArea();
+				SaveRepaintCustomArea();
 				Activate();
 
 				Graph.Dirty = true;

@@ -94,7 +94,7 @@ namespace SoltaNor.Lib.Mathematics {
 			// Every field change already writes to the matrix; the button only repaints and calls
 			// Activate.
 			btn.Click += delegate {
-				SafeRepaintCustomArea();
+				SaveRepaintCustomArea();
 				Activate();
 			};
 			pnl.Controls.Add(btn);

@@ -57,7 +57,7 @@ namespace SoltaNor.Lib.Mathematics.Operators {
 			CompareMode nmode = modeinput.GetValue(CompareMode.NotEqual);
 			if (nmode != lastMode) {
 				lastMode = nmode;
-				SafeRepaintCustomArea();
+				SaveRepaintCustomArea();
 			}
 
 			var nvala = ts[iPa].GetValue<IComparable>(null);
