@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Windows.Forms;
 
 using SoltaNor.Core;
+using Message = SoltaNor.Core.Message;
 
 namespace SoltaNor.WinApp.Views
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using SoltaNor.Core;
+using Message = SoltaNor.Core.Message;
 using System.Diagnostics;
 using SoltaNor.WinApp.Properties;
 

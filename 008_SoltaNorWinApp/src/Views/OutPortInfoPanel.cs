@@ -30,13 +30,13 @@ namespace SoltaNor.WinApp.Views {
             // A state not listed here leaves lblStatus showing the text of the previously shown
             // port.
             switch (t.State) {
-                case TokenState.Declared:
+                case TokenState.NotSet:
                     this.lblStatus.Text = Resources.Value_NotSet;
                     break;
-                case TokenState.Committed:
+                case TokenState.Valid:
                     this.lblStatus.Text = Resources.Value_Valid;
                     break;
-                case TokenState.Invalidated:
+                case TokenState.Invalid:
                     this.lblStatus.Text = Resources.Value_Invalid;
                     break;
             }
@@ -53,7 +53,7 @@ namespace SoltaNor.WinApp.Views {
 
 
             // A null SupportedType shows the not-committed text instead of calling BuildTypeName.
-            this.lblDataType.Text = (p.SupportedType == null) ? Resources.OutPortInfoPanel_NotCommitted : p.SupportedType.BuildTypeName();
+            this.lblDataType.Text = (p.SupportedType == null) ? Resources.OutPortInfoPanel_NotCommitted : DataTypeTools.BuildTypeName(p.SupportedType);
         }
 
         protected override void Dispose(bool disposing) {

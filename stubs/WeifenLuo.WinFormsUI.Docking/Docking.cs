@@ -1,0 +1,314 @@
+// Stand-in for DockPanelSuite (WeifenLuo.WinFormsUI.Docking). The served package shows nothing
+// under Mono (it ships no theme), so this plain replacement docks DockContent windows left, right,
+// top, bottom and as document tabs, with only the members the editor calls, and saves and loads
+// the layout as XML.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml.Linq;
+
+namespace WeifenLuo.WinFormsUI.Docking
+{
+	public enum DockState
+	{
+		Unknown, Float, DockTopAutoHide, DockLeftAutoHide, DockBottomAutoHide, DockRightAutoHide,
+		Document, DockTop, DockLeft, DockBottom, DockRight, Hidden
+	}
+
+	public enum DockAlignment { Left, Right, Top, Bottom }
+
+	public interface IDockContent
+	{
+		string GetPersistString();
+	}
+
+	public delegate IDockContent DeserializeDockContent(string persistString);
+
+	/// <summary>A tab group on one side of the panel, or the document area.</summary>
+	public class DockPane : TabControl
+	{
+		internal DockPane(DockState state)
+		{
+			DockState = state;
+			SelectedIndexChanged += (s, e) => { if (SelectedTab != null) SelectedTab.Controls[0].Focus(); };
+		}
+
+		public DockState DockState { get; }
+
+		internal IEnumerable<DockContent> Contents
+		{
+			get { return TabPages.Cast<TabPage>().Select(p => (DockContent)p.Controls[0]); }
+		}
+
+		internal void Add(DockContent content)
+		{
+			var page = new TabPage(content.TabText ?? content.Text);
+			content.TopLevel = false;
+			content.FormBorderStyle = FormBorderStyle.None;
+			content.Dock = DockStyle.Fill;
+			page.Controls.Add(content);
+			TabPages.Add(page);
+			content.Visible = true;
+			SelectedTab = page;
+		}
+
+		internal void Remove(DockContent content)
+		{
+			var page = content.Parent as TabPage;
+			if (page == null) return;
+			page.Controls.Remove(content);
+			TabPages.Remove(page);
+			page.Dispose();
+		}
+	}
+
+	public class DockPanel : Panel
+	{
+		readonly Dictionary<DockState, Panel> sides = new Dictionary<DockState, Panel>();
+		readonly DockPane documents = new DockPane(DockState.Document) { Dock = DockStyle.Fill };
+		readonly List<DockContent> contents = new List<DockContent>();
+
+		public DockPanel()
+		{
+			Controls.Add(documents);
+			Add(DockState.DockLeft, DockStyle.Left);
+			Add(DockState.DockRight, DockStyle.Right);
+			Add(DockState.DockTop, DockStyle.Top);
+			Add(DockState.DockBottom, DockStyle.Bottom);
+		}
+
+		void Add(DockState state, DockStyle dock)
+		{
+			var side = new Panel { Dock = dock, Width = 230, Height = 160, Visible = false };
+			var splitter = new Splitter { Dock = dock };
+			Controls.Add(splitter);
+			Controls.Add(side);
+			sides[state] = side;
+		}
+
+		public IEnumerable<DockContent> Contents
+		{
+			get { return contents; }
+		}
+
+		static DockState Docked(DockState state)
+		{
+			switch (state)
+			{
+				case DockState.DockTopAutoHide: return DockState.DockTop;
+				case DockState.DockLeftAutoHide: return DockState.DockLeft;
+				case DockState.DockBottomAutoHide: return DockState.DockBottom;
+				case DockState.DockRightAutoHide: return DockState.DockRight;
+				default: return state;
+			}
+		}
+
+		internal DockPane Place(DockContent content, DockState state, DockPane beside, double proportion)
+		{
+			Remove(content);
+			if (!contents.Contains(content)) contents.Add(content);
+			DockState docked = Docked(state);
+			if (docked == DockState.Document)
+			{
+				documents.Add(content);
+				return documents;
+			}
+			Panel side;
+			if (!sides.TryGetValue(docked, out side)) return null;
+			DockPane pane = beside != null && beside.Parent != side ? null : beside;
+			if (pane == null || proportion > 0)
+			{
+				bool vertical = docked == DockState.DockLeft || docked == DockState.DockRight;
+				var newPane = new DockPane(docked) { Dock = vertical ? DockStyle.Bottom : DockStyle.Right };
+				if (side.Controls.Count == 0)
+					newPane.Dock = DockStyle.Fill;
+				else if (beside != null)
+				{
+					if (vertical) newPane.Height = (int)(beside.Height * proportion);
+					else newPane.Width = (int)(beside.Width * proportion);
+				}
+				else if (vertical) newPane.Height = side.Height / (side.Controls.Count + 1);
+				else newPane.Width = side.Width / (side.Controls.Count + 1);
+				side.Controls.Add(newPane);
+				pane = newPane;
+			}
+			pane.Add(content);
+			side.Visible = true;
+			return pane;
+		}
+
+		internal void Remove(DockContent content)
+		{
+			DockPane pane = content.Pane;
+			if (pane == null) return;
+			pane.Remove(content);
+			if (pane != documents && pane.TabCount == 0)
+			{
+				Control side = pane.Parent;
+				side.Controls.Remove(pane);
+				pane.Dispose();
+				if (side.Controls.Count == 0) side.Visible = false;
+				else if (side.Controls.Cast<Control>().All(c => c.Dock != DockStyle.Fill)) side.Controls[0].Dock = DockStyle.Fill;
+			}
+		}
+
+		/// <summary>Writes each content's persist string, dock state and pane.</summary>
+		public void SaveAsXml(string fileName)
+		{
+			var panes = contents.Select(c => c.Pane).Where(p => p != null).Distinct().ToList();
+			new XElement("DockPanel",
+				contents.Select(c => new XElement("Content",
+					new XAttribute("PersistString", c.GetPersistString()),
+					new XAttribute("DockState", c.DockState),
+					new XAttribute("Pane", panes.IndexOf(c.Pane))))).Save(fileName);
+		}
+
+		/// <summary>Shows each stored content again in its state and pane; unknown ones are skipped.</summary>
+		public void LoadFromXml(string fileName, DeserializeDockContent deserializeContent)
+		{
+			var panes = new Dictionary<string, DockPane>();
+			foreach (var e in XElement.Load(fileName).Elements("Content"))
+			{
+				var content = deserializeContent((string)e.Attribute("PersistString")) as DockContent;
+				if (content == null) continue;
+				var state = (DockState)Enum.Parse(typeof(DockState), (string)e.Attribute("DockState"));
+				string key = (string)e.Attribute("Pane");
+				DockPane pane;
+				panes.TryGetValue(key, out pane);
+				content.DockPanel = this;
+				content.SetState(state, pane, 0);
+				if (content.Pane != null) panes[key] = content.Pane;
+			}
+		}
+	}
+
+	public class DockContent : Form, IDockContent
+	{
+		DockState dockState = DockState.Unknown;
+
+		public event EventHandler DockStateChanged;
+
+		public DockContent()
+		{
+			ShowHint = DockState.Document;
+		}
+
+		public DockPanel DockPanel { get; set; }
+
+		public DockPane Pane
+		{
+			get { return Parent == null ? null : Parent.Parent as DockPane; }
+		}
+
+		public bool HideOnClose { get; set; }
+
+		public DockState ShowHint { get; set; }
+
+		string tabText;
+		public string TabText
+		{
+			get { return tabText ?? Text; }
+			set
+			{
+				tabText = value;
+				if (Parent is TabPage) Parent.Text = TabText;
+			}
+		}
+
+		protected override void OnTextChanged(EventArgs e)
+		{
+			base.OnTextChanged(e);
+			if (tabText == null && Parent is TabPage) Parent.Text = Text;
+		}
+
+		public DockState DockState
+		{
+			get { return dockState; }
+			set { SetState(value, null, 0); }
+		}
+
+		public virtual string GetPersistString()
+		{
+			return GetType().ToString();
+		}
+
+		internal void SetState(DockState state, DockPane beside, double proportion)
+		{
+			if (DockPanel == null) return;
+			if (state == DockState.Hidden || state == DockState.Unknown)
+			{
+				DockPanel.Remove(this);
+				Visible = false;
+			}
+			else if (state == DockState.Float)
+			{
+				DockPanel.Remove(this);
+				if (TopLevel == false)
+				{
+					Parent = null;
+					TopLevel = true;
+					FormBorderStyle = FormBorderStyle.SizableToolWindow;
+				}
+				Show(DockPanel.FindForm());
+			}
+			else
+			{
+				DockPanel.Place(this, state, beside, proportion);
+			}
+			if (dockState != state)
+			{
+				dockState = state;
+				if (DockStateChanged != null) DockStateChanged(this, EventArgs.Empty);
+			}
+		}
+
+		public void Show(DockPanel dockPanel)
+		{
+			DockPanel = dockPanel;
+			SetState(dockState == DockState.Unknown || dockState == DockState.Hidden ? ShowHint : dockState, null, 0);
+			Activate();
+		}
+
+		public void Show(DockPane previousPane, DockAlignment alignment, double proportion)
+		{
+			DockPanel = FindPanel(previousPane);
+			SetState(previousPane.DockState, previousPane, proportion);
+		}
+
+		static DockPanel FindPanel(Control c)
+		{
+			while (c != null && !(c is DockPanel)) c = c.Parent;
+			return (DockPanel)c;
+		}
+
+		public new void Activate()
+		{
+			var page = Parent as TabPage;
+			if (page != null) ((TabControl)page.Parent).SelectedTab = page;
+			else if (TopLevel) base.Activate();
+		}
+
+		public new void Hide()
+		{
+			DockState = DockState.Hidden;
+		}
+
+		protected override void OnFormClosing(FormClosingEventArgs e)
+		{
+			base.OnFormClosing(e);
+			if (!e.Cancel && HideOnClose && e.CloseReason == CloseReason.UserClosing)
+			{
+				e.Cancel = true;
+				Hide();
+			}
+		}
+
+		protected override void OnFormClosed(FormClosedEventArgs e)
+		{
+			if (DockPanel != null) DockPanel.Remove(this);
+			base.OnFormClosed(e);
+		}
+	}
+}
