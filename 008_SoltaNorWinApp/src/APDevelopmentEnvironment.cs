@@ -8,6 +8,13 @@ using SoltaNor.Shell;
 using SoltaNor.Persistence;
 using System.Reflection;
 using de.torriren.shell;
+using System.Collections;
+using System.Net;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Tcp;
+using SoltaNor.Remoting;
+using SoltaNor.WinApp.Properties;
 
 namespace SoltaNor.WinApp
 {
@@ -66,6 +73,7 @@ namespace SoltaNor.WinApp
             yield return new InitializationStep(LoadSettings);
             yield return new InitializationStep(InitializeApplicationCoreShell);
             yield return new InitializationStep(InitializeRuntime);
+            yield return new InitializationStep(InitializeRemoteServer);
             yield return new InitializationStep(InitializeGuiCore);
             yield return new InitializationStep(InitializeMainForm);
             yield return new InitializationStep(RunBootScript);
@@ -101,6 +109,31 @@ namespace SoltaNor.WinApp
             {
                 var shell = GetAsset<GraphicalShell>(APP_CORE_SHELL_ASSET);
                 shell.SetVariable("runtime", Runtime);
+            }
+        }
+
+        /// <summary>
+        /// Offers the runtime and the application context to other programs on this machine: a
+        /// TCP channel bound to the loopback address on the port of the "guicore" setting
+        /// RemoteServerPort, with SoltaNorsServer as the well-known service "SoltaNors". A failure
+        /// is reported and the start goes on without the server.
+        /// </summary>
+        private void InitializeRemoteServer()
+        {
+            SplashMessage("Fernsteuerung starten");
+            try
+            {
+                var props = new Hashtable();
+                props["name"] = "SoltaNors";
+                props["port"] = SM.GetReader("guicore").ReadPropertyAsInt32("RemoteServerPort", 8765);
+                props["bindTo"] = IPAddress.Loopback.ToString();
+                ChannelServices.RegisterChannel(new TcpServerChannel(props, null), false);
+                SoltaNorsServer.InitServer(AppContext, Runtime);
+                RemotingConfiguration.RegisterWellKnownServiceType(typeof(SoltaNorsServer), "SoltaNors", WellKnownObjectMode.Singleton);
+            }
+            catch (Exception e)
+            {
+                CoreTrace.Error(723, Resources.APDeveleopementEnvironment_RemoteServerInitializationFailed, e);
             }
         }
 

@@ -9,6 +9,7 @@ using SoltaNor.WinApp.Properties;
 using System.Threading;
 using de.torriren.shell;
 using SoltaNor.Shell;
+using SoltaNor.Remoting;
 
 namespace SoltaNor.WinApp
 {
@@ -16,7 +17,7 @@ namespace SoltaNor.WinApp
     /// Drives startup and shutdown. A hidden form's Load event runs the boot, the selected
     /// application part runs its steps, and closing the registered main form exits the application.
     /// </summary>
-    internal class ApplicationContext : IApplicationContext
+    internal class ApplicationContext : IApplicationContext, IRemoteApplicationContext
     {
         #region Eigenschaften
 

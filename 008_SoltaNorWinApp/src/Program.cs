@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using SoltaNor.Core;
-using SoltaNor.Exc.Core;
 using SoltaNor.WinApp.Properties;
 
 namespace SoltaNor.WinApp

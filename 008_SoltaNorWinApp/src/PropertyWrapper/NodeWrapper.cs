@@ -70,7 +70,7 @@ namespace SoltaNor.WinApp.PropertyWrapper
     }
 
     [DNCategory(DNCategoryTyp.Configuration)]
-    [DefaultValue(Parallelizing.AllowBoth)]
+    [DefaultValue(Parallelizing.MultiThreaded)]
     public Parallelizing Parallelizing
     {
       get { return node.Parallelizing; }
