@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SoltaNor.Model;
+using SoltaNor.Remoting;
 
 namespace SoltaNor.Core
 {
@@ -9,7 +10,7 @@ namespace SoltaNor.Core
     /// Graph owned by an IRuntime parent with INode children; counts nodes in activation to raise
     /// StartLife and Death, and forwards connection and flag changes.
     /// </summary>
-    public class Graph : HierarchyObject<IRuntime, IGraph, INode>, IGraph
+    public class Graph : HierarchyObject<IRuntime, IGraph, INode>, IGraph, IRemoteGraph
     {
         private static readonly System.Diagnostics.TraceSource traceSource = new System.Diagnostics.TraceSource("Graph");
         private int activeNodes = 0;
@@ -197,6 +198,16 @@ namespace SoltaNor.Core
                 }
                 return tmp;
             }
+        }
+
+        IDictionary<string, RemoteTokenState> IRemoteGraph.GraphStateFlags
+        {
+            get { return GraphStateFlags.ToDictionary(f => f.Key, f => Token.ToRemote(f.Value)); }
+        }
+
+        IRemoteNode[] IRemoteGraph.Nodes
+        {
+            get { return Children.OfType<IRemoteNode>().ToArray(); }
         }
 
         /// <summary>

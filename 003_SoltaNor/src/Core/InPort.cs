@@ -3,9 +3,10 @@ using System.Collections.Generic;
 using SoltaNor.Model;
 using SoltaNor.Persistence;
 using SoltaNor.Properties;
+using SoltaNor.Remoting;
 
 namespace SoltaNor.Core {
-  public class InPort : Port, IOutPortDataTypeProvider {
+  public class InPort : Port, IOutPortDataTypeProvider, IRemoteInPort {
 
     //
     //  Construction

@@ -1,18 +1,20 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using SoltaNor.Model;
 using SoltaNor.Persistence;
 using SoltaNor.Properties;
+using SoltaNor.Remoting;
 
 namespace SoltaNor.Core
 {
     /// <summary>
     ///   Basisklasse für alle Knoten (einfache und Subgraphen werden hierauf aufbauen)
     /// </summary>
-    public abstract class Node : HierarchyObject<IGraph, INode, IPort>, INode
+    public abstract class Node : HierarchyObject<IGraph, INode, IPort>, INode, IRemoteNode
     {
         /// <summary>
         /// Nodes start multi-threaded; setting IsParallelizable to false forces Synchron, and the
@@ -670,6 +672,16 @@ namespace SoltaNor.Core
             {
                 return this.GetChildrenByType<OutPort>();
             }
+        }
+
+        IRemoteInPort[] IRemoteNode.InPorts
+        {
+            get { return InPorts.ToArray<IRemoteInPort>(); }
+        }
+
+        IRemoteOutPort[] IRemoteNode.OutPorts
+        {
+            get { return OutPorts.ToArray<IRemoteOutPort>(); }
         }
 
         /// <summary>

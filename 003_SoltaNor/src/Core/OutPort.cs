@@ -1,9 +1,10 @@
 using System.Collections.Generic;
 using System;
 using SoltaNor.Properties;
+using SoltaNor.Remoting;
 
 namespace SoltaNor.Core {
-  public class OutPort : Port {
+  public class OutPort : Port, IRemoteOutPort {
 
     //
     //  Construction

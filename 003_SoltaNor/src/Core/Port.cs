@@ -4,13 +4,14 @@ using System.Runtime.CompilerServices;
 using SoltaNor.Model;
 using SoltaNor.Persistence;
 using SoltaNor.Properties;
+using SoltaNor.Remoting;
 
 namespace SoltaNor.Core
 {
     /// <summary>
     /// PortBasisklasse
     /// </summary>
-    public abstract class Port : ChildObject<INode, IPort>, IPort
+    public abstract class Port : ChildObject<INode, IPort>, IPort, IRemotePort
     {
         private static readonly TraceSource traceSource = new TraceSource("Port");
 
@@ -113,6 +114,11 @@ namespace SoltaNor.Core
             {
                 return readCopy;
             }
+        }
+
+        RemoteToken IRemotePort.ReadCopy
+        {
+            get { return new RemoteToken(Token.ToRemote(readCopy.State), readCopy.Stream == null ? null : readCopy.Stream.Name, readCopy.Index); }
         }
 
         public TokenState CurrentTokenState

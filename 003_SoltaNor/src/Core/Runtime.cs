@@ -1,15 +1,17 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using SoltaNor.Persistence;
 using SoltaNor.Properties;
 using SoltaNor.Model;
+using SoltaNor.Remoting;
 
 namespace SoltaNor.Core
 {
     /// <summary>
     /// Base implementation of the IRuntime interface.
     /// </summary>
-    public class Runtime : ParentObject<IRuntime, IGraph>, IRuntime
+    public class Runtime : ParentObject<IRuntime, IGraph>, IRuntime, IRemoteRuntime
     {
         private static readonly TraceSource traceSource = new TraceSource("Runtime");
         private readonly IConfiguration configuration;
@@ -112,6 +114,16 @@ namespace SoltaNor.Core
             get { return configuration; }
         }
                
+        IRemoteGraph[] IRemoteRuntime.Graphs
+        {
+            get { return Children.OfType<IRemoteGraph>().ToArray(); }
+        }
+
+        int IRemoteRuntime.CountGraphs
+        {
+            get { return Children.Count; }
+        }
+
         /// <summary>
         /// Called after adding a child.
         /// </summary>

@@ -225,6 +225,14 @@ namespace SoltaNor.Core
         #endregion
 
         /// <summary>
+        /// The same state under the remoting name (Valid, Invalid, NotSet).
+        /// </summary>
+        internal static Remoting.RemoteTokenState ToRemote(TokenState state)
+        {
+            return (Remoting.RemoteTokenState)Enum.Parse(typeof(Remoting.RemoteTokenState), state.ToString());
+        }
+
+        /// <summary>
         /// Gibt den kleineren der übergebenen TokenStates wieder
         /// </summary>
         /// <param name="ts1">Token1</param>
