@@ -208,7 +208,6 @@ namespace SoltaNor.Shell.Providers
 				"SystemPath",
 				"WorkspacePath",
 				"SettingsPath",
-				"XmlSchemaPath",
 				"SystemNodeLibraryPath",
 				"HelpPath",
 				"SubGraphLibraryPath",

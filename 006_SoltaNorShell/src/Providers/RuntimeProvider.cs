@@ -2,7 +2,6 @@ using System;
 using System.Management.Automation;
 using System.Management.Automation.Provider;
 using SoltaNor.Core;
-using SoltaNor.Core.NodeFactory;
 
 namespace SoltaNor.Shell.Providers
 {
@@ -213,16 +212,16 @@ namespace SoltaNor.Shell.Providers
             switch (navNodeType)
             {
                 case NavNodeType.Runtime:
-                    WriteItemObject(GetRuntime(sp), sp.Path, containerValue: true);
+                    WriteItemObject(GetRuntime(sp), sp.Path, isContainer: true);
                     break;
                 case NavNodeType.Graph:
-                    WriteItemObject(GetGraph(sp), sp.Path, containerValue: true);
+                    WriteItemObject(GetGraph(sp), sp.Path, isContainer: true);
                     break;
                 case NavNodeType.Node:
-                    WriteItemObject(GetNode(sp), sp.Path, containerValue: true);
+                    WriteItemObject(GetNode(sp), sp.Path, isContainer: true);
                     break;
                 case NavNodeType.Port:
-                    WriteItemObject(GetPort(sp), sp.Path, containerValue: false);
+                    WriteItemObject(GetPort(sp), sp.Path, isContainer: false);
                     break;
             }
         }
