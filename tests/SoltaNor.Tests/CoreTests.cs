@@ -1,0 +1,143 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using SoltaNor.Core;
+using SoltaNor.Core.Nodes;
+using SoltaNor.Persistence;
+using Xunit;
+
+namespace SoltaNor.Tests {
+	/// <summary>The core's jobs, joined as the console program and the editor join them.</summary>
+	public class CoreTests : IDisposable {
+		readonly string ws = Path.Combine(Path.GetTempPath(), "sn-core-" + Guid.NewGuid().ToString("N"));
+		readonly MessageBus bus = new MessageBus("test");
+		readonly Runtime rt;
+
+		public CoreTests() {
+			rt = NewRuntime();
+		}
+
+		Runtime NewRuntime() {
+			var config = new DefaultConfiguration(BinFolder.Path, ws);
+			config.CheckFixConfiguration(bus);
+			var r = new Runtime(config, bus);
+			r.NodeFactory.RegisterAllAvailableNodes(new string[0], new string[0], true, true);
+			config.CheckVariableConfiguration(bus);
+			return r;
+		}
+
+		public void Dispose() {
+			rt.Dispose();
+			bus.Dispose();
+			Directory.Delete(ws, true);
+		}
+
+		Graph NewGraph(params INode[] nodes) {
+			var g = new Graph();
+			rt.Children.Add(g);
+			foreach (var n in nodes) g.Children.Add(n);
+			return g;
+		}
+
+		string Store(IGraph g, string file) {
+			file = Path.Combine(ws, file);
+			new XmlGraphStorage(rt, file).Store(g);
+			return file;
+		}
+
+		[Fact]
+		public void RuntimeRegistersTheCoreNodeTypes() {
+			Assert.Contains(typeof(NFlag).FullName, rt.NodeFactory.NodeIDs);
+			Assert.Contains(typeof(NSubGraph).FullName, rt.NodeFactory.NodeIDs);
+			Assert.IsType<NFlag>(rt.NodeFactory.LoadNode(typeof(NFlag).FullName));
+		}
+
+		[Fact]
+		public void GraphStoredAndRestoredKeepsNodesAndValues() {
+			var flag = (NFlag)rt.NodeFactory.LoadNode(typeof(NFlag).FullName);
+			flag.Name = "done";
+			flag.InPorts.First(p => p.Name == "name").UpdateToken(new Token("finished"));
+			var g = NewGraph(flag);
+			g.Name = "g1";
+			flag.Activate();
+			SpinWait.SpinUntil(() => flag.FlagName == "finished", 5000);
+			var file = Store(g, "g1.xml");
+
+			var back = new XmlGraphStorage(rt, file).Restore();
+			Assert.NotNull(back);
+			Assert.Equal("g1", back.Name);
+			var f2 = Assert.IsType<NFlag>(back.Children.Single());
+			Assert.Equal("done", f2.Name);
+			Assert.Equal("finished", f2.InPorts.First(p => p.Name == "name").CurrentTokenValue);
+		}
+
+		[Fact]
+		public void RestoreRefusesAFileThatFailsTheSchema() {
+			var file = Store(NewGraph(new NFlag()), "bad.xml");
+			File.WriteAllText(file, File.ReadAllText(file).Replace("<dn:name>", "<dn:nome>").Replace("</dn:name>", "</dn:nome>"));
+			Assert.Null(new XmlGraphStorage(rt, file).Restore());
+		}
+
+		[Fact]
+		public void SettingsGroupsAreReadBackAfterARestart() {
+			rt.Configuration.HelpPath = Path.Combine(ws, "myhelp");
+			var sm = new SettingsManager(rt.Configuration.SettingsPath);
+			sm.RegisterGroup("runtime");
+			rt.OnStore(sm.GetWriter("runtime"));
+			sm.WriteAllGroups();
+
+			var config = new DefaultConfiguration(BinFolder.Path, ws);
+			var sm2 = new SettingsManager(config.SettingsPath);
+			sm2.RegisterGroup("runtime");
+			sm2.ReadAllGroups();
+			config.OnRestore(sm2.GetStorage("runtime"));
+			Assert.Equal(Path.Combine(ws, "myhelp"), config.HelpPath);
+			Assert.Throws<InvalidOperationException>(() => sm2.RegisterGroup("runtime"));
+		}
+
+		[Fact]
+		public void MessagesReachSubscribersHistoryAndWriter() {
+			var text = new StringWriter();
+			var writer = new MessageWriter(text) { WriteTimeStamp = false, SuppressVerbose = true };
+			var got = new ManualResetEvent(false);
+			bus.Message += writer.WriteMessage;
+			bus.Message += m => { if (m.Id == 42) got.Set(); };
+			bus.SendVerbose(41, "hidden");
+			bus.SendWarning(42, "disk full");
+			Assert.True(got.WaitOne(5000));
+			Assert.Contains(bus.History, m => m.Id == 42 && m.Text == "disk full");
+			Assert.Contains("[Warning] disk full", text.ToString());
+			Assert.DoesNotContain("hidden", text.ToString());
+		}
+
+		[Fact]
+		public void FlagNodeChangesTheGraphsStateFlags() {
+			var flag = new NFlag();
+			var g = NewGraph(flag);
+			flag.OnInitPortDefaults();
+			var changed = new ManualResetEvent(false);
+			g.FlagChanged += (s, e) => changed.Set();
+			flag.InPorts.First(p => p.Name == "flag").UpdateToken(new Token(TokenState.Valid));
+			g.ActivateNodes();
+			Assert.True(changed.WaitOne(5000));
+			Assert.Equal(TokenState.Valid, g.GraphStateFlags[flag.FlagName]);
+		}
+
+		[Fact]
+		public void SubGraphNodeLoadsAStoredGraphAndOffersItsSuperPorts() {
+			var inner = new NFlag();
+			var port = inner.InPorts.First(p => p.Name == "name");
+			port.IsSuperPort = true;
+			port.SuperName = "title";
+			Directory.CreateDirectory(rt.Configuration.SubGraphLibraryPath);
+			new XmlGraphStorage(rt, Path.Combine(rt.Configuration.SubGraphLibraryPath, "sub.xml")).Store(NewGraph(inner));
+
+			var sub = new NSubGraph();
+			NewGraph(sub);
+			sub.SubGraphFile = "sub.xml";
+			Assert.NotNull(sub.SubGraph);
+			Assert.Equal(new[] { "title" }, sub.InPorts.Select(p => p.Name));
+		}
+	}
+}
