@@ -72,10 +72,16 @@ namespace SoltaNor.Tests {
 			Assert.Equal("finished", f2.InPorts.First(p => p.Name == "name").CurrentTokenValue);
 		}
 
-		[Fact]
-		public void RestoreRefusesAFileThatFailsTheSchema() {
+		[Theory]
+		[InlineData("nodeID=\"0\"", "nodeID=\"zero\"")] // fails the schema
+		[InlineData("version=\"2.1\"", "version=\"2.0\"")] // older file format
+		[InlineData("SoltaNor, Version=1.0.0.0", "SoltaNor, Version=2.0.0.0")] // other core version
+		[InlineData("</dn:dependencies>", "<dn:assembly>Missing.Lib, Version=1.0.0.0</dn:assembly></dn:dependencies>")]
+		public void RestoreRefusesAFileItCannotTrust(string find, string replace) {
 			var file = Store(NewGraph(new NFlag()), "bad.xml");
-			File.WriteAllText(file, File.ReadAllText(file).Replace("<dn:name>", "<dn:nome>").Replace("</dn:name>", "</dn:nome>"));
+			var xml = File.ReadAllText(file);
+			Assert.Contains(find, xml);
+			File.WriteAllText(file, xml.Replace(find, replace));
 			Assert.Null(new XmlGraphStorage(rt, file).Restore());
 		}
 
