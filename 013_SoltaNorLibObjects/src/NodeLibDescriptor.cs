@@ -15,29 +15,29 @@ namespace SoltaNor.Lib.Objects
 		{
 			// Each interaction kind maps to the creator that builds its node from a MemberInfo;
 			// registering a kind again is handled by ObjectNodeRegistry.
-			ObjectNodeRegistry.RegisterCreator(Interactions.Construct, 
+			ObjectNodeRegistry.RegisterCreator(Interactions.Constructor, 
 				NConstructor.Creator);
-			ObjectNodeRegistry.RegisterCreator(Interactions.Read,
+			ObjectNodeRegistry.RegisterCreator(Interactions.FieldRead,
 				NRead.Creator);
-			ObjectNodeRegistry.RegisterCreator(Interactions.Write,
+			ObjectNodeRegistry.RegisterCreator(Interactions.FieldWrite,
 				NWrite.Creator);
-			ObjectNodeRegistry.RegisterCreator(Interactions.InstanceMethod,
+			ObjectNodeRegistry.RegisterCreator(Interactions.MethodCall,
 				NMethod.Creator);
-			ObjectNodeRegistry.RegisterCreator(Interactions.InstanceGet, 
+			ObjectNodeRegistry.RegisterCreator(Interactions.PropertyGet, 
 				NGet.Creator);			
-			ObjectNodeRegistry.RegisterCreator(Interactions.InstanceSet,
+			ObjectNodeRegistry.RegisterCreator(Interactions.PropertySet,
 				NSet.Creator);			
 			ObjectNodeRegistry.RegisterCreator(Interactions.Event,
 				NEvent.Creator);
-			ObjectNodeRegistry.RegisterCreator(Interactions.StaticRead,
+			ObjectNodeRegistry.RegisterCreator(Interactions.StaticFieldRead,
 				NStaticRead.Creator);
-			ObjectNodeRegistry.RegisterCreator(Interactions.StaticWrite,
+			ObjectNodeRegistry.RegisterCreator(Interactions.StaticFieldWrite,
 				NStaticWrite.Creator);
-			ObjectNodeRegistry.RegisterCreator(Interactions.StaticMethod,
+			ObjectNodeRegistry.RegisterCreator(Interactions.StaticMethodCall,
 				NStaticMethod.Creator);
-			ObjectNodeRegistry.RegisterCreator(Interactions.StaticGet, 
+			ObjectNodeRegistry.RegisterCreator(Interactions.StaticPropertyGet, 
 				NStaticGet.Creator);
-			ObjectNodeRegistry.RegisterCreator(Interactions.StaticSet,
+			ObjectNodeRegistry.RegisterCreator(Interactions.StaticPropertySet,
 				NStaticSet.Creator);
 		}
 	}

@@ -121,9 +121,9 @@ namespace SoltaNor.Ext.Cockpit
 				// The token is replaced only when the port holds a non-new token or a different
 				// value. Without this check, a value echoed back from the port would write an
 				// equal new token and activate the node again in a loop.
-				if (oldTok.State != TokenState.New || !Object.Equals(oldTok.Value, cockpitProp.ValueAsObject))
+				if (oldTok.State != TokenState.Valid || !Object.Equals(oldTok.Value, cockpitProp.ValueAsObject))
 				{
-					prtInstance.UpdateToken(new Token(cockpitProp.ValueAsObject, TokenState.New));
+					prtInstance.UpdateToken(new Token(cockpitProp.ValueAsObject, TokenState.Valid));
 					// Activation follows the token update so that Work sees the freshly written
 					// token.
 					Activate(); // activate the node to let him work on the object (when possible)
@@ -152,7 +152,7 @@ namespace SoltaNor.Ext.Cockpit
 				}
 				// The sort index of the property context fixes the vertical order of the ports on
 				// the left edge, so name (0) comes before autoPublish (1).
-				prtInstance.AttachExtension(new PortVisualization(PortOrientation.Left, cockpitProp.PropertyContext.SortIndex));
+				prtInstance.AttachExtension(new PortVisualization(PortOrientation.LEFT, cockpitProp.PropertyContext.SortIndex));
 			}
 
 			// now set the custom sizes of the node
@@ -175,7 +175,7 @@ namespace SoltaNor.Ext.Cockpit
 				InPort prtInstance = cockpitProp.PropertyInPort;
 				// Every port starts with a new token carrying the property default, so the first
 				// Work call pulls defaults into unconnected properties.
-				prtInstance.UpdateToken(new Token(cockpitProp.PropertyContext.DefaultValueAsObject, TokenState.New));
+				prtInstance.UpdateToken(new Token(cockpitProp.PropertyContext.DefaultValueAsObject, TokenState.Valid));
 			}
 		}
 

@@ -183,11 +183,11 @@ namespace SoltaNor.Ext.Objects {
                     returnOP = null;
                 }
 
-                // mögliche Parallelisierung auf NonValued stellen ...
+                // mögliche Parallelisierung auf Synchron stellen ...
                 if (methodBase.ReflectedType.IsSubclassOf(typeof(System.ComponentModel.Component))) {
-                    // Component subclasses are switched to NonValued parallelizing. Non-component
+                    // Component subclasses are switched to Synchron parallelizing. Non-component
                     // types leave the current setting unchanged.
-                    Parallelizing = Parallelizing.NonValued;
+                    Parallelizing = Parallelizing.Synchron;
                 }
             }
             else { // falls keine Methode zugewiesen ist ...
@@ -234,10 +234,10 @@ namespace SoltaNor.Ext.Objects {
             // the data tokens.
             ts.ExcludeFromMinMaxCalculation(triggerIP.Name);
             // With one token only (for example just the trigger), there is no data to take a
-            // minimum over, so the set counts as Set.
+            // minimum over, so the set counts as Valid.
             TokenState minTkState = ts.Count > 1
                 ? ts.MinTokenState
-                : TokenState.Set;
+                : TokenState.Valid;
 
             // TokenSet holen
             var prms = methodBase.GetParameters();

@@ -140,8 +140,8 @@ namespace SoltaNor.Ext.Objects {
             }
             // Only the trigger ports sit on top; every data input goes on the left side.
             portVis.Orientation = iP.Name.Equals("trigger") || iP.Name.Equals("triggerIn")
-                ? PortOrientation.Top
-                : PortOrientation.Left;
+                ? PortOrientation.TOP
+                : PortOrientation.LEFT;
         }
 
         private static void ConfigPortVisualization(OutPort oP) {
@@ -155,8 +155,8 @@ namespace SoltaNor.Ext.Objects {
             }
             // Output triggers go on top as well; all other outputs go on the right side.
             portVis.Orientation = oP.Name.Equals("trigger") || oP.Name.Equals("triggerOut")
-                ? PortOrientation.Top
-                : PortOrientation.Right;
+                ? PortOrientation.TOP
+                : PortOrientation.RIGHT;
         }
 
 

@@ -1,0 +1,60 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace SoltaNor.Ext.Objects {
+    /// <summary>
+    /// Bearbeitet Namen und Quelltext eines Code-Knotens; "Übernehmen" schreibt beides in den
+    /// Knoten, der den Code damit neu kompiliert.
+    /// </summary>
+    public class CodeControlPanel : UserControl {
+        private readonly TextBox txtName = new TextBox();
+        private readonly TextBox txtCode = new TextBox();
+        private readonly Button btnApply = new Button();
+        private NCode node;
+
+        public CodeControlPanel() {
+            var lblName = new Label { Text = "Methode:", AutoSize = true, Dock = DockStyle.Left };
+            var panelTop = new Panel { Dock = DockStyle.Top, Height = 22 };
+            txtName.Dock = DockStyle.Fill;
+            btnApply.Text = "Übernehmen";
+            btnApply.Dock = DockStyle.Right;
+            btnApply.Width = 80;
+            btnApply.Click += btnApply_Click;
+            panelTop.Controls.Add(txtName);
+            panelTop.Controls.Add(lblName);
+            panelTop.Controls.Add(btnApply);
+            txtCode.Multiline = true;
+            txtCode.AcceptsTab = true;
+            txtCode.AcceptsReturn = true;
+            txtCode.ScrollBars = ScrollBars.Both;
+            txtCode.WordWrap = false;
+            txtCode.Font = new Font(FontFamily.GenericMonospace, 9f);
+            txtCode.Dock = DockStyle.Fill;
+            Controls.Add(txtCode);
+            Controls.Add(panelTop);
+            Size = new Size(300, 200);
+            Node = null;
+        }
+
+        /// <summary>
+        /// Der bearbeitete Knoten; <c>null</c> leert und sperrt das Panel.
+        /// </summary>
+        public NCode Node {
+            get { return node; }
+            set {
+                node = value;
+                txtName.Text = node != null ? node.CodeName : "";
+                txtCode.Text = node != null ? node.CodeSource : "";
+                Enabled = node != null;
+            }
+        }
+
+        private void btnApply_Click(Object sender, EventArgs e) {
+            if (node == null)
+                return;
+            node.CodeName = txtName.Text;
+            node.CodeSource = txtCode.Text;
+        }
+    }
+}
