@@ -33,7 +33,7 @@ namespace SoltaNor.Lib.Cockpit
         private static readonly CockpitProperty<FileBrowseType> browseTypeProperty = new CockpitProperty<FileBrowseType>("browseType", FileBrowseType.Open, CockpitPersistence.ReadEnum, CockpitPersistence.WriteEnum, 10);
         private static readonly CockpitProperty<string> filterProperty = new CockpitProperty<string>("filter", "Alle Dateien (*.*)|*.*", CockpitPersistence.ReadString, CockpitPersistence.WriteString, 11);
         private static readonly CockpitProperty<string> defaultExtProperty = new CockpitProperty<string>("defaultExt", "", CockpitPersistence.ReadString, CockpitPersistence.WriteString, 12);
-        private static readonly CockpitProperty<string> titleProperty = new CockpitProperty<string>("title", "Datei auswählen...", CockpitPersistence.ReadString, CockpitPersistence.WriteString, 12);
+        private static readonly CockpitProperty<string> titleProperty = new CockpitProperty<string>("title", "Datei auswählen...", CockpitPersistence.ReadString, CockpitPersistence.WriteString, 13);
 
         public readonly CockpitPropertyInstance<FileBrowseType> BrowseType = new CockpitPropertyInstance<FileBrowseType>(browseTypeProperty);
         public readonly CockpitPropertyInstance<string> Filter = new CockpitPropertyInstance<string>(filterProperty);

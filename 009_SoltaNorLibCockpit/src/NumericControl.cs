@@ -56,7 +56,6 @@ namespace SoltaNor.Lib.Cockpit {
                 NumericExt.Max.ValueChanged -= Max_ValueChanged;
                 NumericExt.DecimalPlaces.ValueChanged -= DecimalPlaces_ValueChanged;
             }
-            base.OnCockpitExtensionRemoving();
         }
 
         void Style_ValueChanged(object sender, EventArgs e) {
