@@ -39,9 +39,10 @@ namespace SoltaNor.Tests {
 			var ext = new TextExtension();
 			var source = new CockpitSourceNode<string>(ext);
 			var sink = new Sink();
+			// Connected before the graph runs, so the connection's own activation of the sink is over.
+			Assert.True(ValuePort(source).TryConnect(sink.In));
 			IGraph graph;
 			using (NewRuntime(out graph, source, sink)) {
-				Assert.True(ValuePort(source).TryConnect(sink.In));
 				ext.UpdateValue("hello");
 				Assert.True(sink.Arrived.WaitOne(5000));
 				Assert.Equal("hello", sink.Values[0]);

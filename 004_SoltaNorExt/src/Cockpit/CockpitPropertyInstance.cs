@@ -96,6 +96,8 @@ namespace SoltaNor.Ext.Cockpit {
 
         public void CreateInPort(CockpitNode node) {
             this.inPort = new InPort(node, this.property.Name, typeof(T));
+            // Without a token the property keeps its own value, so the node works all the same.
+            this.inPort.IsMandatory = false;
             this.inPort.ConnectionChange += this.InPort_ConnectionChange;
         }
 
