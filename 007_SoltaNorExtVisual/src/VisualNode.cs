@@ -17,6 +17,8 @@ namespace SoltaNor.Ext.Visual {
         private readonly bool useControlPanel;
         private NodeControlPanelExtension nodeControlPanelExtension;
 
+        public VisualNode(bool useVisualization) : this(useVisualization, false) { }
+
         public VisualNode(bool useVisualization, bool useControlPanel) {
             this.useVisualization = useVisualization;
             this.useControlPanel = useControlPanel;

@@ -409,9 +409,9 @@ namespace SoltaNor.Lib.OpenCV
                 {
                     System.Type[] args = from.GetGenericArguments();
 
-                    // The colour type must derive from COLOR_TYPE, and the source depth must be
+                    // The colour type must derive from ColorType, and the source depth must be
                     // exactly byte.
-                    if (args[0].IsSubclassOf(typeof(COLOR_TYPE)) &&
+                    if (args[0].IsSubclassOf(typeof(Emgu.CV.ColorType)) &&
                         args[1] == typeof(byte))
                     {
                         System.Type[] argsOut = to.GetGenericArguments();
@@ -499,7 +499,7 @@ namespace SoltaNor.Lib.OpenCV
                 {
                     System.Type[] args = from.GetGenericArguments();
 
-                    if (args[0].IsSubclassOf(typeof(COLOR_TYPE)) &&
+                    if (args[0].IsSubclassOf(typeof(Emgu.CV.ColorType)) &&
                         args[1] == typeof(float))
                     {
                         System.Type[] argsOut = to.GetGenericArguments();

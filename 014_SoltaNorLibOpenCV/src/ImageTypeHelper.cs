@@ -21,7 +21,7 @@ namespace SoltaNor.Lib.OpenCV
       typeof(Image<Luv, Single>),     typeof(Image<Xyz, Single>),    typeof(Image<Ycc, Single>),
       typeof(Image<Gray, Double>),    typeof(Image<Bgr, Double>),    typeof(Image<Bgra, Double>),
       typeof(Image<Hls, Double>),     typeof(Image<Hsv, Double>),    typeof(Image<Lab, Double>),
-      typeof(Image<Luv, Double>),     typeof(Image<Xyz, Double>),    typeof(Image<Ycc, SByte>),
+      typeof(Image<Luv, Double>),     typeof(Image<Xyz, Double>),    typeof(Image<Ycc, Double>),
       typeof(Image<Gray, SByte>),     typeof(Image<Bgr, SByte>),     typeof(Image<Bgra, SByte>),
       typeof(Image<Hls, SByte>),      typeof(Image<Hsv, SByte>),     typeof(Image<Lab, SByte>),
       typeof(Image<Luv, SByte>),      typeof(Image<Xyz, SByte>),     typeof(Image<Ycc, SByte>)

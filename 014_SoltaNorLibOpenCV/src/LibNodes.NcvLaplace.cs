@@ -79,7 +79,7 @@ namespace SoltaNor.Lib.OpenCV
             base.InitVisualization(nVis);
 
             // add ds visualization for all ports
-            apertureSzIP.AttachExtension(new PortVisualization(PortOrientation.Left, 0));
+            apertureSzIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 0));
         }
 
         /// <summary>

@@ -80,7 +80,7 @@ namespace SoltaNor.Lib.OpenCV
             base.InitVisualization(nVis);
 
             // add ds visualization for all ports
-            valueIP.AttachExtension(new PortVisualization(PortOrientation.Left, 0));
+            valueIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 0));
         }
 
         /// <summary>

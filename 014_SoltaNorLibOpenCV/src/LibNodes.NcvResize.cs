@@ -96,10 +96,10 @@ namespace SoltaNor.Lib.OpenCV
             base.InitVisualization(nVis);
 
             // add ds visualization for all ports
-            widthIP.AttachExtension(new PortVisualization(PortOrientation.Left, 0));
+            widthIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 0));
             // The index fixes the docking order on the left edge: width 0, height 1, method 2.
-            heightIP.AttachExtension(new PortVisualization(PortOrientation.Left, 1));
-            methodIP.AttachExtension(new PortVisualization(PortOrientation.Left, 2));
+            heightIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 1));
+            methodIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 2));
         }
 
         /// <summary>

@@ -99,12 +99,12 @@ namespace SoltaNor.Lib.OpenCV
             base.InitVisualization(nVis);
 
             // add ds visualization for all ports
-            methodIP.AttachExtension(new PortVisualization(PortOrientation.Left, 0));
+            methodIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 0));
             // The dock indices 0 to 4 follow the order of the parameters in the cvSmooth call.
-            p1IP.AttachExtension(new PortVisualization(PortOrientation.Left, 1));
-            p2IP.AttachExtension(new PortVisualization(PortOrientation.Left, 2));
-            p3IP.AttachExtension(new PortVisualization(PortOrientation.Left, 3));
-            p4IP.AttachExtension(new PortVisualization(PortOrientation.Left, 4));
+            p1IP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 1));
+            p2IP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 2));
+            p3IP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 3));
+            p4IP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 4));
         }
 
         /// <summary>

@@ -36,12 +36,12 @@ namespace SoltaNor.Lib.OpenCV
     protected override void InitVisualization(NodeVisualization nVis)
     {
       base.InitVisualization(nVis);
-      valueIP.AttachExtension(new PortVisualization(PortOrientation.Left, 0));
+      valueIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 0));
     }
 
     public override void Work(TokenSet ts)
     {
-      // The mask is optional, so its state must not pull the overall state down to Notset.
+      // The mask is optional, so its state must not pull the overall state down to NotSet.
       ts.ExcludeFromMinMaxCalculation("mask");
 
       TokenState state = ts.MinTokenState;

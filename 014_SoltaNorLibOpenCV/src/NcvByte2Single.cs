@@ -37,7 +37,7 @@ namespace SoltaNor.Lib.OpenCV
 			Token inToken = iP.CurrentToken;
 
 			// Unset input gives unset output with the same stream and index.
-			if (inToken.State == TokenState.Unset)
+			if (inToken.State == TokenState.NotSet)
 			{
 				oP.UpdateTokenNotSet(inToken.Stream, inToken.Index);
 				return;

@@ -59,7 +59,7 @@ namespace SoltaNor.Lib.OpenCV
 		{
 			// Only a new, up-to-date value on "active" starts or stops the timer, so repeated or
 			// unset tokens leave it as it is.
-			if(activeIP.IsCurrentTokenNew && activeIP.CurrentTokenState == TokenState.Uptodate)
+			if(activeIP.IsCurrentTokenNew && activeIP.CurrentTokenState == TokenState.Valid)
 			{
 				timer.Enabled = activeIP.GetCurrentValue(false);
 			}

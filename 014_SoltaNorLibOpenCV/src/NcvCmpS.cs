@@ -1,6 +1,7 @@
 using SoltaNor.Core;
 using SoltaNor.Model;
 using Emgu.CV;
+using CvEnum = Emgu.CV.CvEnum;
 using SoltaNor.Ext.Visual;
 
 namespace SoltaNor.Lib.OpenCV
@@ -74,7 +75,7 @@ namespace SoltaNor.Lib.OpenCV
 
             // Unlike the two-image nodes, this also checks the combined token state, so an unset
             // parameter port stops the output.
-            if (minTS != TokenState.Unset && img != null)
+            if (minTS != TokenState.NotSet && img != null)
             {
                 // The result buffer is created from the input image, so it has the input's type
                 // even though the port says 8-bit gray.

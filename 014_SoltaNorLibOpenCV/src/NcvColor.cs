@@ -59,7 +59,7 @@ namespace SoltaNor.Lib.OpenCV
 			rIP = new InPort(this, "R",
 				typeof(double));
 			colorOP = new OutPort(this, "color",
-				typeof(Bgra));
+				typeof(Bgr));
 
 			AttachExtension(new InPortPersistenceExt());
 		}
@@ -70,9 +70,9 @@ namespace SoltaNor.Lib.OpenCV
 		{
 			base.OnInitPortDefaults();
 
-			bIP.UpdateToken(new Token(B_DEF, TokenState.FALLBACK_VALUE));
-			gIP.UpdateToken(new Token(G_DEF, TokenState.FALLBACK_VALUE));
-			rIP.UpdateToken(new Token(R_DEF, TokenState.FALLBACK_VALUE));
+			bIP.UpdateToken(new Token(B_DEF, TokenState.Valid));
+			gIP.UpdateToken(new Token(G_DEF, TokenState.Valid));
+			rIP.UpdateToken(new Token(R_DEF, TokenState.Valid));
 		}
 
 		protected override void InitVisualization(NodeVisualization nVis)
@@ -106,7 +106,7 @@ namespace SoltaNor.Lib.OpenCV
 
 		public override void Work(TokenSet ts)
 		{
-			// The lowest state among all inputs decides the output state; if any input is UNUSED,
+			// The lowest state among all inputs decides the output state; if any input is NotSet,
 			// no colour is emitted.
 			TokenState tokenState = ts.MinTokenState;
 			double b;
@@ -117,7 +117,7 @@ namespace SoltaNor.Lib.OpenCV
 			g = ts[gIP].GetValue(G_DEF);
 			r = ts[rIP].GetValue(R_DEF);
 
-			if (tokenState != TokenState.UNUSED)
+			if (tokenState != TokenState.NotSet)
 			{
 				// The raw values go out unclamped, so the output may hold components outside
 				// 0..255 even though the preview clamps them.
@@ -235,10 +235,10 @@ namespace SoltaNor.Lib.OpenCV
 		{
 			base.OnInitPortDefaults();
 
-			bIP.UpdateToken(new Token(B_DEF, TokenState.FALLBACK_VALUE));
-			gIP.UpdateToken(new Token(G_DEF, TokenState.FALLBACK_VALUE));
-			rIP.UpdateToken(new Token(R_DEF, TokenState.FALLBACK_VALUE));
-			aIP.UpdateToken(new Token(A_DEF, TokenState.FALLBACK_VALUE));
+			bIP.UpdateToken(new Token(B_DEF, TokenState.Valid));
+			gIP.UpdateToken(new Token(G_DEF, TokenState.Valid));
+			rIP.UpdateToken(new Token(R_DEF, TokenState.Valid));
+			aIP.UpdateToken(new Token(A_DEF, TokenState.Valid));
 		}
 
 		protected override void InitVisualization(NodeVisualization nVis)
@@ -305,7 +305,7 @@ namespace SoltaNor.Lib.OpenCV
 			r = ts[rIP].GetValue(R_DEF);
 			a = ts[aIP].GetValue(A_DEF);
 
-			if (tokenState != TokenState.UNUSED)
+			if (tokenState != TokenState.NotSet)
 			{
 				colorOP.UpdateToken(new Bgra(b, g, r, a),
 					tokenState, ts.StreamOfSet, ts.IndexOfSet);

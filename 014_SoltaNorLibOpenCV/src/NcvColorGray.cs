@@ -62,8 +62,8 @@ namespace SoltaNor.Lib.OpenCV
 
       double v = ts[vIP].GetValue<double>(V_DEF);
 
-      // Any Notset input makes the output Notset and paints the swatch black instead of gray.
-      if (state != TokenState.Notset)
+      // Any NotSet input makes the output NotSet and paints the swatch black instead of gray.
+      if (state != TokenState.NotSet)
       {
         // The Gray output keeps the raw value, even outside 0..255; only the swatch is clamped.
         colorOP.UpdateToken(new Gray(v), state, ts.StreamOfSet, ts.IndexOfSet);

@@ -47,7 +47,7 @@ namespace SoltaNor.Lib.OpenCV
             scaleIP.UpdateToken(new Token(SCALE_DEF));
             // The shift port starts unset, not at SHIFT_DEF; the constant is only the fallback
             // when Work reads the value.
-            shiftIP.UpdateToken(new Token(TokenState.Unset));
+            shiftIP.UpdateToken(new Token(TokenState.NotSet));
         }
 
         protected override void InitVisualization(NodeVisualization nVis)
@@ -64,7 +64,7 @@ namespace SoltaNor.Lib.OpenCV
 
         public override void Work(TokenSet ts)
         {
-            // Because shift starts unset, this minimum is Unset until a shift value arrives, and
+            // Because shift starts unset, this minimum is NotSet until a shift value arrives, and
             // nothing is produced until then.
             TokenState minTS = ts.MinTokenState;
             IImage img = ts[iP].GetValue<IImage>();
@@ -72,7 +72,7 @@ namespace SoltaNor.Lib.OpenCV
             // Falls back to zero when the token holds no value.
             double shiftVal = ts[shiftIP].GetValue<double>(SHIFT_DEF);
 
-            if (minTS != TokenState.Unset && img != null)
+            if (minTS != TokenState.NotSet && img != null)
             {
                 // The result has the same type as the input, so values that don't fit that pixel
                 // type are saturated by OpenCV.

@@ -28,9 +28,9 @@ namespace SoltaNor.Lib.OpenCV
 
         public override void Work(TokenSet ts)
         {
-            // Computes only when every input token is past NotSetByProvider; otherwise the output
+            // Computes only when every input token is past NotSet; otherwise the output
             // is marked not set for the same stream and index.
-            if(ts.MinTokenState>TokenState.NotSetByProvider)
+            if(ts.MinTokenState>TokenState.NotSet)
             {
                 Image<Gray, float> im = ts[iP].GetValue<Image<Gray, float>>(null);
                 Image<Gray, float> res;

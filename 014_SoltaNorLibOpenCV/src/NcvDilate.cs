@@ -66,7 +66,7 @@ namespace SoltaNor.Lib.OpenCV
 
             // The combined token state is checked too, so an unset iterations port stops the
             // output.
-            if (minTS != TokenState.Unset && img != null)
+            if (minTS != TokenState.NotSet && img != null)
             {
                 // The result has the same type and size as the input.
                 IImage res = ImageTypeHelper.CreateImage(img);

@@ -83,7 +83,7 @@ namespace SoltaNor.Lib.OpenCV
 			TokenState tokenState;
 			IImage calc;
 
-			// Work always writes a token, even a null image with state UNUSED when neither input
+			// Work always writes a token, even a null image with state NotSet when neither input
 			// is set.
 			calc = Calc(ts, out tokenState);
 			oP.UpdateToken(calc,
@@ -159,8 +159,8 @@ namespace SoltaNor.Lib.OpenCV
 			}
 			else
 			{
-				// With no image present, the state is UNUSED and the result is null.
-				minTS = TokenState.UNUSED;
+				// With no image present, the state is NotSet and the result is null.
+				minTS = TokenState.NotSet;
 				return null;
 			}
 

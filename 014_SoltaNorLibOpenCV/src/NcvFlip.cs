@@ -81,7 +81,7 @@ namespace SoltaNor.Lib.OpenCV
 			img = ts[iP].GetValue<IImage>(null);
 			method = ts[methodIP].GetValue(METHOD_DEF);
 
-			if (tokenState != TokenState.UNUSED && img != null)
+			if (tokenState != TokenState.NotSet && img != null)
 			{
 				if (method == FLIP_METHOD.NONE)
 				{

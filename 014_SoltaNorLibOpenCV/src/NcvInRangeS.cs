@@ -53,8 +53,8 @@ namespace SoltaNor.Lib.OpenCV
     {
       base.InitVisualization(nVis);
       // Both threshold ports are placed on the left, low at index 0 above high at index 1.
-      lowIP.AttachExtension(new PortVisualization(PortOrientation.Left, 0));
-      highIP.AttachExtension(new PortVisualization(PortOrientation.Left, 1));
+      lowIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 0));
+      highIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 1));
     }
 
     public override void Work(TokenSet ts)
@@ -65,9 +65,9 @@ namespace SoltaNor.Lib.OpenCV
       double lt = ts[lowIP].GetValue<double>(LOW_DEF);
       double ht = ts[highIP].GetValue<double>(HIGH_DEF);
 
-      // A null image yields Notset even when the state is valid, because cvInRangeS needs a source
+      // A null image yields NotSet even when the state is valid, because cvInRangeS needs a source
       // buffer.
-      if (state != TokenState.Notset && img != null)
+      if (state != TokenState.NotSet && img != null)
       {
         Gray l = new Gray(lt);
         Gray h = new Gray(ht);

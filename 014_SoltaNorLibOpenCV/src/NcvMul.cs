@@ -54,7 +54,7 @@ namespace SoltaNor.Lib.OpenCV
 		{
 			base.InitVisualization(nVis);
 
-			scaleIP.AttachExtension(new PortVisualization(PortOrientation.Left, 0));
+			scaleIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 0));
 		}
 		public override void Work(TokenSet ts)
 		{
@@ -68,7 +68,7 @@ namespace SoltaNor.Lib.OpenCV
 		/// <summary>
 		/// Picks the output from whichever inputs hold an image. With both images it multiplies
 		/// them per pixel; with one it only scales it, and returns that same image untouched when
-		/// the scale is 1. With none, the result is null and the state Unset.
+		/// the scale is 1. With none, the result is null and the state NotSet.
 		/// </summary>
 		private IImage Calc(TokenSet ts, out TokenState minTS)
 		{
@@ -119,7 +119,7 @@ namespace SoltaNor.Lib.OpenCV
 				return v2;
 			}
 			// Neither input holds an image, so the output token is updated with a null value.
-			minTS = TokenState.Unset;
+			minTS = TokenState.NotSet;
 			return null;
 		}
 

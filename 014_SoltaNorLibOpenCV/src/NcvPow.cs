@@ -49,7 +49,7 @@ namespace SoltaNor.Lib.OpenCV
 		{
 			base.InitVisualization(nVis);
 			
-			valueIP.AttachExtension(new PortVisualization(PortOrientation.Left, 0));
+			valueIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 0));
 		}
 		public override void Work(TokenSet ts)
 		{
@@ -62,7 +62,7 @@ namespace SoltaNor.Lib.OpenCV
 			// A token without a value falls back to the default power of 2.
 			double value = ts[valueIP].GetValue(VALUE_DEF);
 
-			if (ms != TokenState.Unset && iImg != null)
+			if (ms != TokenState.NotSet && iImg != null)
 			{
 				// A new image of the same type receives the result, so the input image is never
 				// changed.

@@ -54,7 +54,7 @@ namespace SoltaNor.Lib.OpenCV
 			// Any unset input, including log or scale, makes the output unset.
 			TokenState minTS = Token.MinOfAll(inToken.State, logToken.State, factorToken.State);
 			
-			if (minTS == TokenState.Unset)
+			if (minTS == TokenState.NotSet)
 			{
 				oP.UpdateTokenNotSet(inToken.Stream, inToken.Index);
 				return;

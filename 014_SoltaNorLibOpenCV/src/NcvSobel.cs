@@ -60,11 +60,11 @@ namespace SoltaNor.Lib.OpenCV
             base.InitVisualization(nVis);
 
             //Portvisualisierungen für die Properties
-            xOrderIP.AttachExtension(new PortVisualization(PortOrientation.In, 0));
+            xOrderIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 0));
             // The indices 0, 1 and 2 set the order of the parameter ports in the node's visual
             // representation.
-            yOrderIP.AttachExtension(new PortVisualization(PortOrientation.In, 1));
-            apertureSzIP.AttachExtension(new PortVisualization(PortOrientation.In, 2));
+            yOrderIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 1));
+            apertureSzIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 2));
         }
 
         public override void Work(TokenSet ts)
@@ -87,9 +87,9 @@ namespace SoltaNor.Lib.OpenCV
 
             apertureSz = ts[apertureSzIP].GetValue<int>(APERTURE_SIZE_DEF);
 
-            // Runs only when no input is NotSetByProvider and an image is actually present; both
+            // Runs only when no input is NotSet and an image is actually present; both
             // conditions are needed because the int inputs fall back to defaults.
-            if (minState != TokenState.NotSetByProvider && img != null)
+            if (minState != TokenState.NotSet && img != null)
             {
                 res = ImageTypeHelper.CreateImage(img);
                 // The order and aperture values are passed through unchecked, so invalid

@@ -1,7 +1,6 @@
 using Emgu.CV;
 using Emgu.CV.CvEnum;
 using SoltaNor.Core;
-using SoltaNor.Core.InfoExtensions;
 using SoltaNor.Ext.Visual;
 
 namespace SoltaNor.Lib.OpenCV
@@ -50,18 +49,18 @@ namespace SoltaNor.Lib.OpenCV
 
             // Die Vorgabewerte werden als gesetzte Token eingetragen, damit der Knoten ohne
             // verbundene Parameter sofort arbeitet.
-            threshIP.UpdateToken(new Token(THRESH_DEF, TokenState.set));
-            maxIP.UpdateToken(new Token(MAX_DEF, TokenState.set));
-            methodIP.UpdateToken(new Token(METHOD_DEF, TokenState.set));
+            threshIP.UpdateToken(new Token(THRESH_DEF, TokenState.Valid));
+            maxIP.UpdateToken(new Token(MAX_DEF, TokenState.Valid));
+            methodIP.UpdateToken(new Token(METHOD_DEF, TokenState.Valid));
         }
 
         protected override void InitVisualization(NodeVisualization nVis)
         {
             base.InitVisualization(nVis);
 
-            threshIP.AttachExtension(new PortVisualization(PortOrientation.left, 0));
-            maxIP.AttachExtension(new PortVisualization(PortOrientation.left, 1));
-            methodIP.AttachExtension(new PortVisualization(PortOrientation.left, 2));
+            threshIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 0));
+            maxIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 1));
+            methodIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 2));
         }
 
         public override void Work(TokenSet ts)
@@ -77,7 +76,7 @@ namespace SoltaNor.Lib.OpenCV
             // Anders als die übrigen Knoten prüft dieser auch den minimalen Zustand, da es keine
             // Maske gibt, die ausgenommen wird; ist ein Eingang ungesetzt, bleibt das Ergebnis
             // ungesetzt.
-            if ((minState != TokenState.notset) && (img != null))
+            if ((minState != TokenState.NotSet) && (img != null))
             {
                 IImage imgThresh = ImageTypeHelper.CreateImage(img);
 

@@ -2,7 +2,6 @@ using System;
 using Emgu.CV;
 using Emgu.Util;
 using SoltaNor.Core;
-using SoltaNor.Core.InfoExtensions;
 using SoltaNor.Ext.Visual;
 
 namespace SoltaNor.Lib.OpenCV
@@ -37,7 +36,7 @@ namespace SoltaNor.Lib.OpenCV
         {
             base.InitVisualization(nVis);
 
-            valueIP.AttachExtension(new PortVisualization(PortOrientation.left, 0));
+            valueIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 0));
         }
 
         public override void Work(TokenSet ts)

@@ -129,6 +129,11 @@ namespace SoltaNor.Core
 
         #region converter methods
 
+        public T GetValue<T>()
+        {
+            return GetValue(default(T));
+        }
+
         public T GetValue<T>(T def)
         {
             // NotSet always yields def, even when a value is present.
