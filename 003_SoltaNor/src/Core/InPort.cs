@@ -3,9 +3,10 @@ using System.Collections.Generic;
 using SoltaNor.Model;
 using SoltaNor.Persistence;
 using SoltaNor.Properties;
+using SoltaNor.Remoting;
 
 namespace SoltaNor.Core {
-  public class InPort : Port, IOutPortDataTypeProvider {
+  public class InPort : Port, IOutPortDataTypeProvider, IRemoteInPort {
 
     //
     //  Construction
@@ -450,6 +451,16 @@ namespace SoltaNor.Core {
 
 
     /// <summary>
+    /// Ruft ab oder legt fest, ob der Port einen Wert halten muss, bevor der Knoten arbeitet
+    /// (Default true): ein nicht verbundener Pflichteingang ohne Wert haelt den Knoten an.
+    /// </summary>
+    public virtual bool IsMandatory {
+      get { return isMandatory; }
+      set { isMandatory = value; }
+    }
+
+
+    /// <summary>
     /// Ist true, falls ein Token welches auf NotSet steht beim disconnect an diesem Port
     /// angelegt wird. Default ist false. Per Design wird aber man das in den Knoten beeinflussen.
     /// </summary>
@@ -583,6 +594,7 @@ namespace SoltaNor.Core {
     private Type selectedType;
     private OutPort connectedOutPort;
     private bool updateWithNotSetAtDisconnect;
+    private bool isMandatory = true;
     private Queue<Token> queue;
     /// <summary>
     /// The port starts with a NotSet token, so GetCurrentValue returns the default before any
