@@ -19,6 +19,8 @@ namespace SoltaNor.Ext.Visual {
 
         private Image customAreaPicture;
 
+        public VisualNode(bool useVisualization) : this(useVisualization, false) { }
+
         public VisualNode(bool useVisualization, bool useControlPanel) {
             this.useVisualization = useVisualization;
             this.useControlPanel = useControlPanel;
