@@ -22,9 +22,6 @@ namespace de.torriren.shell
         private readonly List<string> history = new List<string>();
         private int historyIndex;
 
-        /// <summary>
-        /// Writes made before the control has a handle wait here, in order.
-        /// </summary>
         private readonly List<Action> pending = new List<Action>();
         private bool handleReady;
 
@@ -46,8 +43,12 @@ namespace de.torriren.shell
             line.Controls.Add(prompt);
             Controls.Add(output);
             Controls.Add(line);
+            ActiveControl = input;
             input.KeyDown += Input_KeyDown;
             output.Click += (s, e) => input.Focus();
+            prompt.Click += (s, e) => input.Focus();
+            output.HandleCreated += Output_HandleCreated;
+            output.HandleDestroyed += (s, e) => { lock (pending) handleReady = false; };
         }
 
         /// <summary>
@@ -129,10 +130,11 @@ namespace de.torriren.shell
         {
             Post(() =>
             {
-                output.SelectionStart = output.TextLength;
-                output.SelectionLength = 0;
-                output.SelectionColor = color.IsEmpty ? output.ForeColor : color;
+                int start = output.TextLength;
                 output.AppendText(text);
+                output.Select(start, output.TextLength - start);
+                output.SelectionColor = color.IsEmpty ? output.ForeColor : color;
+                output.Select(output.TextLength, 0);
                 output.ScrollToCaret();
             });
         }
@@ -150,21 +152,17 @@ namespace de.torriren.shell
             BeginInvoke(action);
         }
 
-        protected override void OnHandleCreated(EventArgs e)
+        /// <summary>
+        /// Writes wait until the output has its handle, then run in order on its thread.
+        /// </summary>
+        private void Output_HandleCreated(object sender, EventArgs e)
         {
-            base.OnHandleCreated(e);
             lock (pending)
             {
                 foreach (Action action in pending) action();
                 pending.Clear();
                 handleReady = true;
             }
-        }
-
-        protected override void OnHandleDestroyed(EventArgs e)
-        {
-            lock (pending) handleReady = false;
-            base.OnHandleDestroyed(e);
         }
 
         private void Input_KeyDown(object sender, KeyEventArgs e)
