@@ -77,7 +77,7 @@ namespace SoltaNor.Ext.Visual {
                     while (PeekMessage(ref msg, new HandleRef(this, hWnd), msgMin, msgMax, 1)) {
                     }
                 }
-                catch (DllNotFoundException) { }    // Mono has no user32: nothing is removed there
+                catch (TypeLoadException) { }    // Mono has no user32 PeekMessage: nothing is removed there
             }
         }
 

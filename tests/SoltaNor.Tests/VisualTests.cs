@@ -1,6 +1,10 @@
 using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using SoltaNor.Core;
+using SoltaNor.Core.Nodes;
 using SoltaNor.Ext.Visual;
 using Xunit;
 
@@ -58,6 +62,65 @@ namespace SoltaNor.Tests {
 				Assert.True(a.Out.TryConnect(b.In));
 				Bitmap after = Shot(doc.Editor);
 				Assert.True(Count(after, Color.Magenta) > 100);
+			}
+		}
+
+		/// <summary>Raises a protected On* event method of a control, as a user action would.</summary>
+		static void Raise(Control c, string method, object args) {
+			typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new[] { args });
+		}
+
+		[Fact]
+		public void ZoomButtonScalesTheDrawingAndTheScrollRange() {
+			var ps = new PaintSettings { NodeBackground = Color.Red };
+			var a = new PortNode();
+			using (var form = new Form()) {
+				var doc = Open(form, ps, a);
+				NodeVisualization.GetFrom(a).SetPosition(10, 10);
+				int red = Count(Shot(doc.Editor), Color.Red);
+				Assert.Equal(0, doc.Editor.Control.MaxOffsetX);
+
+				ToolStrip bar = doc.Editor.Control.Controls.OfType<ToolStrip>().Single();
+				bar.Items.Cast<ToolStripItem>().Single(i => i.Text == "200 %").PerformClick();
+				Assert.Equal(2f, doc.Editor.Control.Zoom);
+				Assert.InRange(Count(Shot(doc.Editor), Color.Red), red * 3, red * 5);
+				Assert.True(doc.Editor.Control.MaxOffsetX > 0);
+				Assert.Equal(new PointF(175, 110), new PointF(doc.Editor.PixelToWorkspaceX(350), doc.Editor.PixelToWorkspaceY(220)));
+			}
+		}
+
+		[Fact]
+		public void DroppedNodeTypeBecomesANodeWhereItWasDropped() {
+			BinFolder.Init();
+			using (var runtime = new Runtime(new DefaultConfiguration(BinFolder.Path, Path.GetTempPath()), new MessageBus("visual")))
+			using (var form = new Form()) {
+				var doc = Open(form, new PaintSettings());
+				runtime.Children.Add(doc.Graph);
+				Control view = doc.Editor.Control.ViewControl;
+				var data = new DataObject(DataFormats.StringFormat, DragAndDropHelper.StartDragAndDrop(new DefaultNodeFactory(typeof(NFlag), runtime.NodeFactory)));
+				Point at = view.PointToScreen(new Point(120, 80));
+				var e = new DragEventArgs(data, 0, at.X, at.Y, DragDropEffects.All, DragDropEffects.None);
+				Raise(view, "OnDragEnter", e);
+				Assert.Equal(DragDropEffects.Move, e.Effect);
+				Raise(view, "OnDragDrop", e);
+
+				INode n = doc.Graph.Children.Single();
+				Assert.IsType<NFlag>(n);
+				Assert.Equal(new PointF(120, 80), new PointF(NodeVisualization.GetFrom(n).PosX, NodeVisualization.GetFrom(n).PosY));
+			}
+		}
+
+		[Fact]
+		public void KeyOnTheViewReachesExtPreviewKeyDownAndMaySuppressIt() {
+			using (var form = new Form()) {
+				var doc = Open(form, new PaintSettings());
+				Keys seen = Keys.None;
+				doc.Editor.Control.ExtPreviewKeyDown += (s, e) => { seen = e.KeyData; e.SuppressKeyPress = true; };
+				Control view = doc.Editor.Control.ViewControl;
+				var msg = System.Windows.Forms.Message.Create(view.Handle, 0x100, (System.IntPtr)(int)Keys.Left, System.IntPtr.Zero);
+				object handled = typeof(Control).GetMethod("ProcessKeyMessage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, new object[] { msg });
+				Assert.Equal(Keys.Left, seen);
+				Assert.Equal(true, handled);
 			}
 		}
 	}
