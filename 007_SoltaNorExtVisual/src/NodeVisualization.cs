@@ -180,6 +180,9 @@ namespace SoltaNor.Ext.Visual
         /// </summary>
         public void ArrangePorts()
         {
+            // Before the visualization is attached there are no ports to arrange; attaching
+            // arranges them.
+            if(node == null) return;
             List<PortVisualization> leftPortVis = new List<PortVisualization>();
             List<PortVisualization> topPortVis = new List<PortVisualization>();
             List<PortVisualization> rightPortVis = new List<PortVisualization>();

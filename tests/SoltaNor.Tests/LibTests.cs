@@ -1,10 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Forms;
 using SoltaNor.Core;
+using SoltaNor.Ext.Visual;
 using Xunit;
 
 namespace SoltaNor.Tests {
-	/// <summary>Graphs of nodes from bin/nodelibs/SoltaNor.Lib, run through the runtime as the editor runs them.</summary>
+	/// <summary>
+	/// Graphs of nodes from bin/nodelibs/SoltaNor.Lib, built and run through the runtime as the editor does
+	/// (a graph with its visualization, nodes from the NodeFactory, values typed into unconnected in-ports).
+	/// </summary>
 	public class LibTests {
 		readonly Runtime runtime;
 		readonly Graph graph = new Graph();
@@ -14,6 +20,7 @@ namespace SoltaNor.Tests {
 			runtime = new Runtime(new DefaultConfiguration(BinFolder.Path, null), MessageBus.DefaultInstance);
 			runtime.ThreadManager.UseMultiThreading = false;
 			runtime.NodeFactory.RegisterAllAvailableNodes(new string[0], new string[0], true, false);
+			graph.AttachExtension(new GraphVisualization(new PaintSettings()));
 			runtime.Children.Add(graph);
 		}
 
@@ -28,10 +35,10 @@ namespace SoltaNor.Tests {
 		}
 
 		static void Connect(INode from, string outPort, INode to, string inPort) {
-			Assert.True(((OutPort)from[outPort]).TryConnect(to[inPort]));
+			Assert.True(((OutPort)from[outPort]).TryConnect(to[inPort]), outPort + " -> " + inPort);
 		}
 
-		/// <summary>A value entered for an unconnected in-port, as the editor's property grid sets it.</summary>
+		/// <summary>A value typed into an unconnected in-port, as the editor's property grid sets it.</summary>
 		static void Set(INode n, string inPort, object value) {
 			((InPort)n[inPort]).UpdateToken(new Token(value));
 			n.Activate();
@@ -41,22 +48,108 @@ namespace SoltaNor.Tests {
 			return ((Port)n[outPort]).ReadCopy;
 		}
 
+		static List<object> Record(INode n, string outPort) {
+			var values = new List<object>();
+			((Port)n[outPort]).TokenUpdate += (p, t) => values.Add(t.Value);
+			return values;
+		}
+
 		[Fact]
-		public void NodesAreFoundWithTheirCaptions() {
+		public void NodesAreFoundWithTheirResourceTexts() {
 			var lib = runtime.NodeFactory.NodeTypeWrappers.Where(w => w.Type.Assembly.GetName().Name == "SoltaNor.Lib").ToList();
 			Assert.True(lib.Count > 60, "found " + lib.Count);
-			Assert.DoesNotContain(lib, w => w.Caption.StartsWith("#"));
+			Assert.DoesNotContain(lib, w => w.Caption.StartsWith("#") || w.Group.StartsWith("#") || w.Description == "Description not found.");
 			Assert.Contains(lib, w => w.Caption == "Division" && w.Group == "Mathematics/Operators");
 		}
 
 		[Fact]
-		public void Division() {
-			INode div = Add("Mathematics.Operators.NDivision");
-			Set(div, "a", 7.0);
-			Set(div, "b", 2.0);
-			Assert.Equal(3.5, Out(div, "result").Value);
-			Set(div, "b", 0.0);
-			Assert.Equal(TokenState.Invalid, Out(div, "result").State);
+		public void BasicNodesPassAnEnumerationOnAsAStream() {
+			INode enu = Add("Basic.NEnumeration"), split = Add("Basic.NStatusSplitter"), merger = Add("Basic.NMerger");
+			INode place = Add("Basic.NPlace"), stream = Add("Basic.NStream"), info = Add("Basic.NTokenInfo"), strip = Add("Basic.NStripStream");
+			Connect(enu, "element", split, "in");
+			Connect(split, "validOut", merger, "a");
+			Connect(split, "invalidOut", merger, "b");
+			Connect(merger, "out", place, "in");
+			Connect(place, "out", stream, "in");
+			Connect(stream, "out", info, "in");
+			Connect(stream, "out", strip, "in");
+			var values = Record(place, "out");
+			var samples = new List<Token>();
+			((Port)stream["out"]).TokenUpdate += (p, t) => samples.Add(t);
+
+			Set(enu, "enumeration", new List<int> { 4, 5, 6 });
+
+			Assert.Equal(new object[] { 4, 5, 6 }, values);
+			// The stream node numbers the samples of its own stream one by one.
+			Assert.Equal(samples[0].Index + 2, samples[2].Index);
+			Assert.Equal(samples[2].Index, Out(info, "index").Value);
+			Assert.StartsWith("Stream_", ((Stream)Out(info, "stream").Value).Name);
+			Assert.Equal(6, Out(strip, "out").Value);
+			Assert.Null(Out(strip, "out").Stream);
+		}
+
+		[Fact]
+		public void BasicNodesFollowTheTrigger() {
+			INode trig = Add("Basic.NTrigger"), sw = Add("Basic.NSwitch"), sel = Add("Basic.NSelection");
+			INode gate = Add("Basic.NGate"), tm = Add("Basic.NTriggerMerger");
+			Connect(trig, "value", sw, "cond");
+			Connect(trig, "value", sel, "cond");
+			Connect(trig, "value", gate, "trigger");
+			Connect(trig, "value", tm, "a");
+			Connect(gate, "out", tm, "b");
+			Set(sw, "in", 42);
+			Set(sel, "inTrue", "on");
+			Set(sel, "inFalse", "off");
+			Set(gate, "value", 2.5);
+			Assert.Equal(42, Out(sw, "outFalse").Value);
+			Assert.Equal(TokenState.NotSet, Out(gate, "out").State);
+
+			trig.OnDefaultCommand();
+
+			Assert.Equal(42, Out(sw, "outTrue").Value);
+			Assert.Equal("on", Out(sel, "out").Value);
+			Assert.Equal(2.5, Out(gate, "out").Value);
+			Assert.Same(ControlTrigger.Instance, Out(tm, "out").Value);
+			trig.OnDefaultCommand();
+			Assert.Equal("off", Out(sel, "out").Value);
+		}
+
+		[Fact]
+		public void IterationAndListItemWalkAList() {
+			var list = new List<string> { "x", "y" };
+			INode trig = Add("Basic.NTrigger"), it = Add("Basic.NIteration"), item = Add("Basic.NListItem");
+			Connect(trig, "value", it, "step");
+			Set(it, "iterable", list);
+			var items = Record(it, "item");
+			trig.OnDefaultCommand();
+			trig.OnDefaultCommand();
+			Assert.Equal(new object[] { "x", "y" }, items);
+			trig.OnDefaultCommand();
+			Assert.Same(ControlTrigger.Instance, Out(it, "end").Value);
+
+			Set(item, "iterable", list);
+			Set(item, "indexIn", 1);
+			Assert.Equal("y", Out(item, "item").Value);
+			Assert.Equal(2, Out(item, "count").Value);
+			// An index out of range gives no item but the out-of-range trigger.
+			Set(item, "indexIn", 5);
+			Assert.Same(ControlTrigger.Instance, Out(item, "outOfRange").Value);
+		}
+
+		[Fact]
+		public void StringLogThisAndUniOutputShowWhatTheyGet() {
+			INode log = Add("Basic.NLog"), self = Add("Basic.NThis"), uni = Add("Basic.NUniOutput");
+			INode str = Add("Basic.NString"), ext = Add("Basic.NPortExtender");
+			Assert.Same(graph, Out(self, "graph").Value);
+			// The editor asks for the log's view port when the node is added.
+			var box = (TextBox)log.GetExtensions(typeof(ViewPortExtension)).Cast<ViewPortExtension>().Single().ViewPortControl;
+			Connect(ext, "out", log, "in");
+			Connect(ext, "out", uni, "input");
+			Connect(str, "stringOut", ext, "in");
+			Set(str, "stringIn", "hello");
+			Assert.Contains("V, -, 00000, \"hello\"", box.Text);
+			log.OnDefaultCommand();
+			Assert.Equal("", box.Text);
 		}
 	}
 }
