@@ -110,7 +110,7 @@ namespace SoltaNor.Tests {
 			bus.Message += writer.WriteMessage;
 			bus.Message += m => { if (m.Id == 42) got.Set(); };
 			bus.SendVerbose(41, "hidden");
-			bus.SendWarning(42, "disk full");
+			bus.SendWarning(42, "disk full", new object[] { null }); // a null datum, e.g. a cleared path
 			Assert.True(got.WaitOne(5000));
 			Assert.Contains(bus.History, m => m.Id == 42 && m.Text == "disk full");
 			Assert.Contains("[Warning] disk full", text.ToString());

@@ -166,8 +166,8 @@ namespace SoltaNor.Core
 
             if (WriteData && msg.Data != null)
             {
-                // Every data object gets its own "Additional" block; a null element would throw on
-                // ToString.
+                // Every data object gets its own "Additional" block; a null element is written empty
+                // (e.g. the help path a failed check has cleared).
                 foreach (object o in msg.Data)
                 {
                     sb.Append(nl);
@@ -175,7 +175,7 @@ namespace SoltaNor.Core
                     sb.Append("------- Additional -------");
                     sb.Append(nl);
                     sb.Append(indent);
-                    sb.Append(CorrectAndIndent(indent, o.ToString()));
+                    sb.Append(CorrectAndIndent(indent, Convert.ToString(o)));
                 }
             }
 
