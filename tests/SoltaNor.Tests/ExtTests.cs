@@ -9,19 +9,20 @@ using SoltaNor.Persistence;
 using Xunit;
 
 namespace SoltaNor.Tests {
+	/// <summary>A node recording each valid value that arrives at its in-port.</summary>
+	class ExtSink : Node {
+		public readonly InPort In;
+		public readonly List<object> Values = new List<object>();
+		public readonly AutoResetEvent Arrived = new AutoResetEvent(false);
+		public ExtSink() { In = new InPort(this, "in"); }
+		public override void Work() {
+			if (In.IsCurrentTokenNew && In.CurrentToken.State == TokenState.Valid) { lock (Values) Values.Add(In.CurrentToken.Value); Arrived.Set(); }
+		}
+	}
+
 	public class ExtTests {
 		class TextExtension : TypedCockpitExtension<string> {
 			public override BaseCockpitControl CockpitControl { get { return null; } }
-		}
-
-		class Sink : Node {
-			public readonly InPort In;
-			public readonly List<object> Values = new List<object>();
-			public readonly AutoResetEvent Arrived = new AutoResetEvent(false);
-			public Sink() { In = new InPort(this, "in"); }
-			public override void Work() {
-				if (In.IsCurrentTokenNew && In.CurrentToken.State == TokenState.Valid) { lock (Values) Values.Add(In.CurrentToken.Value); Arrived.Set(); }
-			}
 		}
 
 		static Runtime NewRuntime(out IGraph graph, params INode[] nodes) {
@@ -38,7 +39,7 @@ namespace SoltaNor.Tests {
 		public void CockpitSourceNodeSendsEachPublishedValueToTheConnectedNode() {
 			var ext = new TextExtension();
 			var source = new CockpitSourceNode<string>(ext);
-			var sink = new Sink();
+			var sink = new ExtSink();
 			// Connected before the graph runs, so the connection's own activation of the sink is over.
 			Assert.True(ValuePort(source).TryConnect(sink.In));
 			IGraph graph;
@@ -114,10 +115,10 @@ namespace SoltaNor.Tests {
 
 			MemberInfo given = null;
 			INode announced = null;
-			ObjectNodeRegistry.RegisterCreator(Interactions.StaticEvent, m => { given = m; return new Sink(); });
+			ObjectNodeRegistry.RegisterCreator(Interactions.StaticEvent, m => { given = m; return new ExtSink(); });
 			factory.NodeCreated += (s, e) => announced = e.Node;
 			INode node = factory.CreateNode(variation);
-			Assert.IsType<Sink>(node);
+			Assert.IsType<ExtSink>(node);
 			Assert.Same(cancelKey, given);
 			Assert.Same(node, announced);
 		}
