@@ -1,25 +1,38 @@
+using System;
 using System.Drawing;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using SoltaNor.Core;
-using SoltaNor.Core.Nodes;
 using SoltaNor.Ext.Visual;
 using Xunit;
 
 namespace SoltaNor.Tests {
-	public class VisualTests {
-		class PortNode : Node {
-			public readonly InPort In;
-			public readonly OutPort Out;
-			public PortNode() { In = new InPort(this, "in"); Out = new OutPort(this, "out", typeof(object)); }
-			public override void Work() { }
+	/// <summary>Graphs of library nodes (bin/nodelibs) drawn and worked in an editor on a shown form.</summary>
+	public class VisualTests : IDisposable {
+		const string Division = "SoltaNor.Lib.Mathematics.Operators.NDivision";
+		readonly Runtime runtime;
+
+		public VisualTests() {
+			BinFolder.Init();
+			runtime = new Runtime(new DefaultConfiguration(BinFolder.Path, null), MessageBus.DefaultInstance);
+			runtime.NodeFactory.RegisterAllAvailableNodes(new string[0], new string[0], true, false);
+		}
+
+		public void Dispose() {
+			runtime.Dispose();
+		}
+
+		INode Node(string type) {
+			INode n = runtime.NodeFactory.LoadNode(type);
+			n.OnInitPortDefaults();
+			return n;
 		}
 
 		/// <summary>A graph with its visualization in an editor on a shown form, as the editor's Document joins them.</summary>
-		static GraphDocument Open(Form form, PaintSettings ps, params INode[] nodes) {
+		GraphDocument Open(Form form, PaintSettings ps, params INode[] nodes) {
 			IGraph graph = new Graph();
+			runtime.Children.Add(graph);
 			graph.AttachExtension(new GraphVisualization(ps));
 			foreach (INode n in nodes) graph.Children.Add(n);
 			var doc = new GraphDocument(graph);
@@ -48,8 +61,7 @@ namespace SoltaNor.Tests {
 		[Fact]
 		public void GraphIsDrawnWithNodesPortsAndConnections() {
 			var ps = new PaintSettings { NodeBackground = Color.Red, InputPort = Color.Lime, OutputPort = Color.Blue, Connection = Color.Magenta };
-			var a = new PortNode();
-			var b = new PortNode();
+			INode a = Node(Division), b = Node(Division);
 			using (var form = new Form()) {
 				var doc = Open(form, ps, a, b);
 				NodeVisualization.GetFrom(a).SetPosition(20, 20);
@@ -59,7 +71,7 @@ namespace SoltaNor.Tests {
 				Assert.True(Count(before, Color.Lime) > 4 && Count(before, Color.Blue) > 4);
 				Assert.Equal(0, Count(before, Color.Magenta));
 
-				Assert.True(a.Out.TryConnect(b.In));
+				Assert.True(((OutPort)a["result"]).TryConnect(b["a"]));
 				Bitmap after = Shot(doc.Editor);
 				Assert.True(Count(after, Color.Magenta) > 100);
 			}
@@ -73,10 +85,10 @@ namespace SoltaNor.Tests {
 		[Fact]
 		public void ZoomButtonScalesTheDrawingAndTheScrollRange() {
 			var ps = new PaintSettings { NodeBackground = Color.Red };
-			var a = new PortNode();
+			INode a = Node(Division);
 			using (var form = new Form()) {
 				var doc = Open(form, ps, a);
-				NodeVisualization.GetFrom(a).SetPosition(10, 10);
+				NodeVisualization.GetFrom(a).SetPosition(200, 10);
 				int red = Count(Shot(doc.Editor), Color.Red);
 				Assert.Equal(0, doc.Editor.Control.MaxOffsetX);
 
@@ -91,13 +103,10 @@ namespace SoltaNor.Tests {
 
 		[Fact]
 		public void DroppedNodeTypeBecomesANodeWhereItWasDropped() {
-			BinFolder.Init();
-			using (var runtime = new Runtime(new DefaultConfiguration(BinFolder.Path, Path.GetTempPath()), new MessageBus("visual")))
 			using (var form = new Form()) {
 				var doc = Open(form, new PaintSettings());
-				runtime.Children.Add(doc.Graph);
 				Control view = doc.Editor.Control.ViewControl;
-				var data = new DataObject(DataFormats.StringFormat, DragAndDropHelper.StartDragAndDrop(new DefaultNodeFactory(typeof(NFlag), runtime.NodeFactory)));
+				var data = new DataObject(DataFormats.StringFormat, DragAndDropHelper.StartDragAndDrop(new DefaultNodeFactory(runtime.NodeFactory.LoadNode(Division).GetType(), runtime.NodeFactory)));
 				Point at = view.PointToScreen(new Point(120, 80));
 				var e = new DragEventArgs(data, 0, at.X, at.Y, DragDropEffects.All, DragDropEffects.None);
 				Raise(view, "OnDragEnter", e);
@@ -105,7 +114,7 @@ namespace SoltaNor.Tests {
 				Raise(view, "OnDragDrop", e);
 
 				INode n = doc.Graph.Children.Single();
-				Assert.IsType<NFlag>(n);
+				Assert.Equal(Division, n.GetType().FullName);
 				Assert.Equal(new PointF(120, 80), new PointF(NodeVisualization.GetFrom(n).PosX, NodeVisualization.GetFrom(n).PosY));
 			}
 		}
