@@ -40,6 +40,26 @@ namespace SoltaNor.Tests {
 			return g;
 		}
 
+		/// <summary>A node as the editor adds one: from the factory, port defaults, into the graph.</summary>
+		INode Add(Graph g, string type) {
+			var n = rt.NodeFactory.LoadNode(type);
+			n.OnInitPortDefaults();
+			g.Children.Add(n);
+			return n;
+		}
+
+		const string Pi = "SoltaNor.Lib.Mathematics.NPi", Sum = "SoltaNor.Lib.Mathematics.Operators.NAddition";
+
+		/// <summary>pi -> (a + b=1) -> sum2.a</summary>
+		Graph PiPlusOne() {
+			var g = NewGraph();
+			INode pi = Add(g, Pi), add = Add(g, Sum), sum2 = Add(g, Sum);
+			((InPort)add["b"]).UpdateToken(new Token(1.0));
+			Assert.True(pi["pi"].TryConnect(add["a"]));
+			Assert.True(add["result"].TryConnect(sum2["a"]));
+			return g;
+		}
+
 		string Store(IGraph g, string file) {
 			file = Path.Combine(ws, file);
 			new XmlGraphStorage(rt, file).Store(g);
@@ -51,25 +71,45 @@ namespace SoltaNor.Tests {
 			Assert.Contains(typeof(NFlag).FullName, rt.NodeFactory.NodeIDs);
 			Assert.Contains(typeof(NSubGraph).FullName, rt.NodeFactory.NodeIDs);
 			Assert.IsType<NFlag>(rt.NodeFactory.LoadNode(typeof(NFlag).FullName));
+			Assert.Contains(Sum, rt.NodeFactory.NodeIDs); // from bin/nodelibs
 		}
 
 		[Fact]
-		public void GraphStoredAndRestoredKeepsNodesAndValues() {
-			var flag = (NFlag)rt.NodeFactory.LoadNode(typeof(NFlag).FullName);
-			flag.Name = "done";
-			flag.InPorts.First(p => p.Name == "name").UpdateToken(new Token("finished"));
-			var g = NewGraph(flag);
-			g.Name = "g1";
-			flag.Activate();
-			SpinWait.SpinUntil(() => flag.FlagName == "finished", 5000);
-			var file = Store(g, "g1.xml");
+		public void GraphRunsAndValuesArriveDownstream() {
+			var g = PiPlusOne();
+			INode add = g.Children.ElementAt(1), sum2 = g.Children.ElementAt(2);
+			var box = Add(g, "SoltaNor.Lib.Mathematics.NMatrixBox3x3");
+			Assert.False(box["matrix"].TryConnect(sum2["b"])); // a matrix is no double
+			Assert.False(add["result"].TryConnect(add["b"])); // nor is a node wired to itself
+			((InPort)add["b"]).UpdateToken(new Token(2.0));
+			g.ActivateNodes();
+			Assert.True(SpinWait.SpinUntil(() => (Math.PI + 2).Equals(((Port)sum2["a"]).CurrentTokenValue), 5000));
+			Assert.False(((InPort)sum2["b"]).IsConnected());
+		}
 
-			var back = new XmlGraphStorage(rt, file).Restore();
+		[Fact]
+		public void ConnectionChoosesATypeAndConvertsValues() {
+			var g = NewGraph();
+			INode pi = Add(g, Pi), text = Add(g, "SoltaNor.Lib.Basic.NString"), log = Add(g, "SoltaNor.Lib.Basic.NLog");
+			Assert.True(pi["pi"].TryConnect(text["stringIn"]));
+			Assert.Equal(typeof(string), ((InPort)text["stringIn"]).SupportedDataType);
+			Assert.IsType<string>(((Port)text["stringIn"]).CurrentTokenValue);
+			Assert.True(pi["pi"].TryConnect(log["in"])); // an untyped in-port takes the out-port's type
+			Assert.Equal(typeof(double), ((InPort)log["in"]).SupportedDataType);
+		}
+
+		[Fact]
+		public void GraphStoredAndRestoredKeepsNodesConnectionsAndValues() {
+			var g = PiPlusOne();
+			g.Name = "g1";
+			var back = new XmlGraphStorage(rt, Store(g, "g1.xml")).Restore();
 			Assert.NotNull(back);
 			Assert.Equal("g1", back.Name);
-			var f2 = Assert.IsType<NFlag>(back.Children.Single());
-			Assert.Equal("done", f2.Name);
-			Assert.Equal("finished", f2.InPorts.First(p => p.Name == "name").CurrentTokenValue);
+			Assert.Equal(new[] { Pi, Sum, Sum }, back.Children.Select(n => n.GetType().FullName));
+			INode pi = back.Children.ElementAt(0), add = back.Children.ElementAt(1), sum2 = back.Children.ElementAt(2);
+			Assert.Same(pi["pi"], ((InPort)add["a"]).ConnectedOutPort);
+			Assert.Same(add["result"], ((InPort)sum2["a"]).ConnectedOutPort);
+			Assert.Equal(1.0, ((Port)add["b"]).CurrentTokenValue);
 		}
 
 		[Theory]
