@@ -113,6 +113,8 @@ namespace SoltaNor.Lib.OpenCV
         /// <param name="ts">token set</param>
         public override void Work(SoltaNor.Core.TokenSet ts)
         {
+            // p3 and p4 start Invalid and fall back to their defaults, so they do not count here.
+            ts.ExcludeFromMinMaxCalculation("p3", "p4");
             // use LOWEST state for exploited work
             SoltaNor.Core.TokenState state = ts.MinTokenState;
 

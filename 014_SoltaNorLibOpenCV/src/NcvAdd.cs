@@ -28,7 +28,7 @@ namespace SoltaNor.Lib.OpenCV
 
             img1IP = new InPort(this, "img1", iDG);
             img2IP = new InPort(this, "img2", iDG);
-            maskIP = new InPort(this, "mask", typeof (Image<Gray, byte>));
+            maskIP = new InPort(this, "mask", typeof (Image<Gray, byte>)) { IsMandatory = false };
 
             oP = new OutPort(this, "result", iDG);
         }

@@ -27,7 +27,7 @@ namespace SoltaNor.Lib.OpenCV
       InPortDataTypeGroup imgTypes = new InPortDataTypeGroup(ImageTypeHelper.allTypes);
       imgIP = new InPort(this, "img", imgTypes);
 
-      maskIP = new InPort(this, "mask", typeof(Image<Gray, Byte>));
+      maskIP = new InPort(this, "mask", typeof(Image<Gray, Byte>)) { IsMandatory = false };
       valueIP = new InPort(this, "value", typeof(ColorType));
 
       oP = new OutPort(this, "result", imgTypes);

@@ -41,9 +41,9 @@ namespace SoltaNor.Lib.OpenCV
 			dtg = new InPortDataTypeGroup(
 				ImageTypeHelper.allTypes);
 			img1IP = new InPort(this, "img1",
-				dtg);
+				dtg) { IsMandatory = false };
 			img2IP = new InPort(this, "img2",
-				dtg);
+				dtg) { IsMandatory = false };
 			scaleIP = new InPort(this, "scale",
 				typeof(double));
 

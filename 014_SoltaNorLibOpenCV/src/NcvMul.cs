@@ -32,8 +32,8 @@ namespace SoltaNor.Lib.OpenCV
 			// Both image inputs and the output share one type group, so the result has the same
 			// pixel type as the inputs.
 			dtg = new InPortDataTypeGroup(ImageTypeHelper.allTypes);
-			img1IP = new InPort(this, "img1", dtg);
-			img2IP = new InPort(this, "img2", dtg);
+			img1IP = new InPort(this, "img1", dtg) { IsMandatory = false };
+			img2IP = new InPort(this, "img2", dtg) { IsMandatory = false };
 			scaleIP = new InPort(this, "scale", typeof(double));
 			oP = new OutPort(this, "result", dtg);
 

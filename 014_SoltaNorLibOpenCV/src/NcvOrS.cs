@@ -25,7 +25,7 @@ namespace SoltaNor.Lib.OpenCV
         {
             var iDG = new InPortDataTypeGroup(ImageTypeHelper.allTypes);
             imgIP = new InPort(this, "img", iDG);
-            maskIP = new InPort(this, "mask", typeof(Image<Gray, byte>));
+            maskIP = new InPort(this, "mask", typeof(Image<Gray, byte>)) { IsMandatory = false };
             valueIP = new InPort(this, "value", typeof(ColorType));
 
             oP = new OutPort(this, "result", iDG);

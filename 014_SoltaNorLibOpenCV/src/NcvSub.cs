@@ -24,7 +24,7 @@ namespace SoltaNor.Lib.OpenCV
 
             img1IP = new InPort(this, "img1", grp);
             img2IP = new InPort(this, "img2", grp);
-            maskIP = new InPort(this, "mask", typeof(Image<Gray, byte>));
+            maskIP = new InPort(this, "mask", typeof(Image<Gray, byte>)) { IsMandatory = false };
 
             oP = new OutPort(this, "result", grp);
         }

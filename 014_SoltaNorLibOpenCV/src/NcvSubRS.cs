@@ -26,7 +26,7 @@ namespace SoltaNor.Lib.OpenCV
             var grp = new InPortDataTypeGroup(ImageTypeHelper.allTypes);
 
             imgIP = new InPort(this, "img", grp);
-            maskIP = new InPort(this, "mask", typeof(Image<Gray, byte>));
+            maskIP = new InPort(this, "mask", typeof(Image<Gray, byte>)) { IsMandatory = false };
             valueIP = new InPort(this, "value", typeof(ColorType));
 
             oP = new OutPort(this, "result", grp);
