@@ -110,6 +110,8 @@ namespace SoltaNor.Tests {
 			Assert.Same(pi["pi"], ((InPort)add["a"]).ConnectedOutPort);
 			Assert.Same(add["result"], ((InPort)sum2["a"]).ConnectedOutPort);
 			Assert.Equal(1.0, ((Port)add["b"]).CurrentTokenValue);
+			back.ActivateNodes(); // and it runs as it did: pi's value is its port default
+			Assert.True(SpinWait.SpinUntil(() => (Math.PI + 1).Equals(((Port)sum2["a"]).CurrentTokenValue), 5000));
 		}
 
 		[Theory]

@@ -558,6 +558,8 @@ namespace SoltaNor.Core
             graph.AddNodeWithId(n, id);
             this.idToNode.Add(n.Id, n);
 
+            // Port defaults first, as Node.Duplicate does, so the stored values overwrite them.
+            n.OnInitPortDefaults();
             var nProp = new XmlPropertyReader();
             nProp.ReadFromXml(nav.SelectSingle("dn:properties"));
             n.OnRestore(nProp);
