@@ -58,8 +58,8 @@ namespace SoltaNor.Lib.DirectShow
             : base(true, true)
         {
             this.fileIP = new InPort(this, "file", typeof(FileInfo));
-            this.playIP = new InPort(this, "play", typeof(bool));
-            this.resetIP = new InPort(this, "reset");
+            this.playIP = new InPort(this, "play", typeof(bool)) { IsMandatory = false };
+            this.resetIP = new InPort(this, "reset") { IsMandatory = false };
             this.rgbImgOP = new OutPort(this, "rgb", typeof(RGBImage));
             this.grayImgOP = new OutPort(this, "gray", typeof(Matrix<byte>));
             this.widthOP = new OutPort(this, "width", typeof(int));
@@ -181,28 +181,28 @@ namespace SoltaNor.Lib.DirectShow
             base.InitVisualization(nVis);
 
             this.fileIP.AttachExtension<PortVisualization>(
-                new PortVisualization(PortOrientation.BottomCenter, 0));
+                new PortVisualization(PortOrientation.BOTTOM, 0));
 
             this.playIP.AttachExtension<PortVisualization>(
-                new PortVisualization(PortOrientation.BottomCenter, 1));
+                new PortVisualization(PortOrientation.BOTTOM, 1));
 
             this.resetIP.AttachExtension<PortVisualization>(
-                new PortVisualization(PortOrientation.BottomCenter, 3));
+                new PortVisualization(PortOrientation.BOTTOM, 3));
 
             this.rgbImgOP.AttachExtension<PortVisualization>(
-                new PortVisualization(PortOrientation.TopCenter, 0));
+                new PortVisualization(PortOrientation.TOP, 0));
 
             this.grayImgOP.AttachExtension<PortVisualization>(
-                new PortVisualization(PortOrientation.TopCenter, 1));
+                new PortVisualization(PortOrientation.TOP, 1));
 
             this.widthOP.AttachExtension<PortVisualization>(
-                new PortVisualization(PortOrientation.LeftCenter, 0));
+                new PortVisualization(PortOrientation.LEFT, 0));
 
             this.heightOP.AttachExtension<PortVisualization>(
-                new PortVisualization(PortOrientation.LeftCenter, 1));
+                new PortVisualization(PortOrientation.LEFT, 1));
 
             this.timeOP.AttachExtension<PortVisualization>(
-                new PortVisualization(PortOrientation.LeftCenter, 2));
+                new PortVisualization(PortOrientation.LEFT, 2));
         }
 
         protected override void InitControlPanel(NodeControlPanelExtension ctrlPanelExt)
@@ -242,7 +242,7 @@ namespace SoltaNor.Lib.DirectShow
 
             // Only a fresh, non-null value that differs from the current state acts. A repeated
             // true or false therefore never starts or stops the player twice.
-            if (this.playIP.IsCurrentTokenNew && this.playIP.CurrentTokenState == TokenState.New &&
+            if (this.playIP.IsCurrentTokenNew && this.playIP.CurrentTokenState == TokenState.Valid &&
                 this.playIP.CurrentTokenValue != null && (bool)playIP.CurrentTokenValue != this.active)
             {
                 if (this.active == true)
@@ -262,13 +262,13 @@ namespace SoltaNor.Lib.DirectShow
                 this.stream.NotifyNextSample();
                 long publishedIdx = this.stream.LastPublishedIndex;
 
-                widthOP.UpdateToken(width, TokenState.New, stream, publishedIdx);
-                heightOP.UpdateToken(height, TokenState.New, stream, publishedIdx);
-                timeOP.UpdateToken(time, TokenState.New, stream, publishedIdx);
-                rgbImgOP.UpdateToken(image, TokenState.New, stream, publishedIdx);
+                widthOP.UpdateToken(width, TokenState.Valid, stream, publishedIdx);
+                heightOP.UpdateToken(height, TokenState.Valid, stream, publishedIdx);
+                timeOP.UpdateToken(time, TokenState.Valid, stream, publishedIdx);
+                rgbImgOP.UpdateToken(image, TokenState.Valid, stream, publishedIdx);
                 // The grey output is the G channel of the same RGB image, not a separately
                 // computed luminance.
-                grayImgOP.UpdateToken(image.G, TokenState.New, stream, publishedIdx);
+                grayImgOP.UpdateToken(image.G, TokenState.Valid, stream, publishedIdx);
 
                 this.newData = false;
             }

@@ -154,22 +154,22 @@ namespace SoltaNor.Lib.DirectShow
             base.InitVisualization(nVis);
 
             this.recIP.AttachExtension<PortVisualization>(
-                new PortVisualization(PortOrientation.BottomCenter, 0));
+                new PortVisualization(PortOrientation.BOTTOM, 0));
 
             this.rgbImgOP.AttachExtension<PortVisualization>(
-                new PortVisualization(PortOrientation.TopCenter, 0));
+                new PortVisualization(PortOrientation.TOP, 0));
 
             this.grayImgOP.AttachExtension<PortVisualization>(
-                new PortVisualization(PortOrientation.TopCenter, 1));
+                new PortVisualization(PortOrientation.TOP, 1));
 
             this.widthOP.AttachExtension<PortVisualization>(
-                new PortVisualization(PortOrientation.LeftCenter, 0));
+                new PortVisualization(PortOrientation.LEFT, 0));
 
             this.heightOP.AttachExtension<PortVisualization>(
-                new PortVisualization(PortOrientation.LeftCenter, 1));
+                new PortVisualization(PortOrientation.LEFT, 1));
 
             this.timeOP.AttachExtension<PortVisualization>(
-                new PortVisualization(PortOrientation.LeftCenter, 2));
+                new PortVisualization(PortOrientation.LEFT, 2));
         }
 
         protected override void InitControlPanel(NodeControlPanelExtension ctrlPanelExt)
@@ -185,7 +185,7 @@ namespace SoltaNor.Lib.DirectShow
         {
             // Acts only on a fresh, non-null value that differs from the current state, so
             // repeated values never start or stop the grabber twice.
-            if (this.recIP.IsCurrentTokenNew && this.recIP.CurrentTokenState == TokenState.New &&
+            if (this.recIP.IsCurrentTokenNew && this.recIP.CurrentTokenState == TokenState.Valid &&
                 this.recIP.CurrentTokenValue != null && (bool)recIP.CurrentTokenValue != this.active)
             {
                 if (this.active == true)
@@ -205,11 +205,11 @@ namespace SoltaNor.Lib.DirectShow
                 this.stream.NotifyNextSample();
                 long publishedIdx = this.stream.LastPublishedIndex;
 
-                widthOP.UpdateToken(width, TokenState.New, stream, publishedIdx);
-                heightOP.UpdateToken(height, TokenState.New, stream, publishedIdx);
-                timeOP.UpdateToken(time, TokenState.New, stream, publishedIdx);
-                rgbImgOP.UpdateToken(image, TokenState.New, stream, publishedIdx);
-                grayImgOP.UpdateToken(image.G, TokenState.New, stream, publishedIdx);
+                widthOP.UpdateToken(width, TokenState.Valid, stream, publishedIdx);
+                heightOP.UpdateToken(height, TokenState.Valid, stream, publishedIdx);
+                timeOP.UpdateToken(time, TokenState.Valid, stream, publishedIdx);
+                rgbImgOP.UpdateToken(image, TokenState.Valid, stream, publishedIdx);
+                grayImgOP.UpdateToken(image.G, TokenState.Valid, stream, publishedIdx);
 
                 this.newData = false;
             }

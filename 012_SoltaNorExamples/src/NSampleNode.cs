@@ -77,9 +77,9 @@ namespace SoltaNor.Examples
 
             nodeVisualization.CustomAreaPaint += new PaintEventHandler(CustomAreaPaint);
             // Port names "a", "b", "c" must match the InPortInfo/OutPortInfo names above.
-            this["a"].AttachExtension(new PortVisualization(PortOrientation.West, 2));
-            this["b"].AttachExtension(new PortVisualization(PortOrientation.West, 1));
-            this["c"].AttachExtension(new PortVisualization(PortOrientation.East, 1));
+            this["a"].AttachExtension(new PortVisualization(PortOrientation.LEFT, 2));
+            this["b"].AttachExtension(new PortVisualization(PortOrientation.LEFT, 1));
+            this["c"].AttachExtension(new PortVisualization(PortOrientation.RIGHT, 1));
             this.AttachExtension(nodeVisualization);
         }
 

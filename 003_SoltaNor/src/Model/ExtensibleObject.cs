@@ -36,6 +36,10 @@ namespace SoltaNor.Model {
             extension.AfterAttaching((TSelf)(object)this);
         }
 
+        public void AttachExtension<T>(T extension) where T : IExtension<TSelf> {
+            AttachExtension((IExtension<TSelf>)extension);
+        }
+
         /// <summary>
         /// Detaching an unknown or already removed extension does nothing. Only the Id is compared,
         /// so a different instance with the same id removes the stored one, and the callback is
