@@ -151,5 +151,68 @@ namespace SoltaNor.Tests {
 			log.OnDefaultCommand();
 			Assert.Equal("", box.Text);
 		}
+
+		[Fact]
+		public void MathematicsNodesComputeOnRealValues() {
+			INode pi = Add("Mathematics.NPi"), half = Add("Mathematics.Operators.NDivision"), sin = Add("Mathematics.Trig.NSine");
+			INode e = Add("Mathematics.NEuler"), ln = Add("Mathematics.Operators.NLogarithm"), sum = Add("Mathematics.Operators.NAddition");
+			INode cmp = Add("Mathematics.Operators.NComparison"), and = Add("Mathematics.Logic.NAnd"), not = Add("Mathematics.Logic.NNot");
+			Connect(pi, "pi", half, "a");
+			Set(half, "b", 2.0);
+			Connect(half, "result", sin, "value");
+			Connect(e, "e", ln, "value");
+			Connect(sin, "result", sum, "a");
+			Connect(ln, "result", sum, "b");
+			Assert.Equal(2.0, (double)Out(sum, "result").Value, 12);
+
+			Connect(sum, "result", cmp, "a");
+			Set(cmp, "b", 2.0);
+			Set(cmp, "mode", Enum.Parse(((InPort)cmp["mode"]).SupportedTypes[0], "GreaterEqual"));
+			Connect(cmp, "result", and, "a");
+			Set(and, "b", true);
+			Connect(and, "result", not, "value");
+			Assert.Equal(true, Out(and, "result").Value);
+			Assert.Equal(false, Out(not, "result").Value);
+
+			INode bits = Add("Mathematics.Binary.NBinaryAnd"), max = Add("Mathematics.Operators.NMaximum");
+			Set(bits, "a", 12L);
+			Set(bits, "b", 10L);
+			Assert.Equal(8L, Out(bits, "result").Value);
+			Set(max, "a", 3);
+			Set(max, "b", 7);
+			Assert.Equal(7, Out(max, "result").Value);
+		}
+
+		[Fact]
+		public void MathematicsNodesMarkResultsOutsideTheirDomainInvalid() {
+			INode div = Add("Mathematics.Operators.NDivision"), root = Add("Mathematics.Operators.NSquareRoot");
+			Set(div, "a", 7.0);
+			Set(div, "b", 0.0);
+			Assert.Equal(TokenState.Invalid, Out(div, "result").State);
+			Set(root, "value", -1.0);
+			Assert.Equal(TokenState.Invalid, Out(root, "result").State);
+			Set(root, "value", 9.0);
+			Assert.Equal(3.0, Out(root, "result").Value);
+		}
+
+		[Fact]
+		public void MatrixBoxNormalizerAndViewer() {
+			INode box = Add("Mathematics.NMatrixBox3x3"), norm = Add("Mathematics.NNormalizer"), viewer = Add("Mathematics.NMatrixViewer");
+			var display = (Control)viewer.GetExtensions(typeof(ViewPortExtension)).Cast<ViewPortExtension>().Single().ViewPortControl;
+			// The matrix converter registered by the library joins Matrix<float> to IMDO<double>.
+			Connect(box, "matrix", norm, "input");
+			Connect(norm, "output", viewer, "in");
+			var panel = ((NodeControlPanelExtension)box.GetExtension(NodeControlPanelExtension.EXT_ID)).Control;
+			var fields = panel.Controls.OfType<NumericUpDown>().ToList();
+			fields[0].Value = 2;
+			fields[8].Value = 6;
+			panel.Controls.OfType<Button>().Single().PerformClick();
+
+			var result = (SoltaNor.Types.Base.IMDO<double>)Out(norm, "output").Value;
+			Assert.Equal(1.0 / 3, result.GetValue(0, 0), 6);
+			Assert.Equal(1.0, result.GetValue(2, 2), 6);
+			Assert.Equal(0.0, result.GetValue(1, 1), 6);
+			Assert.Equal(3, display.GetType().GetProperty("DataWidth").GetValue(display));
+		}
 	}
 }

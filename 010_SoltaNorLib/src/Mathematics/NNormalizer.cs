@@ -100,9 +100,9 @@ namespace SoltaNor.Lib.Mathematics
 
             autoMinIP.UpdateToken(new Token(AUTO_MIN_DEF));
             autoMaxIP.UpdateToken(new Token(AUTO_MAX_DEF));
-            inMinIP.UpdateToken(new Token(IN_MIN_DEF));
+            inMinIP.UpdateToken(new Token(IN_MIN_DEF, TokenState.Valid));
             inMaxIP.UpdateToken(new Token(IN_MAX_DEF));
-            outMinIP.UpdateToken(new Token(OUT_MIN_DEF));
+            outMinIP.UpdateToken(new Token(OUT_MIN_DEF, TokenState.Valid));
             outMaxIP.UpdateToken(new Token(OUT_MAX_DEF));
         }
 
