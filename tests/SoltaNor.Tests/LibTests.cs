@@ -97,20 +97,23 @@ namespace SoltaNor.Tests {
 			Connect(trig, "value", gate, "trigger");
 			Connect(trig, "value", tm, "a");
 			Connect(gate, "out", tm, "b");
-			Set(sw, "in", 42);
 			Set(sel, "inTrue", "on");
 			Set(sel, "inFalse", "off");
 			Set(gate, "value", 2.5);
-			Assert.Equal(42, Out(sw, "outFalse").Value);
 			Assert.Equal(TokenState.NotSet, Out(gate, "out").State);
+			var routed = Record(sw, "outTrue");
 
 			trig.OnDefaultCommand();
 
-			Assert.Equal(42, Out(sw, "outTrue").Value);
+			// The switch's data input is mandatory: unconnected and without a value, the switch waits.
+			Assert.Empty(routed);
 			Assert.Equal("on", Out(sel, "out").Value);
 			Assert.Equal(2.5, Out(gate, "out").Value);
 			Assert.Same(ControlTrigger.Instance, Out(tm, "out").Value);
+			Set(sw, "in", 42);
+			Assert.Equal(new object[] { 42 }, routed);
 			trig.OnDefaultCommand();
+			Assert.Equal(42, Out(sw, "outFalse").Value);
 			Assert.Equal("off", Out(sel, "out").Value);
 		}
 
@@ -119,6 +122,7 @@ namespace SoltaNor.Tests {
 			var list = new List<string> { "x", "y" };
 			INode trig = Add("Basic.NTrigger"), it = Add("Basic.NIteration"), item = Add("Basic.NListItem");
 			Connect(trig, "value", it, "step");
+			Set(it, "reset", true);
 			Set(it, "iterable", list);
 			var items = Record(it, "item");
 			trig.OnDefaultCommand();
@@ -213,6 +217,42 @@ namespace SoltaNor.Tests {
 			Assert.Equal(1.0, result.GetValue(2, 2), 6);
 			Assert.Equal(0.0, result.GetValue(1, 1), 6);
 			Assert.Equal(3, display.GetType().GetProperty("DataWidth").GetValue(display));
+		}
+
+		[Fact]
+		public void TextNodesTransformAndEncodeStrings() {
+			INode up = Add("Text.NStringToUpper"), rev = Add("Text.NStringReverse"), sub = Add("Text.NStringSubstring");
+			INode rep = Add("Text.NStringReplace"), trim = Add("Text.NStringTrim"), match = Add("Text.NStringMatch");
+			Connect(up, "result", rev, "source");
+			Connect(rev, "result", sub, "source");
+			Connect(sub, "result", rep, "haystack");
+			Set(sub, "start", 1);
+			Set(sub, "length", 3);
+			Set(rep, "needle", "L");
+			Set(rep, "replace", "l");
+			Set(up, "source", "Hello");
+			Assert.Equal("OLLEH", Out(rev, "result").Value);
+			Assert.Equal("llE", Out(rep, "result").Value);
+			Set(trim, "chars", "*");
+			Set(trim, "source", "**ab*");
+			Assert.Equal("ab", Out(trim, "result").Value);
+			Set(match, "needle", "[0-9]+");
+			Set(match, "regex", true);
+			Set(match, "haystack", "abc123def");
+			Assert.Equal("123", Out(match, "match").Value);
+
+			INode enc = Add("Text.NStringEncode"), b64 = Add("Text.NEncodeToBase64"), unb64 = Add("Text.NDecodeFromBase64"), dec = Add("Text.NStringDecode");
+			foreach (INode n in new[] { enc, dec }) Set(n, "encoding", Enum.Parse(((InPort)n["encoding"]).SupportedTypes[0], "UTF8"));
+			Connect(up, "result", enc, "string");
+			Connect(enc, "bytes", b64, "data");
+			Connect(b64, "string", unb64, "string");
+			Connect(unb64, "data", dec, "bytes");
+			Assert.Equal("SEVMTE8=", Out(b64, "string").Value);
+			Assert.Equal("HELLO", Out(dec, "string").Value);
+
+			// A source that is no string gives no result.
+			Set(up, "source", 42);
+			Assert.Equal(TokenState.NotSet, Out(up, "result").State);
 		}
 	}
 }

@@ -325,7 +325,6 @@ namespace SoltaNor.Core {
         CurrentToken = token;
       }
       hasWaitingToken = true;
-      hasReceivedToken = true;
 
       OnUpdate(token);
     }
@@ -453,20 +452,12 @@ namespace SoltaNor.Core {
 
     /// <summary>
     /// Ruft ab oder legt fest, ob der Port einen Wert halten muss, bevor der Knoten arbeitet
-    /// (Default true): ein verbundener Pflichteingang, an dem noch kein Token ankam, haelt den
-    /// Knoten an. Ein nicht verbundener Eingang haelt ihn nie an.
+    /// (Default true): ein nicht verbundener Pflichteingang ohne Wert haelt den Knoten an. Ein
+    /// verbundener Eingang erhaelt beim Verbinden stets ein Token.
     /// </summary>
     public virtual bool IsMandatory {
       get { return isMandatory; }
       set { isMandatory = value; }
-    }
-
-
-    /// <summary>
-    /// Ist true, sobald an diesem Port ein Token angelegt wurde.
-    /// </summary>
-    public bool HasReceivedToken {
-      get { return hasReceivedToken; }
     }
 
 
@@ -605,7 +596,6 @@ namespace SoltaNor.Core {
     private OutPort connectedOutPort;
     private bool updateWithNotSetAtDisconnect;
     private bool isMandatory = true;
-    private bool hasReceivedToken;
     private Queue<Token> queue;
     /// <summary>
     /// The port starts with a NotSet token, so GetCurrentValue returns the default before any

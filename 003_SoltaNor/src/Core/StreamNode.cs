@@ -297,10 +297,11 @@ namespace SoltaNor.Core
         /// </summary>
         public override void Work()
         {
-            // A connected mandatory in-port must have received a token before the node works.
+            // A mandatory in-port that is not connected must hold a value (e.g. one typed in)
+            // before the node works.
             foreach (InPort iport in this.InPorts)
             {
-                if (iport.IsMandatory && iport.IsConnected() && !iport.HasReceivedToken) return;
+                if (iport.IsMandatory && !iport.IsConnected() && iport.CurrentToken.State == TokenState.NotSet) return;
             }
             // Each activation handles at most one token set. Setting Reactivate schedules another
             // pass, and repeated passes drain the queue one set at a time.
