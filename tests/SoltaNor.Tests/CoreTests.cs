@@ -174,18 +174,25 @@ namespace SoltaNor.Tests {
 
 		[Fact]
 		public void SubGraphNodeLoadsAStoredGraphAndOffersItsSuperPorts() {
-			var inner = new NFlag();
-			var port = inner.InPorts.First(p => p.Name == "name");
-			port.IsSuperPort = true;
-			port.SuperName = "title";
+			var inner = NewGraph();
+			var s = Add(inner, Sum);
+			((InPort)s["b"]).UpdateToken(new Token(10.0));
+			Port x = (Port)s["a"], y = (Port)s["result"];
+			x.IsSuperPort = y.IsSuperPort = true;
+			x.SuperName = "x";
+			y.SuperName = "y";
 			Directory.CreateDirectory(rt.Configuration.SubGraphLibraryPath);
-			new XmlGraphStorage(rt, Path.Combine(rt.Configuration.SubGraphLibraryPath, "sub.xml")).Store(NewGraph(inner));
+			new XmlGraphStorage(rt, Path.Combine(rt.Configuration.SubGraphLibraryPath, "sub.xml")).Store(inner);
 
-			var sub = new NSubGraph();
-			NewGraph(sub);
+			var g = NewGraph();
+			var pi = Add(g, Pi);
+			var sub = (NSubGraph)Add(g, typeof(NSubGraph).FullName);
+			var sum = Add(g, Sum);
 			sub.SubGraphFile = "sub.xml";
-			Assert.NotNull(sub.SubGraph);
-			Assert.Equal(new[] { "title" }, sub.InPorts.Select(p => p.Name));
+			Assert.Equal(new[] { "x", "y" }, sub.Children.Select(p => p.Name));
+			Assert.True(pi["pi"].TryConnect(sub["x"]) && sub["y"].TryConnect(sum["a"]));
+			g.ActivateNodes();
+			Assert.True(SpinWait.SpinUntil(() => (Math.PI + 10).Equals(((Port)sum["a"]).CurrentTokenValue), 5000));
 		}
 	}
 }
