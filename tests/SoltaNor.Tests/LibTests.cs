@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using SoltaNor.Core;
 using SoltaNor.Ext.Visual;
@@ -253,6 +255,47 @@ namespace SoltaNor.Tests {
 			// A source that is no string gives no result.
 			Set(up, "source", 42);
 			Assert.Equal(TokenState.NotSet, Out(up, "result").State);
+		}
+
+		[Fact]
+		public void ShellCommandRunsACommandAndHandsOutItsProcess() {
+			INode trig = Add("Basic.NTrigger"), shell = Add("OS.NShellCommand");
+			Connect(trig, "value", shell, "trigger");
+			trig.OnDefaultCommand();
+			// Without a command the node stays idle.
+			Assert.Equal(TokenState.NotSet, Out(shell, "process").State);
+			Set(shell, "command", "sh");
+			Set(shell, "args", "-c \"exit 3\"");
+			Assert.Equal(TokenState.NotSet, Out(shell, "process").State);
+
+			trig.OnDefaultCommand();
+
+			var process = (Process)Out(shell, "process").Value;
+			Assert.True(process.WaitForExit(10000));
+			Assert.Equal(3, process.ExitCode);
+			Assert.Same(ControlTrigger.Instance, Out(shell, "triggerOut").Value);
+		}
+
+		[Fact]
+		public void TransmitterSendsAValueThatTheReceiverHandsOn() {
+			int port = new Random().Next(30000, 40000);
+			INode rx = Add("Network.NReceiver"), tx = Add("Network.NTransmitter");
+			var received = new List<Token>();
+			var arrived = new ManualResetEvent(false);
+			((Port)rx["data"]).TokenUpdate += (p, t) => { received.Add(t); arrived.Set(); };
+			foreach (INode n in new[] { rx, tx }) {
+				Set(n, "host", "localhost");
+				Set(n, "port", port);
+				Set(n, "channel", "lib");
+			}
+			try {
+				Set(tx, "data", new List<int> { 1, 2 });
+				Assert.True(arrived.WaitOne(10000));
+				Assert.Equal(new List<int> { 1, 2 }, received[0].Value);
+				Assert.Equal(TokenState.Valid, received[0].State);
+			} finally {
+				graph.Dispose();
+			}
 		}
 	}
 }
