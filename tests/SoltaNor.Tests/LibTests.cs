@@ -149,11 +149,13 @@ namespace SoltaNor.Tests {
 			Assert.Same(graph, Out(self, "graph").Value);
 			// The editor asks for the log's view port when the node is added.
 			var box = (TextBox)log.GetExtensions(typeof(ViewPortExtension)).Cast<ViewPortExtension>().Single().ViewPortControl;
+			var label = ((NodeControlPanelExtension)uni.GetExtension(NodeControlPanelExtension.EXT_ID)).Control;
 			Connect(ext, "out", log, "in");
 			Connect(ext, "out", uni, "input");
 			Connect(str, "stringOut", ext, "in");
 			Set(str, "stringIn", "hello");
 			Assert.Contains("V, -, 00000, \"hello\"", box.Text);
+			Assert.Equal("hello", label.Text);
 			log.OnDefaultCommand();
 			Assert.Equal("", box.Text);
 		}
