@@ -130,6 +130,7 @@ namespace SoltaNor.Tests {
 		[Fact]
 		public void SettingsGroupsAreReadBackAfterARestart() {
 			rt.Configuration.HelpPath = Path.Combine(ws, "myhelp");
+			rt.ThreadManager.UseMultiThreading = false;
 			var sm = new SettingsManager(rt.Configuration.SettingsPath);
 			sm.RegisterGroup("runtime");
 			rt.OnStore(sm.GetWriter("runtime"));
@@ -141,6 +142,10 @@ namespace SoltaNor.Tests {
 			sm2.ReadAllGroups();
 			config.OnRestore(sm2.GetStorage("runtime"));
 			Assert.Equal(Path.Combine(ws, "myhelp"), config.HelpPath);
+			using (var rt2 = new Runtime(config, bus)) { // as the console program restores its runtime
+				rt2.OnRestore(sm2.GetReader("runtime"));
+				Assert.False(rt2.ThreadManager.UseMultiThreading);
+			}
 			Assert.Throws<InvalidOperationException>(() => sm2.RegisterGroup("runtime"));
 		}
 
