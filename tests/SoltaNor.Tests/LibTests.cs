@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -16,13 +17,14 @@ namespace SoltaNor.Tests {
 	public class LibTests {
 		readonly Runtime runtime;
 		readonly Graph graph = new Graph();
+		readonly PaintSettings paint = new PaintSettings();
 
 		public LibTests() {
 			BinFolder.Init();
 			runtime = new Runtime(new DefaultConfiguration(BinFolder.Path, null), MessageBus.DefaultInstance);
 			runtime.ThreadManager.UseMultiThreading = false;
 			runtime.NodeFactory.RegisterAllAvailableNodes(new string[0], new string[0], true, false);
-			graph.AttachExtension(new GraphVisualization(new PaintSettings()));
+			graph.AttachExtension(new GraphVisualization(paint));
 			runtime.Children.Add(graph);
 		}
 
@@ -297,6 +299,27 @@ namespace SoltaNor.Tests {
 				Assert.Equal(TokenState.Valid, received[0].State);
 			} finally {
 				graph.Dispose();
+			}
+		}
+
+		[Fact]
+		public void NoteIsDrawnInTheEditorInTheThemesNoteColour() {
+			paint.Info = Color.Lime;
+			INode note = Add("Basic.NNote");
+			NodeVisualization.GetFrom(note).SetPosition(20, 20);
+			var doc = new GraphDocument(graph);
+			doc.Editor = new Editor(new EditorControl { Dock = DockStyle.Fill }, paint);
+			using (var form = new Form { ClientSize = new Size(400, 300) }) {
+				form.Controls.Add(doc.Editor.Control);
+				form.Show();
+				Control view = doc.Editor.Control.ViewControl;
+				var bmp = new Bitmap(view.Width, view.Height);
+				view.DrawToBitmap(bmp, new Rectangle(Point.Empty, view.Size));
+				int lime = 0;
+				for (int x = 0; x < bmp.Width; x++)
+					for (int y = 0; y < bmp.Height; y++)
+						if (bmp.GetPixel(x, y).ToArgb() == Color.Lime.ToArgb()) lime++;
+				Assert.True(lime > 150 * 75 / 2, "note pixels: " + lime);
 			}
 		}
 	}
