@@ -14,17 +14,13 @@ namespace SoltaNor.Tests {
 		readonly MessageBus bus = new MessageBus("test");
 		readonly Runtime rt;
 
+		/// <summary>As the console program starts: configuration on bin/, runtime, node libraries.</summary>
 		public CoreTests() {
-			rt = NewRuntime();
-		}
-
-		Runtime NewRuntime() {
 			var config = new DefaultConfiguration(BinFolder.Path, ws);
 			config.CheckFixConfiguration(bus);
-			var r = new Runtime(config, bus);
-			r.NodeFactory.RegisterAllAvailableNodes(new string[0], new string[0], true, true);
+			rt = new Runtime(config, bus);
+			rt.NodeFactory.RegisterAllAvailableNodes(new string[0], new string[0], true, true);
 			config.CheckVariableConfiguration(bus);
-			return r;
 		}
 
 		public void Dispose() {
