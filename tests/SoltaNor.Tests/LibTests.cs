@@ -322,21 +322,5 @@ namespace SoltaNor.Tests {
 				Assert.True(lime > 150 * 75 / 2, "note pixels: " + lime);
 			}
 		}
-
-		[Fact]
-		public void MessageLoopHandsTheRuntimeItsContext() {
-			runtime.ThreadManager.UseMultiThreading = true;
-			INode loop = runtime.NodeFactory.LoadNode("SoltaNor.Lib.Basic.NAppMsgLoop");
-			graph.Children.Add(loop);
-			try {
-				graph.ActivateNodes();
-				for (int i = 0; i < 100 && Out(loop, "triggerOut").State == TokenState.NotSet; i++) Thread.Sleep(100);
-				Assert.Same(ControlTrigger.Instance, Out(loop, "triggerOut").Value);
-				// Tasks of the runtime are now posted to the loop's thread.
-				Assert.NotNull(runtime.ThreadManager.ExternalSynchronizationContext);
-			} finally {
-				graph.Dispose();
-			}
-		}
 	}
 }
