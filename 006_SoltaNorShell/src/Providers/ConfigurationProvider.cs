@@ -325,7 +325,7 @@ namespace SoltaNor.Shell.Providers
 			ShellPath sp = new ShellPath(path);
 
 			// The bare drive path is written as a container holding the drive itself.
-			if (sp.IsDriveQualified && sp.Path == "") {
+			if (sp.IsDriveQualified && sp.ProviderPath == "") {
 				WriteItemObject(PSDriveInfo, path, true);
 
 				return;
@@ -348,7 +348,7 @@ namespace SoltaNor.Shell.Providers
 		{
 			ShellPath sp = new ShellPath(path);
 
-			if (sp.IsDriveQualified && sp.Path == "") {
+			if (sp.IsDriveQualified && sp.ProviderPath == "") {
 				throw new NotSupportedException();
 			}
 			
@@ -476,7 +476,7 @@ namespace SoltaNor.Shell.Providers
 			ShellPath sp = new ShellPath(path);
 			
 			// The drive root holds no value of its own, so it has no content to read.
-			if (sp.IsDriveQualified && sp.Path == "") {
+			if (sp.IsDriveQualified && sp.ProviderPath == "") {
 				throw new NotSupportedException();
 			}
 
@@ -498,7 +498,7 @@ namespace SoltaNor.Shell.Providers
 		{
 			ShellPath sp = new ShellPath(path);
 			
-			if (sp.IsDriveQualified && sp.Path == "") {
+			if (sp.IsDriveQualified && sp.ProviderPath == "") {
 				throw new NotSupportedException();
 			}
 
