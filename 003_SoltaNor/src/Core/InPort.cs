@@ -452,7 +452,8 @@ namespace SoltaNor.Core {
 
     /// <summary>
     /// Ruft ab oder legt fest, ob der Port einen Wert halten muss, bevor der Knoten arbeitet
-    /// (Default true): ein nicht verbundener Pflichteingang ohne Wert haelt den Knoten an.
+    /// (Default true): ein nicht verbundener Pflichteingang ohne Wert haelt den Knoten an. Ein
+    /// verbundener Eingang erhaelt beim Verbinden stets ein Token.
     /// </summary>
     public virtual bool IsMandatory {
       get { return isMandatory; }

@@ -297,7 +297,7 @@ namespace SoltaNor.Core
         /// </summary>
         public override void Work()
         {
-            // A mandatory in-port that is not connected must hold a value (e.g. one set by hand)
+            // A mandatory in-port that is not connected must hold a value (e.g. one typed in)
             // before the node works.
             foreach (InPort iport in this.InPorts)
             {
