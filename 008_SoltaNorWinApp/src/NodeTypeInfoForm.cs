@@ -7,6 +7,7 @@ using System.Text;
 using System.Windows.Forms;
 using SoltaNor.Core;
 using SoltaNor.Ext.Visual;
+using SoltaNor.Model;
 using PN = SoltaNor.WinApp.Properties.Resources;
 
 namespace SoltaNor.WinApp

@@ -45,8 +45,6 @@ namespace WeifenLuo.WinFormsUI.Docking
 		internal void Add(DockContent content)
 		{
 			var page = new TabPage(content.TabText ?? content.Text);
-			content.TopLevel = false;
-			content.FormBorderStyle = FormBorderStyle.None;
 			content.Dock = DockStyle.Fill;
 			page.Controls.Add(content);
 			TabPages.Add(page);
@@ -184,15 +182,26 @@ namespace WeifenLuo.WinFormsUI.Docking
 		}
 	}
 
-	public class DockContent : Form, IDockContent
+	/// <summary>
+	/// A dockable window. It is a UserControl (Mono cannot lay out forms embedded as child controls),
+	/// with the Form members the editor uses: Icon, Shown, Closed, FormClosing, Close and Activate; a
+	/// floating content is shown in a tool window of its own.
+	/// </summary>
+	public class DockContent : UserControl, IDockContent
 	{
 		DockState dockState = DockState.Unknown;
+		Form floatWindow;
 
 		public event EventHandler DockStateChanged;
+		public event FormClosingEventHandler FormClosing;
+		public event EventHandler Closed;
+		public event EventHandler Shown;
+		bool shown;
 
 		public DockContent()
 		{
 			ShowHint = DockState.Document;
+			Visible = false;
 		}
 
 		public DockPanel DockPanel { get; set; }
@@ -201,6 +210,8 @@ namespace WeifenLuo.WinFormsUI.Docking
 		{
 			get { return Parent == null ? null : Parent.Parent as DockPane; }
 		}
+
+		public Icon Icon { get; set; }
 
 		public bool HideOnClose { get; set; }
 
@@ -221,6 +232,7 @@ namespace WeifenLuo.WinFormsUI.Docking
 		{
 			base.OnTextChanged(e);
 			if (tabText == null && Parent is TabPage) Parent.Text = Text;
+			if (floatWindow != null) floatWindow.Text = Text;
 		}
 
 		public DockState DockState
@@ -237,6 +249,12 @@ namespace WeifenLuo.WinFormsUI.Docking
 		internal void SetState(DockState state, DockPane beside, double proportion)
 		{
 			if (DockPanel == null) return;
+			if (floatWindow != null && state != DockState.Float)
+			{
+				floatWindow.Controls.Remove(this);
+				floatWindow.Dispose();
+				floatWindow = null;
+			}
 			if (state == DockState.Hidden || state == DockState.Unknown)
 			{
 				DockPanel.Remove(this);
@@ -245,17 +263,24 @@ namespace WeifenLuo.WinFormsUI.Docking
 			else if (state == DockState.Float)
 			{
 				DockPanel.Remove(this);
-				if (TopLevel == false)
+				if (floatWindow == null)
 				{
-					Parent = null;
-					TopLevel = true;
-					FormBorderStyle = FormBorderStyle.SizableToolWindow;
+					floatWindow = new Form { Text = Text, Icon = Icon, FormBorderStyle = FormBorderStyle.SizableToolWindow, ClientSize = Size };
+					floatWindow.FormClosing += (s, e) => { if (e.CloseReason == CloseReason.UserClosing) { e.Cancel = true; Close(); } };
+					Dock = DockStyle.Fill;
+					floatWindow.Controls.Add(this);
 				}
-				Show(DockPanel.FindForm());
+				Visible = true;
+				floatWindow.Show(DockPanel.FindForm());
 			}
 			else
 			{
 				DockPanel.Place(this, state, beside, proportion);
+			}
+			if (!shown && Visible)
+			{
+				shown = true;
+				if (Shown != null) Shown(this, EventArgs.Empty);
 			}
 			if (dockState != state)
 			{
@@ -283,11 +308,12 @@ namespace WeifenLuo.WinFormsUI.Docking
 			return (DockPanel)c;
 		}
 
-		public new void Activate()
+		public void Activate()
 		{
 			var page = Parent as TabPage;
 			if (page != null) ((TabControl)page.Parent).SelectedTab = page;
-			else if (TopLevel) base.Activate();
+			else if (floatWindow != null) floatWindow.Activate();
+			Focus();
 		}
 
 		public new void Hide()
@@ -295,20 +321,23 @@ namespace WeifenLuo.WinFormsUI.Docking
 			DockState = DockState.Hidden;
 		}
 
-		protected override void OnFormClosing(FormClosingEventArgs e)
+		/// <summary>
+		/// Closes the window: with HideOnClose it is only hidden, else it leaves the panel and is
+		/// disposed. A FormClosing handler may cancel.
+		/// </summary>
+		public void Close()
 		{
-			base.OnFormClosing(e);
-			if (!e.Cancel && HideOnClose && e.CloseReason == CloseReason.UserClosing)
+			var e = new FormClosingEventArgs(CloseReason.UserClosing, false);
+			if (FormClosing != null) FormClosing(this, e);
+			if (e.Cancel) return;
+			if (HideOnClose)
 			{
-				e.Cancel = true;
 				Hide();
+				return;
 			}
-		}
-
-		protected override void OnFormClosed(FormClosedEventArgs e)
-		{
 			if (DockPanel != null) DockPanel.Remove(this);
-			base.OnFormClosed(e);
+			if (Closed != null) Closed(this, EventArgs.Empty);
+			Dispose();
 		}
 	}
 }

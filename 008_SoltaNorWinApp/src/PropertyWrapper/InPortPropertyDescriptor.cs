@@ -69,7 +69,7 @@ namespace SoltaNor.WinApp.PropertyWrapper
 			switch (t.State) {
 				case TokenState.Invalid: return Resources.Invalid;
 				case TokenState.NotSet: return Resources.NotSet;
-				case TokenState.Set: return t.Value;
+				case TokenState.Valid: return t.Value;
 				default: return null;
 			}
 		}

@@ -287,7 +287,7 @@ namespace SoltaNor.WinApp.Tools
             PinWrapper n = GetTypedTag<PinWrapper>(sender);
             if (n != null)
             {
-                n.pin.PositionMode = PinPositionMode.BindToInputPort;
+                n.pin.PositionMode = PinPositionMode.INPORT;
                 n.doc.Editor.Painter.Paint(true);
             }
         }
@@ -297,7 +297,7 @@ namespace SoltaNor.WinApp.Tools
             PinWrapper n = GetTypedTag<PinWrapper>(sender);
             if (n != null)
             {
-                n.pin.PositionMode = PinPositionMode.BindToOutputPort;
+                n.pin.PositionMode = PinPositionMode.OUTPORT;
                 n.doc.Editor.Painter.Paint(true);
             }
         }
@@ -307,7 +307,7 @@ namespace SoltaNor.WinApp.Tools
             PinWrapper n = GetTypedTag<PinWrapper>(sender);
             if (n != null)
             {
-                n.pin.PositionMode = PinPositionMode.Absolute;
+                n.pin.PositionMode = PinPositionMode.ABSOLUTE;
                 n.doc.Editor.Painter.Paint(true);
             }
         }

@@ -249,9 +249,9 @@ namespace SoltaNor.WinApp.Tools
         {
             ContextMenuStrip cms = new ContextMenuStrip();
             // Lists only the binding modes the pin is not in already.
-            if (pin.PositionMode != PinPositionMode.BindToInputPort) cms.Items.Add(CreateTSB(new Actions.PinWrapper(doc, pin), Resources.PinMenu_BindToInPort, null, Actions.Handler_PinBindToInPort));
-            if (pin.PositionMode != PinPositionMode.BindToOutputPort) cms.Items.Add(CreateTSB(new Actions.PinWrapper(doc, pin), Resources.PinMenu_BindToOutPort, null, Actions.Handler_PinBindToOutPort));
-            if (pin.PositionMode != PinPositionMode.Absolute) cms.Items.Add(CreateTSB(new Actions.PinWrapper(doc, pin), Resources.PinMenu_Unbind, null, Actions.Handler_PinUnbind));
+            if (pin.PositionMode != PinPositionMode.INPORT) cms.Items.Add(CreateTSB(new Actions.PinWrapper(doc, pin), Resources.PinMenu_BindToInPort, null, Actions.Handler_PinBindToInPort));
+            if (pin.PositionMode != PinPositionMode.OUTPORT) cms.Items.Add(CreateTSB(new Actions.PinWrapper(doc, pin), Resources.PinMenu_BindToOutPort, null, Actions.Handler_PinBindToOutPort));
+            if (pin.PositionMode != PinPositionMode.ABSOLUTE) cms.Items.Add(CreateTSB(new Actions.PinWrapper(doc, pin), Resources.PinMenu_Unbind, null, Actions.Handler_PinUnbind));
             cms.Items.Add(new ToolStripSeparator());
             cms.Items.Add(CreateTSB(new Actions.PinWrapper(doc, pin), Resources.PinMenu_Delete, Resources.img_Delete, Actions.Handler_PinDelete));
             return cms;
