@@ -35,7 +35,7 @@ namespace SoltaNor.Lib.Imaging
       
       // The user may change the synchronization mode; minimal-token mode is the starting value.
       IsSynchronizationModeChangeable = true;
-      SynchronizationMode = SynchronizationMode.UseMinimalToken;
+      SynchronizationMode = SynchronizationMode.No;
     }
 
     /// <summary>
@@ -67,9 +67,9 @@ namespace SoltaNor.Lib.Imaging
       nVis.ShowName = false;
 
       for (int i = 0; i < colorIPs.Length; i++)
-        colorIPs[i].AttachExtension (new PortVisualization (PortOrientation.Left, i));
+        colorIPs[i].AttachExtension (new PortVisualization (PortOrientation.LEFT, i));
 
-      argbOP.AttachExtension (new PortVisualization (PortOrientation.Right, 0));
+      argbOP.AttachExtension (new PortVisualization (PortOrientation.RIGHT, 0));
     }
     #endregion 
     #region WORK

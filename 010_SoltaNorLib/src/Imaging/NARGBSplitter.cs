@@ -40,7 +40,7 @@ namespace SoltaNor.Lib.Imaging {
 
 			//Output-Spacing in Pixel angeben
 			for (int i = 0; i < colorOPs.Length; i++) {
-				colorOPs[i].AttachExtension(new PortVisualization(PortOrientation.South, i));
+				colorOPs[i].AttachExtension(new PortVisualization(PortOrientation.BOTTOM, i));
 			}
 		}
 

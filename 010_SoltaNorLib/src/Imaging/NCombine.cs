@@ -72,7 +72,7 @@ namespace SoltaNor.Lib.Imaging
             // only the starting mode, since IsSynchronizationModeChangeable lets the user switch
             // it.
             RegisterStreamInPorts(src1IP, src2IP);
-            SynchronizationMode = SynchronizationMode.Pairwise;
+            SynchronizationMode = SynchronizationMode.IndexGroup;
         }
 
         /// <summary>
@@ -99,7 +99,7 @@ namespace SoltaNor.Lib.Imaging
 
             nVis.UseCaptionWidth = true;
 
-            methodIP.AttachExtension(new PortVisualization(PortOrientation.Left, 0));
+            methodIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 0));
         }
 
         /// <summary>
@@ -129,7 +129,7 @@ namespace SoltaNor.Lib.Imaging
             }
 
             TokenState tsResult = ts.MinTokenState;
-            if (tsResult == TokenState.None) // Nur Ergebnis liefern falls alle Eingänge != TokenState.None
+            if (tsResult == TokenState.NotSet) // Nur Ergebnis liefern falls alle Eingänge != TokenState.NotSet
             {
                 resOP.UpdateTokenNotSet(ts.StreamOfSet, ts.IndexOfSet);
                 return;

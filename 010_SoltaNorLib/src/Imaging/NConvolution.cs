@@ -8,7 +8,6 @@ using SoltaNor.Ext.Visual;
 using SoltaNor.Types.Base;
 using SoltaNor.Types.Imaging;
 
-using SoltaNor.Lib.Imaging.Communication;
 
 namespace SoltaNor.Lib.Imaging
 {
@@ -51,7 +50,7 @@ namespace SoltaNor.Lib.Imaging
 
         protected override void InitVisualization(NodeVisualization nVis)
         {
-            kernelIP.AttachExtension(new PortVisualization(PortOrientation.Left, 0));
+            kernelIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 0));
         }
 
         /// <summary>

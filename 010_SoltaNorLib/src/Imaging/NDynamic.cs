@@ -94,14 +94,14 @@ namespace SoltaNor.Lib.Imaging
         {
             base.OnInitPortDefaults();
 
-            autoMinIP.UpdateToken(new Token(AUTO_MIN_DEF, TokenState.Per100));
-            autoMaxIP.UpdateToken(new Token(AUTO_MAX_DEF, TokenState.Per100));
+            autoMinIP.UpdateToken(new Token(AUTO_MIN_DEF, TokenState.Valid));
+            autoMaxIP.UpdateToken(new Token(AUTO_MAX_DEF, TokenState.Valid));
 
-            inMinIP.UpdateToken(new Token(IN_MIN_DEF, TokenState.Per100));
-            inMaxIP.UpdateToken(new Token(IN_MAX_DEF, TokenState.Per100));
+            inMinIP.UpdateToken(new Token(IN_MIN_DEF, TokenState.Valid));
+            inMaxIP.UpdateToken(new Token(IN_MAX_DEF, TokenState.Valid));
 
-            outMinIP.UpdateToken(new Token(OUT_MIN_DEF, TokenState.Per100));
-            outMaxIP.UpdateToken(new Token(OUT_MAX_DEF, TokenState.Per100));
+            outMinIP.UpdateToken(new Token(OUT_MIN_DEF, TokenState.Valid));
+            outMaxIP.UpdateToken(new Token(OUT_MAX_DEF, TokenState.Valid));
         }
 
         /// <summary>
@@ -114,14 +114,14 @@ namespace SoltaNor.Lib.Imaging
         /// </param>
         protected override void InitVisualization(NodeVisualization nVis)
         {
-            autoMinIP.AttachExtension(new PortVisualization(PortOrientation.Left, 1));
-            autoMaxIP.AttachExtension(new PortVisualization(PortOrientation.Left, 2));
+            autoMinIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 1));
+            autoMaxIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 2));
 
-            inMinIP.AttachExtension(new PortVisualization(PortOrientation.Left, 3));
-            inMaxIP.AttachExtension(new PortVisualization(PortOrientation.Left, 4));
+            inMinIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 3));
+            inMaxIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 4));
 
-            outMinIP.AttachExtension(new PortVisualization(PortOrientation.Left, 5));
-            outMaxIP.AttachExtension(new PortVisualization(PortOrientation.Left, 6));
+            outMinIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 5));
+            outMaxIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 6));
         }
 
         void GrabInput(TokenSet ts)

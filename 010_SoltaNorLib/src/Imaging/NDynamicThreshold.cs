@@ -83,9 +83,9 @@ namespace SoltaNor.Lib.Imaging {
             }
 
             protected override void InitVisualization(NodeVisualization nVis) {
-                radiusIP.AttachExtension(new PortVisualization(PortOrientation.Bottom, 1));
-                rIP.AttachExtension(new PortVisualization(PortOrientation.Bottom, 2));
-                medIP.AttachExtension(new PortVisualization(PortOrientation.Bottom, 3));
+                radiusIP.AttachExtension(new PortVisualization(PortOrientation.BOTTOM, 1));
+                rIP.AttachExtension(new PortVisualization(PortOrientation.BOTTOM, 2));
+                medIP.AttachExtension(new PortVisualization(PortOrientation.BOTTOM, 3));
             }
 
             public override void Work(TokenSet ts) {

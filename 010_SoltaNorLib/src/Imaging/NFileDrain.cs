@@ -88,11 +88,11 @@ namespace SoltaNor.Lib.Imaging
         /// </param>
         protected override void InitVisualization(NodeVisualization nVis)
         {
-            fileIP.AttachExtension(new PortVisualization(PortOrientation.Left, 1));
-            typIP.AttachExtension(new PortVisualization(PortOrientation.Left, 2));
-            qualityIP.AttachExtension(new PortVisualization(PortOrientation.Left, 3));
+            fileIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 1));
+            typIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 2));
+            qualityIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 3));
 
-            imageIP.AttachExtension(new PortVisualization(PortOrientation.Right, 1));
+            imageIP.AttachExtension(new PortVisualization(PortOrientation.RIGHT, 1));
         }
 
         #region ImageSnd
@@ -108,7 +108,7 @@ namespace SoltaNor.Lib.Imaging
             // path received even when nothing was saved.
             file = ts[fileIP].GetValue(default(FileInfo));
 
-            if (tsResult != TokenState.None)
+            if (tsResult != TokenState.NotSet)
             {
                 FileTyp typ = ts[typIP].GetValue(FileTyp.PNG);
                 int quality = ts[qualityIP].GetValue(QUALITY);
@@ -133,9 +133,9 @@ namespace SoltaNor.Lib.Imaging
                             // JPEG.
                             img.Save(file.FullName, info, encParams);
                             // Returning here keeps the false token below from following a success.
-                            // Success reports true with Per100. Every failure reports false with
-                            // Per10: no input state, no file, no image, no codec, or an exception.
-                            finishedIP.UpdateToken(true, TokenState.Per100, ts.StreamOfSet, ts.IndexOfSet);
+                            // Success reports true with Valid. Every failure reports false with
+                            // Invalid: no input state, no file, no image, no codec, or an exception.
+                            finishedIP.UpdateToken(true, TokenState.Valid, ts.StreamOfSet, ts.IndexOfSet);
                             return;
                         }
                         catch (System.Exception ex)
@@ -153,7 +153,7 @@ namespace SoltaNor.Lib.Imaging
                 }
             }
 
-            finishedIP.UpdateToken(false, TokenState.Per10, ts.StreamOfSet, ts.IndexOfSet);
+            finishedIP.UpdateToken(false, TokenState.Invalid, ts.StreamOfSet, ts.IndexOfSet);
         }
 
         static Bitmap GetBitmapFromImage(ARGBImage argb, RGBImage rgb, Matrix<byte> gray)

@@ -52,12 +52,12 @@ namespace SoltaNor.Lib.Imaging {
 			nVis.ClientHeight = CLIENT_SIZE;
 
 			//Output-Spacing in Pixel angeben
-			fileIP.AttachExtension(new PortVisualization(PortOrientation.West, 0));
-			argbOP.AttachExtension(new PortVisualization(PortOrientation.South, 0));
-			rgbOP.AttachExtension(new PortVisualization(PortOrientation.South, 1));
-			gOP.AttachExtension(new PortVisualization(PortOrientation.South, 2));
-			widthOP.AttachExtension(new PortVisualization(PortOrientation.North, 0));
-			heightOP.AttachExtension(new PortVisualization(PortOrientation.North, 1));
+			fileIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 0));
+			argbOP.AttachExtension(new PortVisualization(PortOrientation.BOTTOM, 0));
+			rgbOP.AttachExtension(new PortVisualization(PortOrientation.BOTTOM, 1));
+			gOP.AttachExtension(new PortVisualization(PortOrientation.BOTTOM, 2));
+			widthOP.AttachExtension(new PortVisualization(PortOrientation.TOP, 0));
+			heightOP.AttachExtension(new PortVisualization(PortOrientation.TOP, 1));
 		}
 
 		public override void Work(TokenSet ts) {

@@ -55,7 +55,7 @@ namespace SoltaNor.Lib.Imaging
             nVis.ClientHeight = 64;
 
             // Output rechts neben dem Knoten anzeigen
-            transOP.AttachExtension(new PortVisualization(PortOrientation.Right, 0));
+            transOP.AttachExtension(new PortVisualization(PortOrientation.RIGHT, 0));
         }
 
         protected override void InitControlPanel(NodeControlPanelExtension ctrlPanelExt)

@@ -4,7 +4,6 @@ using SoltaNor.Ext.Visual;
 using SoltaNor.Persistence;
 using SoltaNor.Types.Base;
 
-using SoltaNor.Lib.Imaging.Communication;
 
 namespace SoltaNor.Lib.Imaging
 {
@@ -58,7 +57,7 @@ namespace SoltaNor.Lib.Imaging
 
         protected override void InitVisualization(NodeVisualization nVis)
         {
-            threshIP.AttachExtension(new PortVisualization(PortOrientation.Left, 0));
+            threshIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 0));
         }
 
         public override void Work(TokenSet ts)

@@ -38,7 +38,7 @@ namespace SoltaNor.Lib.Imaging
       colorIPs[3] = new InPort(this, "B", typeof (Matrix<byte>));
       argbOP = new OutPort(this, "ARGB", typeof (ARGBImage));
       IsSynchronizationModeChangeable = true;
-      SynchronizationMode = SynchronizationMode.LaxSynonims;
+      SynchronizationMode = SynchronizationMode.No;
       }
 
     protected override void InitVisualization(NodeVisualization nVis)
@@ -48,9 +48,9 @@ namespace SoltaNor.Lib.Imaging
       nVis.ShowName = false;
       for (int i = 0; i < colorIPs.Length; i++)
         {
-        colorIPs[i].AttachExtension(new PortVisualization(PortOrientation.Left, i));
+        colorIPs[i].AttachExtension(new PortVisualization(PortOrientation.LEFT, i));
         }
-      argbOP.AttachExtension(new PortVisualization(PortOrientation.Right, 0));
+      argbOP.AttachExtension(new PortVisualization(PortOrientation.RIGHT, 0));
       }
 
     /// <summary>

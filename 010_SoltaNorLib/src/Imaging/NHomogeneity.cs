@@ -55,8 +55,8 @@ namespace SoltaNor.Lib.Imaging
 
         protected override void InitVisualization(NodeVisualization nVis)
         {
-            radiusIP.AttachExtension(new PortVisualization(PortOrientation.Left, 1));
-            binaryIP.AttachExtension(new PortVisualization(PortOrientation.Left, 2));
+            radiusIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 1));
+            binaryIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 2));
         }
 
         /// <summary>

@@ -49,7 +49,7 @@ namespace SoltaNor.Lib.Imaging {
         #region ---- INode interface ----
             
             protected override void InitVisualization(NodeVisualization nVis) {
-                rectIP.AttachExtension(new PortVisualization(PortOrientation.Top,0));
+                rectIP.AttachExtension(new PortVisualization(PortOrientation.TOP,0));
             }
 
             public override void Work(TokenSet ts) {

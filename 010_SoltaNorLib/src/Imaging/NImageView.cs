@@ -10,15 +10,12 @@ using SoltaNor.Model;
 using SoltaNor.Persistence;
 
 using SoltaNor.Ext.Visual;
-using SoltaNor.Ext.Visual.Support;
 
 using SoltaNor.Types.Base;
 using SoltaNor.Types.Imaging;
 
-using SoltaNor.Lib.Imaging.Communication;
 
 using BasePictureBox = System.Windows.Forms.PictureBox;
-using NetworkView = SoltaNor.Ext.Visual.Support.PictureBox;
 using ResultView = de.torriren.controls.ZoomPictureBox;
 
 namespace SoltaNor.Lib.Imaging
@@ -89,7 +86,7 @@ namespace SoltaNor.Lib.Imaging
             RegisterStreamInPorts(inP);
 
             IsSynchronizationModeChangeable = true;
-            SynchronizationMode = SynchronizationMode.StreamOfSet;
+            SynchronizationMode = SynchronizationMode.IndexGroup;
         }
 
         public override void OnInitPortDefaults()
@@ -106,14 +103,14 @@ namespace SoltaNor.Lib.Imaging
             nVis.UseCaptionWidth = true;
 
             captionIP.AttachExtension(
-                new PortVisualization(PortOrientation.Left, 0));
+                new PortVisualization(PortOrientation.LEFT, 0));
 
             selRectOP.AttachExtension(
-                new PortVisualization(PortOrientation.Right, 0));
+                new PortVisualization(PortOrientation.RIGHT, 0));
             selP1OP.AttachExtension(
-                new PortVisualization(PortOrientation.Right, 1));
+                new PortVisualization(PortOrientation.RIGHT, 1));
             selP2OP.AttachExtension(
-                new PortVisualization(PortOrientation.Right, 2));
+                new PortVisualization(PortOrientation.RIGHT, 2));
         }
 
         /// <summary>
@@ -158,7 +155,7 @@ namespace SoltaNor.Lib.Imaging
         private void NotifySelectionChanged(object sender, EventArgs e)
         {
             selState = view.SelectionState;
-            if (selState != ResultView.SelectionStates.NoSellection)
+            if (selState != ResultView.SelectionStates.None)
             {
                 selP1 = view.SelectionPoint1;
                 selP2 = view.SelectionPoint2;
@@ -182,7 +179,7 @@ namespace SoltaNor.Lib.Imaging
         public override void Work(TokenSet ts)
         {
             Token captionToken = ts[captionIP];
-            if (captionToken.State == TokenState.Set)
+            if (captionToken.State == TokenState.Valid)
             {
                 caption = captionToken.GetValue<string>(defCaption);
                 // viewPort stays null until the view has been used, so only the stored caption
@@ -241,7 +238,7 @@ namespace SoltaNor.Lib.Imaging
         {
             if (newSelection)
             {
-                if (selState != ResultView.SelectionStates.NoSellection)
+                if (selState != ResultView.SelectionStates.None)
                 {
                     selP1OP.UpdateToken(new Token(selP1));
                     selP2OP.UpdateToken(new Token(selP2));
@@ -274,7 +271,7 @@ namespace SoltaNor.Lib.Imaging
             base.OnStore(pw);
             pw.WriteProperty("caption", caption);
             pw.WritePropertyEnum("selectionState", selState);
-            if (selState != ResultView.SelectionStates.NoSellection)
+            if (selState != ResultView.SelectionStates.None)
             {
                 pw.WriteProperty("selection_p1_x", selP1.X);
                 pw.WriteProperty("selection_p1_y", selP1.Y);
@@ -296,8 +293,8 @@ namespace SoltaNor.Lib.Imaging
             base.OnRestore(pr);
             caption = pr.ReadPropertyAsString("caption", defCaption);
             captionIP.UpdateToken(new Token(caption));
-            selState = pr.ReadPropertyAsEnum("selectionState", ResultView.SelectionStates.NoSellection);
-            if (selState != ResultView.SelectionStates.NoSellection)
+            selState = pr.ReadPropertyAsEnum("selectionState", ResultView.SelectionStates.None);
+            if (selState != ResultView.SelectionStates.None)
             {
                 selP1 = new Point(
                       pr.ReadPropertyAsInt32("selection_p1_x", 0),

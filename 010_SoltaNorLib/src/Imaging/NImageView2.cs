@@ -94,7 +94,7 @@ namespace SoltaNor.Lib.Imaging
 			// asynchron angefordert wird
 			IsSynchronizationModeChangeable = true;
 			// Dieser Knoten wird asynchron repainted
-			SynchronizationMode = SynchronizationMode.Async;
+			SynchronizationMode = SynchronizationMode.No;
 		}
 
 		/// <summary>
@@ -120,17 +120,17 @@ namespace SoltaNor.Lib.Imaging
 			nVis.UseCaptionWidth = true;
 
 			// Caption Port
-			captionIP.AttachExtension(new PortVisualization(PortOrientation.North, 0));
+			captionIP.AttachExtension(new PortVisualization(PortOrientation.TOP, 0));
 
 			// Selektion 1
-			sel1RectOP.AttachExtension(new PortVisualization(PortOrientation.South,1));
-			sel1P1OP.AttachExtension(new PortVisualization(PortOrientation.South,2));
-			sel1P2OP.AttachExtension(new PortVisualization(PortOrientation.South,3));
+			sel1RectOP.AttachExtension(new PortVisualization(PortOrientation.BOTTOM,1));
+			sel1P1OP.AttachExtension(new PortVisualization(PortOrientation.BOTTOM,2));
+			sel1P2OP.AttachExtension(new PortVisualization(PortOrientation.BOTTOM,3));
 
 			// Selektion 2
-			sel2RectOP.AttachExtension(new PortVisualization(PortOrientation.South, 11));
-			sel2P1OP.AttachExtension(new PortVisualization(PortOrientation.South, 12));
-			sel2P2OP.AttachExtension(new PortVisualization(PortOrientation.South, 13));
+			sel2RectOP.AttachExtension(new PortVisualization(PortOrientation.BOTTOM, 11));
+			sel2P1OP.AttachExtension(new PortVisualization(PortOrientation.BOTTOM, 12));
+			sel2P2OP.AttachExtension(new PortVisualization(PortOrientation.BOTTOM, 13));
 		}
 
 		/// <summary>
@@ -300,7 +300,7 @@ namespace SoltaNor.Lib.Imaging
 			// Only a set caption token changes the caption; the default caption is the fallback
 			// value.
 			Token capTok = ts[captionIP];
-			if (capTok.State == TokenState.Set)
+			if (capTok.State == TokenState.Valid)
 			{
 				caption = capTok.GetValue(defCaption);
 				if (viewPort!=null)

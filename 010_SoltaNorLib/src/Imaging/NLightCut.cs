@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using SoltaNor.Core;
 using SoltaNor.Ext.Visual;
-using SoltaNor.Lib.UI;
 using SoltaNor.Types.Base;
 using VectorByte = SoltaNor.Types.Base.Vector<byte>;
 
@@ -139,10 +138,10 @@ namespace SoltaNor.Lib.Imaging
     /// <param name="nVis">The <see cref="NodeVisualization"/> of the current node.</param>
     protected override void InitVisualization (NodeVisualization nVis)
     {
-      srcIP.AttachExtension (new PortVisualization (PortOrientation.Left, 1));
-      p1IP.AttachExtension (new PortVisualization (PortOrientation.Top, 1));
-      p2IP.AttachExtension (new PortVisualization (PortOrientation.Top, 2));
-      cutOP.AttachExtension (new PortVisualization (PortOrientation.Right, 1));
+      srcIP.AttachExtension (new PortVisualization (PortOrientation.LEFT, 1));
+      p1IP.AttachExtension (new PortVisualization (PortOrientation.TOP, 1));
+      p2IP.AttachExtension (new PortVisualization (PortOrientation.TOP, 2));
+      cutOP.AttachExtension (new PortVisualization (PortOrientation.RIGHT, 1));
     }
     #endregion
     #region WORK

@@ -35,7 +35,7 @@ namespace SoltaNor.Lib.Imaging
         }
       protected override void InitVisualization(NodeVisualization nVis)
         {
-        transIP.AttachExtension(new PortVisualization(PortOrientation.Top, 0));
+        transIP.AttachExtension(new PortVisualization(PortOrientation.TOP, 0));
         }
       public override void Work(TokenSet ts)
         {

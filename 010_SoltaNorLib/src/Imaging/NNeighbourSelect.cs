@@ -70,8 +70,8 @@ namespace SoltaNor.Lib.Imaging {
             }
 
             protected override void InitVisualization(NodeVisualization nVis) {
-                methodIP.AttachExtension(new PortVisualization(PortOrientation.Bottom, 1));
-                radiusIP.AttachExtension(new PortVisualization(PortOrientation.Bottom, 2));
+                methodIP.AttachExtension(new PortVisualization(PortOrientation.BOTTOM, 1));
+                radiusIP.AttachExtension(new PortVisualization(PortOrientation.BOTTOM, 2));
             }
 
             public override void Work(TokenSet ts) {

@@ -47,7 +47,7 @@ namespace SoltaNor.Lib.Imaging
 
 			for (int n = 0; n < colorOPs.Length; n++)
 			{
-				colorOPs[n].AttachExtension(new PortVisualization(PortOrientation.South, n));
+				colorOPs[n].AttachExtension(new PortVisualization(PortOrientation.BOTTOM, n));
 			}
 		}
 

@@ -100,9 +100,9 @@ namespace SoltaNor.Lib.Imaging {
             }
             
             protected override void InitVisualization(NodeVisualization nVis) {
-                xRasterIP.AttachExtension(new PortVisualization(PortOrientation.Bottom,1));
-                yRasterIP.AttachExtension(new PortVisualization(PortOrientation.Bottom, 2));
-                smoothIP.AttachExtension(new PortVisualization(PortOrientation.Bottom, 3));
+                xRasterIP.AttachExtension(new PortVisualization(PortOrientation.BOTTOM,1));
+                yRasterIP.AttachExtension(new PortVisualization(PortOrientation.BOTTOM, 2));
+                smoothIP.AttachExtension(new PortVisualization(PortOrientation.BOTTOM, 3));
             }
 
             public override void Work(TokenSet ts) {

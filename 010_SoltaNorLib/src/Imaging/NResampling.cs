@@ -75,9 +75,9 @@ namespace SoltaNor.Lib.Imaging
 
         protected override void InitVisualization(NodeVisualization nVis)
         {
-            widthIP.AttachExtension(new PortVisualization(PortOrientation.Left, 0));
-            heightIP.AttachExtension(new PortVisualization(PortOrientation.Left, 1));
-            methodIP.AttachExtension(new PortVisualization(PortOrientation.Left, 2));
+            widthIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 0));
+            heightIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 1));
+            methodIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 2));
         }
 
         public override void Work(TokenSet ts)

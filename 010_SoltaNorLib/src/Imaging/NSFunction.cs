@@ -55,11 +55,11 @@ namespace SoltaNor.Lib.Imaging
       public override void OnInitPortDefaults()
         {
         base.OnInitPortDefaults();
-        inMinIP.UpdateToken(new Token(IN_MIN_DEF, TokenState.Computed));
-        inMaxIP.UpdateToken(new Token(IN_MAX_DEF, TokenState.Computed));
-        outMinIP.UpdateToken(new Token(OUT_MIN_DEF, TokenState.Computed));
-        outMaxIP.UpdateToken(new Token(OUT_MAX_DEF, TokenState.Computed));
-        typIP.UpdateToken(new Token(TYP_DEF, TokenState.Computed));
+        inMinIP.UpdateToken(new Token(IN_MIN_DEF, TokenState.Valid));
+        inMaxIP.UpdateToken(new Token(IN_MAX_DEF, TokenState.Valid));
+        outMinIP.UpdateToken(new Token(OUT_MIN_DEF, TokenState.Valid));
+        outMaxIP.UpdateToken(new Token(OUT_MAX_DEF, TokenState.Valid));
+        typIP.UpdateToken(new Token(TYP_DEF, TokenState.Valid));
         }
 
 
@@ -67,12 +67,12 @@ namespace SoltaNor.Lib.Imaging
         {
         nVis.ClientWidth = 64;
         nVis.ClientHeight = 64;
-        inMinIP.AttachExtension(new PortVisualization(PortOrientation.Top, 0));
-        inMaxIP.AttachExtension(new PortVisualization(PortOrientation.Top, 1));
-        typIP.AttachExtension(new PortVisualization(PortOrientation.Top, 2));
-        outMinIP.AttachExtension(new PortVisualization(PortOrientation.Top, 3));
-        outMaxIP.AttachExtension(new PortVisualization(PortOrientation.Top, 4));
-        transOP.AttachExtension(new PortVisualization(PortOrientation.Bottom, 0));
+        inMinIP.AttachExtension(new PortVisualization(PortOrientation.TOP, 0));
+        inMaxIP.AttachExtension(new PortVisualization(PortOrientation.TOP, 1));
+        typIP.AttachExtension(new PortVisualization(PortOrientation.TOP, 2));
+        outMinIP.AttachExtension(new PortVisualization(PortOrientation.TOP, 3));
+        outMaxIP.AttachExtension(new PortVisualization(PortOrientation.TOP, 4));
+        transOP.AttachExtension(new PortVisualization(PortOrientation.BOTTOM, 0));
         }
 
       public override void Work(TokenSet ts)

@@ -72,16 +72,16 @@ namespace SoltaNor.Lib.Imaging {
 		/// </summary>
 		protected override void InitVisualization(NodeVisualization nVis) {
 			//Output-Spacing in Pixel angeben
-			countOP.AttachExtension(new PortVisualization(PortOrientation.North, 0));
-			minOP.AttachExtension(new PortVisualization(PortOrientation.North, 1));
-			maxOP.AttachExtension(new PortVisualization(PortOrientation.North, 2));
-			spanneOP.AttachExtension(new PortVisualization(PortOrientation.North, 3));
-			meanOP.AttachExtension(new PortVisualization(PortOrientation.North, 4));
-			modiOP.AttachExtension(new PortVisualization(PortOrientation.North, 5));
-			stdAbwOP.AttachExtension(new PortVisualization(PortOrientation.North, 6));
-			m3OP.AttachExtension(new PortVisualization(PortOrientation.North, 7));
-			m4OP.AttachExtension(new PortVisualization(PortOrientation.North, 8));
-			entropieOP.AttachExtension(new PortVisualization(PortOrientation.North, 9));
+			countOP.AttachExtension(new PortVisualization(PortOrientation.TOP, 0));
+			minOP.AttachExtension(new PortVisualization(PortOrientation.TOP, 1));
+			maxOP.AttachExtension(new PortVisualization(PortOrientation.TOP, 2));
+			spanneOP.AttachExtension(new PortVisualization(PortOrientation.TOP, 3));
+			meanOP.AttachExtension(new PortVisualization(PortOrientation.TOP, 4));
+			modiOP.AttachExtension(new PortVisualization(PortOrientation.TOP, 5));
+			stdAbwOP.AttachExtension(new PortVisualization(PortOrientation.TOP, 6));
+			m3OP.AttachExtension(new PortVisualization(PortOrientation.TOP, 7));
+			m4OP.AttachExtension(new PortVisualization(PortOrientation.TOP, 8));
+			entropieOP.AttachExtension(new PortVisualization(PortOrientation.TOP, 9));
 		}
 
 		public override void Work(TokenSet ts) {

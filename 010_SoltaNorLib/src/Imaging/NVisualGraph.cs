@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using SoltaNor.Core;
 using SoltaNor.Ext.Visual;
-using SoltaNor.Lib.UI;
 using SoltaNor.Types.Base;
 using SoltaNor.Persistence;
 using SoltaNor.Types.Imaging;
@@ -113,10 +112,10 @@ namespace SoltaNor.Lib.Imaging
       nVis.ClientHeight = 40;
       nVis.ShowName = false;
 
-      captionIP.AttachExtension (new PortVisualization (PortOrientation.Top, 1));
-      heightIP.AttachExtension (new PortVisualization (PortOrientation.Top, 2));
-      mminIP.AttachExtension (new PortVisualization (PortOrientation.Top, 3));
-      drawModeIP.AttachExtension (new PortVisualization (PortOrientation.Top, 4));
+      captionIP.AttachExtension (new PortVisualization (PortOrientation.TOP, 1));
+      heightIP.AttachExtension (new PortVisualization (PortOrientation.TOP, 2));
+      mminIP.AttachExtension (new PortVisualization (PortOrientation.TOP, 3));
+      drawModeIP.AttachExtension (new PortVisualization (PortOrientation.TOP, 4));
     }
     #endregion
 

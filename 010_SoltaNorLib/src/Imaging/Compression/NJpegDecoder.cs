@@ -38,8 +38,8 @@ namespace SoltaNor.Lib.Imaging.Compression
 
 		protected override void InitVisualization(NodeVisualization nVis)
 		{					
-			ipData.AttachExtension(new PortVisualization(PortOrientation.North));
-			opBmp.AttachExtension(new PortVisualization(PortOrientation.South));
+			ipData.AttachExtension(new PortVisualization(PortOrientation.TOP));
+			opBmp.AttachExtension(new PortVisualization(PortOrientation.BOTTOM));
 		}
 		
 		public override void Work(TokenSet ts)

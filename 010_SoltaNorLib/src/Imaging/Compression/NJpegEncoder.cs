@@ -53,9 +53,9 @@ namespace SoltaNor.Lib.Imaging.Compression
 
 		protected override void InitVisualization(NodeVisualization nVis)
 		{					
-			ipBmp.AttachExtension(new PortVisualization(PortOrientation.North));
-			ipQuality.AttachExtension(new PortVisualization(PortOrientation.West));
-			opData.AttachExtension(new PortVisualization(PortOrientation.South));
+			ipBmp.AttachExtension(new PortVisualization(PortOrientation.TOP));
+			ipQuality.AttachExtension(new PortVisualization(PortOrientation.LEFT));
+			opData.AttachExtension(new PortVisualization(PortOrientation.BOTTOM));
 		}
 		
 		public override void Work(TokenSet ts)

@@ -66,7 +66,7 @@ namespace SoltaNor.Lib.Imaging.Pattern
         {
             TokenState tokenState = ts.MinTokenState;
 
-            if (tokenState == TokenState.NOT_SET)
+            if (tokenState == TokenState.NotSet)
             {
                 this.bitmapOP.UpdateTokenNotSet();
                 return;

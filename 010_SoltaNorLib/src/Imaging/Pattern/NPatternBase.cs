@@ -64,8 +64,8 @@ namespace SoltaNor.Lib.Imaging.Pattern
 			nVis.ClientHeight = 64;
 			nVis.ClientWidth = 64;
 
-			widthIP.AttachExtension(new PortVisualization(PortOrientation.West, 1));
-			heightIP.AttachExtension(new PortVisualization(PortOrientation.West, 2));
+			widthIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 1));
+			heightIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 2));
 			preview = new Bitmap(64, 64, PixelFormat.Format8bppIndexed);
 		}
 

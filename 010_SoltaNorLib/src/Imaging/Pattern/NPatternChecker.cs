@@ -58,9 +58,9 @@ namespace SoltaNor.Lib.Imaging.Pattern
 		{
 			base.InitVisualization(nVis);
 
-			xnIP.AttachExtension(new PortVisualization(PortOrientation.West, 3));
-			ynIP.AttachExtension(new PortVisualization(PortOrientation.West, 4));
-			blurIP.AttachExtension(new PortVisualization(PortOrientation.West, 5));
+			xnIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 3));
+			ynIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 4));
+			blurIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 5));
 		}
 
 		#endregion

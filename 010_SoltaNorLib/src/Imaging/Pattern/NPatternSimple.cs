@@ -41,8 +41,8 @@ namespace SoltaNor.Lib.Imaging.Pattern
 		{
 			base.InitVisualization(nVis);
 
-			pTypIP.AttachExtension(new PortVisualization(PortOrientation.West, 3));
-			invertIP.AttachExtension(new PortVisualization(PortOrientation.West, 4));
+			pTypIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 3));
+			invertIP.AttachExtension(new PortVisualization(PortOrientation.LEFT, 4));
 		}
 
 		protected override void PatternWork(TokenSet ts, Matrix<byte> pattern)
