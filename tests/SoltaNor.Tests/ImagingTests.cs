@@ -1,0 +1,154 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using de.torriren.controls;
+using SoltaNor.Core;
+using SoltaNor.Ext.Visual;
+using SoltaNor.Lib.Imaging;
+using SoltaNor.Types.Base;
+using SoltaNor.Types.Imaging;
+using Xunit;
+
+namespace SoltaNor.Tests {
+	/// <summary>
+	/// The imaging nodes of bin/nodelibs/SoltaNor.Lib in graphs run as the editor runs them, on images
+	/// written to files made for each job and read by the library's own file source.
+	/// </summary>
+	public class ImagingTests : IDisposable {
+		readonly string dir = Path.Combine(Path.GetTempPath(), "sn-imaging-" + Guid.NewGuid().ToString("N"));
+		readonly MessageBus bus = new MessageBus("imaging");
+		readonly Runtime runtime;
+		readonly Graph graph = new Graph();
+
+		public ImagingTests() {
+			BinFolder.Init();
+			Directory.CreateDirectory(dir);
+			runtime = new Runtime(new DefaultConfiguration(BinFolder.Path, null), bus);
+			runtime.ThreadManager.UseMultiThreading = false;
+			runtime.NodeFactory.RegisterAllAvailableNodes(new string[0], new string[0], true, false);
+			graph.AttachExtension(new GraphVisualization(new PaintSettings()));
+			runtime.Children.Add(graph);
+		}
+
+		public void Dispose() {
+			runtime.Dispose();
+			bus.Dispose();
+			Directory.Delete(dir, true);
+		}
+
+		INode Add(string type) {
+			INode n = runtime.NodeFactory.LoadNode("SoltaNor.Lib." + type);
+			Assert.NotNull(n);
+			n.OnInitPortDefaults();
+			graph.Children.Add(n);
+			if (n.IsActivationRequired) n.Activate();
+			return n;
+		}
+
+		static void Connect(INode from, string outPort, INode to, string inPort) {
+			Assert.True(((OutPort)from[outPort]).TryConnect(to[inPort]), outPort + " -> " + inPort);
+		}
+
+		static void Set(INode n, string inPort, object value) {
+			((InPort)n[inPort]).UpdateToken(new Token(value));
+			n.Activate();
+		}
+
+		static T Out<T>(INode n, string outPort) {
+			Token t = ((Port)n[outPort]).ReadCopy;
+			Assert.Equal(TokenState.Valid, t.State);
+			return (T)t.Value;
+		}
+
+		/// <summary>A PNG of the given pixels (rows of ARGB values), read by a file source.</summary>
+		INode Source(params int[][] rows) {
+			string file = Path.Combine(dir, "in" + Guid.NewGuid().ToString("N") + ".png");
+			using (var bmp = new Bitmap(rows[0].Length, rows.Length)) {
+				for (int y = 0; y < rows.Length; y++)
+					for (int x = 0; x < rows[y].Length; x++) bmp.SetPixel(x, y, Color.FromArgb(rows[y][x]));
+				bmp.Save(file);
+			}
+			INode src = Add("Imaging.NFileSource");
+			Set(src, "file", new FileInfo(file));
+			return src;
+		}
+
+		/// <summary>A grey image (the file source's Gray output) of the given levels.</summary>
+		INode GraySource(params byte[][] rows) {
+			return Source(rows.Select(r => r.Select(v => unchecked((int)0xFF000000) | v << 8).ToArray()).ToArray());
+		}
+
+		static byte[][] Rows(Matrix<byte> m) {
+			return Enumerable.Range(0, m.Height).Select(y => Enumerable.Range(0, m.Width).Select(x => m[x, y]).ToArray()).ToArray();
+		}
+
+		static readonly int[] Colours = { unchecked((int)0xFFFF0000), unchecked((int)0xFF00FF00), unchecked((int)0xFF0000FF),
+			unchecked((int)0xFFFFFFFF), unchecked((int)0xFF808080), unchecked((int)0xFF000000) };
+
+		[Fact]
+		public void FileSourceReadsAPngAndFileDrainWritesIt() {
+			INode src = Source(Colours.Take(3).ToArray(), Colours.Skip(3).ToArray()), drain = Add("Imaging.NFileDrain");
+			Assert.Equal(3, Out<int>(src, "width"));
+			Assert.Equal(2, Out<int>(src, "height"));
+			Assert.Equal(new[] { new byte[] { 0, 255, 0 }, new byte[] { 255, 128, 0 } }, Rows(Out<Matrix<byte>>(src, "Gray")));
+
+			string file = Path.Combine(dir, "out.bmp");
+			Set(drain, "typ", NFileDrain.FileTyp.BMP);
+			Set(drain, "file", new FileInfo(file));
+			Connect(src, "ARGB", drain, "image");
+			src.Activate();
+			Assert.True(Out<bool>(drain, "finished"));
+			using (var bmp = new Bitmap(file))
+				for (int i = 0; i < 6; i++) Assert.Equal(Colours[i], bmp.GetPixel(i % 3, i / 3).ToArgb());
+		}
+
+		[Fact]
+		public void AFileThatDoesNotExistIsReported() {
+			string text = null;
+			bus.Message += m => { if (m.Id == 426) text = m.Text; };
+			bus.AtachToTraceSource(Node.NodeTraceSource);
+			SourceLevels level = Node.NodeTraceSource.Switch.Level;
+			Node.NodeTraceSource.Switch.Level = SourceLevels.Warning;
+			try {
+				INode src = Add("Imaging.NFileSource");
+				Set(src, "file", new FileInfo(Path.Combine(dir, "missing.png")));
+				Assert.Equal(TokenState.NotSet, ((Port)src["ARGB"]).ReadCopy.State);
+				for (int i = 0; i < 50 && text == null; i++) System.Threading.Thread.Sleep(100);
+				Assert.Contains("missing.png", text);
+			} finally {
+				Node.NodeTraceSource.Switch.Level = level;
+				bus.DetachFromTraceSource(Node.NodeTraceSource);
+			}
+		}
+
+		[Fact]
+		public void AColourImageSplitsIntoChannelsAndMergesBack() {
+			INode src = Source(new[] { 0x7F102030, unchecked((int)0xFFFFFFFF) }), split = Add("Imaging.NARGBSplitter"), merge = Add("Imaging.NARGBMerger");
+			Connect(src, "ARGB", split, "image");
+			foreach (string c in new[] { "A", "R", "G", "B" }) Connect(split, c, merge, c);
+			Assert.Equal(new[] { new byte[] { 0x10, 255 } }, Rows(Out<Matrix<byte>>(split, "R")));
+			Assert.Equal(new[] { new byte[] { 0x7F, 255 } }, Rows(Out<Matrix<byte>>(split, "A")));
+			var argb = Out<ARGBImage>(merge, "ARGB");
+			Assert.Equal(new[] { new byte[] { 0x30, 255 } }, Rows(argb.B));
+			Assert.Equal(new[] { new byte[] { 0x7F, 255 } }, Rows(argb.A));
+		}
+
+		[Fact]
+		public void RgbToHsbAndBackGivesTheImageBack() {
+			INode src = Source(Colours, new[] { unchecked((int)0xFF336699), unchecked((int)0xFFC08040), unchecked((int)0xFF20E0A0), 0, 0, 0 });
+			INode hsb = Add("Imaging.NRGB2HSB"), rgb = Add("Imaging.NHSB2RGB");
+			Connect(src, "ARGB", hsb, "rgb");
+			foreach (string c in new[] { "A", "H", "S", "B" }) Connect(hsb, c, rgb, c);
+			Assert.Equal(255, Out<Matrix<byte>>(hsb, "B")[0, 0]);
+			Assert.Equal(0, Out<Matrix<byte>>(hsb, "S")[4, 0]);
+			var original = Out<ARGBImage>(src, "ARGB");
+			var back = Out<ARGBImage>(rgb, "ARGB");
+			foreach (string c in new[] { "R", "G", "B" })
+				for (int y = 0; y < 2; y++)
+					for (int x = 0; x < 6; x++) Assert.InRange(back[c][x, y] - original[c][x, y], -3, 3);
+		}
+	}
+}
