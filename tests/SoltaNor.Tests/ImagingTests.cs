@@ -134,6 +134,12 @@ namespace SoltaNor.Tests {
 			var argb = Out<ARGBImage>(merge, "ARGB");
 			Assert.Equal(new[] { new byte[] { 0x30, 255 } }, Rows(argb.B));
 			Assert.Equal(new[] { new byte[] { 0x7F, 255 } }, Rows(argb.A));
+			// Channels left unconnected are optional: a missing alpha is opaque, a missing colour black.
+			INode redOnly = Add("Imaging.NARGBMerger");
+			Connect(split, "R", redOnly, "R");
+			var red = Out<ARGBImage>(redOnly, "ARGB");
+			Assert.Equal(new[] { new byte[] { 255, 255 } }, Rows(red.A));
+			Assert.Equal(new[] { new byte[] { 0, 0 } }, Rows(red.G));
 		}
 
 		[Fact]
@@ -149,6 +155,109 @@ namespace SoltaNor.Tests {
 			foreach (string c in new[] { "R", "G", "B" })
 				for (int y = 0; y < 2; y++)
 					for (int x = 0; x < 6; x++) Assert.InRange(back[c][x, y] - original[c][x, y], -3, 3);
+		}
+			[Fact]
+		public void ConvolutionWithAKnownKernel() {
+			INode src = GraySource(new byte[] { 0, 0, 255, 255, 255 }), conv = Add("Imaging.NConvolution");
+			Set(conv, "kernel", new Matrix<float>(new float[,] { { -1 }, { 0 }, { 1 } }));
+			Connect(src, "Gray", conv, "source");
+			Assert.Equal(new[] { new byte[] { 0, 255, 255, 127, 0 } }, Rows(Out<Matrix<byte>>(conv, "result")));
+		}
+
+		[Fact]
+		public void ThresholdSplitsAtItsValue() {
+			INode src = GraySource(new byte[] { 50, 99, 100, 200 }), seg = Add("Imaging.NGlobalSegmentation");
+			Set(seg, "threshold", (byte)100);
+			Connect(src, "Gray", seg, "source");
+			Assert.Equal(new[] { new byte[] { 0, 0, 255, 255 } }, Rows(Out<Matrix<byte>>(seg, "result")));
+		}
+
+		[Fact]
+		public void LookupMapsThroughTheTransferFunction() {
+			INode src = GraySource(new byte[] { 50, 100, 150, 200, 250 }), fn = Add("Imaging.NSFunction"), look = Add("Imaging.NLookup");
+			Set(fn, "inMin", (byte)100);
+			Set(fn, "inMax", (byte)200);
+			Connect(fn, "function", look, "transferFunction");
+			Connect(src, "Gray", look, "source");
+			Assert.Equal(new[] { new byte[] { 0, 0, 127, 255, 255 } }, Rows(Out<Matrix<byte>>(look, "result")));
+		}
+
+		[Fact]
+		public void ResamplingAndImagePartGiveTheirPixels() {
+			INode src = GraySource(new byte[] { 10, 20, 30 }), res = Add("Imaging.NResampling"), part = Add("Imaging.NImagePart");
+			Set(res, "width", 6);
+			Set(res, "height", 2);
+			Set(res, "method", NResampling.Method.NearestNeighbor);
+			Set(part, "rect", new Rectangle(1, 0, 2, 1));
+			Connect(src, "Gray", res, "source");
+			Connect(src, "Gray", part, "source");
+			var row = new byte[] { 10, 10, 20, 20, 30, 30 };
+			Assert.Equal(new[] { row, row }, Rows(Out<Matrix<byte>>(res, "result")));
+			Assert.Equal(new[] { new byte[] { 20, 30 } }, Rows(Out<Matrix<byte>>(part, "result")));
+		}
+
+		[Fact]
+		public void NeighbourSelectTakesTheMedian() {
+			INode src = GraySource(new byte[] { 10, 20, 30 }, new byte[] { 40, 250, 60 }, new byte[] { 70, 80, 90 });
+			INode sel = Add("Imaging.NNeighbourSelect");
+			Set(sel, "method", NeighbourMethod.Median);
+			Set(sel, "radius", 1);
+			Connect(src, "Gray", sel, "source");
+			Assert.Equal(new[] { new byte[] { 40, 40, 60 }, new byte[] { 70, 60, 80 }, new byte[] { 80, 80, 90 } },
+				Rows(Out<Matrix<byte>>(sel, "result")));
+		}
+
+		[Fact]
+		public void StatisticsOfAGreyImage() {
+			INode src = GraySource(new byte[] { 10, 20 }, new byte[] { 20, 250 }), stat = Add("Imaging.NStatistik8Bit");
+			Connect(src, "Gray", stat, "source");
+			Assert.Equal(4L, Out<long>(stat, "pixelCount"));
+			Assert.Equal(10, Out<byte>(stat, "minimum"));
+			Assert.Equal(250, Out<byte>(stat, "maximum"));
+			Assert.Equal(240, Out<byte>(stat, "spread"));
+			Assert.Equal(75, Out<byte>(stat, "meanValue"));
+			Assert.Equal(new byte[] { 20 }, Out<byte[]>(stat, "modes"));
+			Assert.Equal(2, Out<Vector<int>>(stat, "histogram")[20]);
+			Assert.Equal(3, Out<Vector<int>>(stat, "akkuHistogram")[20]);
+		}
+
+		[Fact]
+		public void JpegEncodeThenDecodeKeepsTheSize() {
+			INode src = Source(Colours, Colours, Colours), enc = Add("Imaging.Compression.NJpegEncoder"), dec = Add("Imaging.Compression.NJpegDecoder");
+			Connect(src, "RGB", enc, "bmp");
+			Connect(enc, "data", dec, "data");
+			var data = Out<byte[]>(enc, "data");
+			Assert.Equal(new byte[] { 0xFF, 0xD8 }, data.Take(2));
+			var rgb = Out<RGBImage>(dec, "bmp");
+			Assert.Equal(6, rgb.R.Width);
+			Assert.Equal(3, rgb.R.Height);
+		}
+
+		[Fact]
+		public void PatternNodesMakeTheirPatterns() {
+			INode checker = Add("Imaging.Pattern.NPatternChecker"), cone = Add("Imaging.Pattern.NPatternSimple");
+			INode key = Add("Imaging.Pattern.NGreyKey"), noise = Add("Imaging.Pattern.NPatternNoise");
+			foreach (var n in new[] { checker, cone, key, noise }) {
+				Set(n, "width", 4);
+				Set(n, "height", 2);
+			}
+			Set(cone, "width", 5);
+			Set(cone, "height", 5);
+			Set(key, "gamma", 1.0);
+			Assert.Equal(new[] { new byte[] { 0, 0, 255, 255 }, new byte[] { 255, 255, 0, 0 } }, Rows(Out<Matrix<byte>>(checker, "pattern")));
+			Assert.Equal(new byte[] { 0, 127, 255, 127, 0 }, Rows(Out<Matrix<byte>>(cone, "pattern"))[2]);
+			Assert.Equal(new byte[] { 0, 63, 127, 191 }, Rows(Out<Matrix<byte>>(key, "bitmap"))[1]);
+			var random = Rows(Out<Matrix<byte>>(noise, "pattern")).SelectMany(r => r);
+			Assert.True(random.Distinct().Count() > 1);
+		}
+
+		[Fact]
+		public void ImageViewShowsTheImageInItsViewport() {
+			INode src = Source(Colours, Colours), view = Add("Imaging.NImageView");
+			var box = (ZoomPictureBox)view.GetExtensions(typeof(ViewPortExtension)).Cast<ViewPortExtension>().Single().ViewPortControl;
+			Connect(src, "ARGB", view, "image");
+			Assert.Equal(new Size(6, 2), box.Image.Size);
+			Assert.Equal(Color.FromArgb(Colours[1]), ((Bitmap)box.Image).GetPixel(1, 1));
 		}
 	}
 }

@@ -31,6 +31,7 @@ namespace SoltaNor.Lib.Imaging
       colorIPs[2] = new SoltaNor.Core.InPort (this, "G", typeof (MatrixOfByte));
       colorIPs[3] = new SoltaNor.Core.InPort (this, "B", typeof (MatrixOfByte));
 
+      foreach (SoltaNor.Core.InPort ip in colorIPs) ip.IsMandatory = false;
       argbOP = new SoltaNor.Core.OutPort (this, "ARGB", typeof (ARGBImage));
       
       // The user may change the synchronization mode; minimal-token mode is the starting value.

@@ -39,7 +39,7 @@ namespace SoltaNor.Lib.Imaging
             : base(true, false)
         {
             // 'kernel'
-            kernelIP = new InPort(this, "kernel", typeof(Matrix<float>));
+            kernelIP = new InPort(this, "kernel", typeof(Matrix<float>)) { IsMandatory = false };
             // 'source'
             sourceIP = new InPort(this, "source",
                 typeof(ARGBImage), typeof(RGBImage), typeof(Matrix<byte>));

@@ -47,10 +47,10 @@ namespace SoltaNor.Lib.Imaging
             : base(true, false)
         {
             this.sourceIP = new InPort(this, "source", typeof(Matrix<byte>));
-            this.densityIP = new InPort(this, "densityImage", typeof(Matrix<byte>));
+            this.densityIP = new InPort(this, "densityImage", typeof(Matrix<byte>)) { IsMandatory = false };
             this.centerIP = new InPort(this, "center", typeof(bool));
             this.densityFactorIP = new InPort(this, "densityFactor", typeof(double));
-            this.densityFunctionIP = new InPort(this, "inDensityFunction", typeof(IDensityFunction));
+            this.densityFunctionIP = new InPort(this, "inDensityFunction", typeof(IDensityFunction)) { IsMandatory = false };
             this.resultOP = new OutPort(this, "result", typeof(Matrix<byte>));
             this.densityFunctionOP = new OutPort(this, "outDensityFunction", typeof(IDensityFunction));
 

@@ -36,6 +36,7 @@ namespace SoltaNor.Lib.Imaging
       colorIPs[1] = new InPort(this, "H", typeof(Matrix<byte>));
       colorIPs[2] = new InPort(this, "S", typeof (Matrix<byte>));
       colorIPs[3] = new InPort(this, "B", typeof (Matrix<byte>));
+      foreach (InPort ip in colorIPs) ip.IsMandatory = false;
       argbOP = new OutPort(this, "ARGB", typeof (ARGBImage));
       IsSynchronizationModeChangeable = true;
       SynchronizationMode = SynchronizationMode.No;

@@ -86,6 +86,7 @@ namespace SoltaNor.Lib.Imaging
 			sel2P1OP = new OutPort(this, "point21", typeof(Point));
 			sel2P2OP = new OutPort(this, "point22", typeof(Point));
 
+			inP1.IsMandatory = inP2.IsMandatory = false;
 			RegisterStreamInPorts(inP1, inP2);
 
 			#endregion

@@ -29,7 +29,7 @@ namespace SoltaNor.Lib.Imaging
 
     public NLookup() : base(true, false)
       {
-        transIP = new InPort(this, "transferFunction", typeof (Vector<byte>));
+        transIP = new InPort(this, "transferFunction", typeof (Vector<byte>)) { IsMandatory = false };
         srcIP = new InPort(this, "source", typeof (ARGBImage), typeof (RGBImage), typeof (Matrix<byte>));
         resOP = new OutPort(this, "result", srcIP);
         }
