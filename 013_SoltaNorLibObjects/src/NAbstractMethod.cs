@@ -3,7 +3,6 @@ using SoltaNor.Core;
 using SoltaNor.Ext.Objects;
 using System.Reflection;
 using SoltaNor.Persistence;
-using SoltaNor.Ext.Data;
 using SoltaNor.Ext.Visual;
 using System.Windows.Forms;
 

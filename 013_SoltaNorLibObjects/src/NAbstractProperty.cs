@@ -5,7 +5,6 @@ using System.Reflection;
 using SoltaNor.Persistence;
 using SoltaNor.Ext.Visual;
 using System.Windows.Forms;
-using SoltaNor.Ext.Data;
 
 namespace SoltaNor.Lib.Objects
 {

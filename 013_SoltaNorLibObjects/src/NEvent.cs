@@ -95,7 +95,13 @@ namespace SoltaNor.Lib.Objects
                         CheckEventInfo(value);
                     // An event that fails the check leaves the old event in place; only the
                     // warning is written.
+                    // A static event has no instance to come in: the handler moves from the old
+                    // static event to the new one here.
+                    if (IsStatic(eventInfo))
+                        eventInfo.RemoveEventHandler(null, handlerDelegate);
                     eventInfo = value;
+                    if (IsStatic(eventInfo))
+                        eventInfo.AddEventHandler(null, handlerDelegate);
 
                     // Sicherstellen daß das grün/rote Symbol auf diesem Knoten mit dem Selektor bei einem neuen
                     // Control Panel aufgehen wird.
@@ -109,6 +115,11 @@ namespace SoltaNor.Lib.Objects
                     TraceWarning(433, "Ungültiges Ereignis ausgewählt.", ex);
                 }
             }
+        }
+
+        static bool IsStatic(EventInfo eI)
+        {
+            return eI != null && eI.GetAddMethod(true).IsStatic;
         }
 
         #endregion
@@ -128,7 +139,8 @@ namespace SoltaNor.Lib.Objects
             base.Init();
 
             instanceTypeProvider = new InPortSingleDataTypeProvider();
-            instanceIP = new InPort(this, "instance", instanceTypeProvider);
+            // Work handles a missing instance (and a static event needs none).
+            instanceIP = new InPort(this, "instance", instanceTypeProvider) { IsMandatory = false };
             triggerOP = new OutPort(this, "triggerOut", typeof(ControlTrigger));
             senderOP = new OutPort(this, "sender", typeof(Object));
             argsTypeProvider = new OutPortDataTypeProvider();
@@ -158,10 +170,10 @@ namespace SoltaNor.Lib.Objects
                 // Handlers that do not take exactly two parameters leave the eventArgs port
                 // untyped.
                 argsTypeProvider.SupportedDataType = parms.Length != 2 ? null : parms[1].ParameterType;
-                // Once set to Forbidden, parallel runs stay off even if a later event belongs to a
+                // Once set to Synchron, parallel runs stay off even if a later event belongs to a
                 // type that is not a Component.
                 if (EventInfo.ReflectedType.IsSubclassOf(typeof(Component)))
-                    Parallelizing = Parallelizing.Forbidden;
+                    Parallelizing = Parallelizing.Synchron;
             }
             else
             {

@@ -3,7 +3,6 @@ using SoltaNor.Core;
 using SoltaNor.Ext.Objects;
 using System.Reflection;
 using SoltaNor.Persistence;
-using SoltaNor.Ext.Data;
 using SoltaNor.Ext.Visual;
 using System.Windows.Forms;
 
@@ -60,7 +59,7 @@ namespace SoltaNor.Lib.Objects
 
             this.AttachExtension(instanceTypeProvider = new InPortSingleDataTypeProvider());
             instanceIP = new InPort(this, "instance", instanceTypeProvider);
-            triggerIP = new InPort(this, "triggerIn");
+            triggerIP = new InPort(this, "triggerIn") { IsMandatory = false };
             this.AttachExtension(valueTypeProvider = new OutPortDataTypeProvider());
             valueOP = new OutPort(this, "value", valueTypeProvider);
             triggerOP = new OutPort(this, "triggerOut", typeof(ControlTrigger));
@@ -87,10 +86,10 @@ namespace SoltaNor.Lib.Objects
             {
                 instanceTypeProvider.SupportedDataType = propertyInfo.ReflectedType;
                 valueTypeProvider.SupportedDataType = propertyInfo.PropertyType;
-                // Component-derived types get the maximum Parallelizing setting.
+                // Component-derived types get the MultiThreaded Parallelizing setting.
                 if (propertyInfo.ReflectedType.IsSubclassOf(typeof(System.ComponentModel.Component)))
                 {
-                    this.Parallelizing = Parallelizing.Max;
+                    this.Parallelizing = Parallelizing.MultiThreaded;
                 }
             }
             else

@@ -2,7 +2,6 @@ using System;
 using SoltaNor.Core;
 using System.Reflection;
 using SoltaNor.Ext.Objects;
-using SoltaNor.Ext.Data;
 using SoltaNor.Ext.Visual;
 using System.Windows.Forms;
 

@@ -79,7 +79,7 @@ namespace SoltaNor.Lib.Objects
             AttachExtension(instanceTypeProvider);
             instanceIP = new InPort(this, "instance", instanceTypeProvider);
 
-            triggerIP = new InPort(this, "triggerIn");
+            triggerIP = new InPort(this, "triggerIn") { IsMandatory = false };
 
             valueTypeProvider = new OutPortDataTypeProvider();
             AttachExtension(valueTypeProvider);
@@ -121,7 +121,7 @@ namespace SoltaNor.Lib.Objects
 
                 // Wenn dieser Knoten eine Komponente bedient, diese sperren; je mehr umso besser.
                 if (fieldInfo.ReflectedType.IsSubclassOf(typeof(System.ComponentModel.Component)))
-                    Parallelizing = Parallelizing.Forbidden;
+                    Parallelizing = Parallelizing.Synchron;
             }
             else
             {

@@ -3,7 +3,6 @@ using SoltaNor.Core;
 using SoltaNor.Ext.Objects;
 using System.Reflection;
 using SoltaNor.Persistence;
-using SoltaNor.Ext.Data;
 using SoltaNor.Ext.Visual;
 using System.Windows.Forms;
 
@@ -69,7 +68,7 @@ namespace SoltaNor.Lib.Objects
             this.AttachExtension(valueTypeProvider = new InPortSingleDataTypeProvider());
             valueIP = new InPort(this, "value", valueTypeProvider);
 
-            triggerIP = new InPort(this, "triggerIn");
+            triggerIP = new InPort(this, "triggerIn") { IsMandatory = false };
             triggerOP = new OutPort(this, "triggerOut", typeof(ControlTrigger));
         }
 
@@ -96,7 +95,7 @@ namespace SoltaNor.Lib.Objects
                 valueTypeProvider.SupportedDataType = propertyInfo.PropertyType;
                 if (propertyInfo.ReflectedType.IsSubclassOf(typeof(System.ComponentModel.Component)))
                 {
-                    this.Parallelizing = Parallelizing.Max;
+                    this.Parallelizing = Parallelizing.MultiThreaded;
                 }
             }
             else

@@ -48,7 +48,7 @@ namespace SoltaNor.Lib.Objects
         {
             base.Init();
 
-            triggerIP = new InPort(this, "triggerIn");
+            triggerIP = new InPort(this, "triggerIn") { IsMandatory = false };
 
             // The provider is attached as an extension before the value port that uses it is
             // created.
@@ -101,9 +101,9 @@ namespace SoltaNor.Lib.Objects
                 // Null target because the property is static; the empty array means no indexer
                 // arguments.
                 object value = propertyInfo.GetValue(null, EMPTY_OBJECT_ARRAY);
-                valueOP.UpdateToken(value, TokenState.Set, ts.StreamOfSet, ts.IndexOfSet);
+                valueOP.UpdateToken(value, TokenState.Valid, ts.StreamOfSet, ts.IndexOfSet);
                 // The trigger fires only after the value has been read and sent.
-                triggerOP.UpdateToken(ControlTrigger.Instance, TokenState.Set, ts.StreamOfSet, ts.IndexOfSet);
+                triggerOP.UpdateToken(ControlTrigger.Instance, TokenState.Valid, ts.StreamOfSet, ts.IndexOfSet);
             }
             catch (TargetInvocationException)
             {

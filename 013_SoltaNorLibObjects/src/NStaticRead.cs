@@ -70,7 +70,7 @@ namespace SoltaNor.Lib.Objects
 
             base.Init();
 
-            triggerIP = new InPort(this, "triggerIn");
+            triggerIP = new InPort(this, "triggerIn") { IsMandatory = false };
 
             valueTypeProvider = new OutPortDataTypeProvider();
             AttachExtension(valueTypeProvider);
@@ -134,10 +134,10 @@ namespace SoltaNor.Lib.Objects
             {
                 // A static field is read with a null target.
                 object value = fieldInfo.GetValue(null);
-                // The state is always Good, since there is no input token whose state could pass
+                // The state is always Valid, since there is no input token whose state could pass
                 // through.
-                valueOP.UpdateToken(value, TokenState.Good, ts.StreamOfSet, ts.IndexOfSet);
-                triggerOP.UpdateToken(ControlTrigger.Instance, TokenState.Good, ts.StreamOfSet, ts.IndexOfSet);
+                valueOP.UpdateToken(value, TokenState.Valid, ts.StreamOfSet, ts.IndexOfSet);
+                triggerOP.UpdateToken(ControlTrigger.Instance, TokenState.Valid, ts.StreamOfSet, ts.IndexOfSet);
 
             }
             catch (TargetInvocationException)

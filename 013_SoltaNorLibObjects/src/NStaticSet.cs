@@ -48,7 +48,7 @@ namespace SoltaNor.Lib.Objects
             AttachExtension(valueTypeProvider = new InPortSingleDataTypeProvider());
             valueIP = new InPort(this, "value", valueTypeProvider);
 
-            triggerIP = new InPort(this, "triggerIn");
+            triggerIP = new InPort(this, "triggerIn") { IsMandatory = false };
             triggerOP = new OutPort(this, "triggerOut", typeof(ControlTrigger));
         }
 

@@ -76,7 +76,7 @@ namespace SoltaNor.Lib.Objects
             AttachExtension(valueTypeProvider);
             valueIP = new InPort(this, "value", valueTypeProvider);
 
-            triggerIP = new InPort(this, "triggerIn");
+            triggerIP = new InPort(this, "triggerIn") { IsMandatory = false };
             triggerOP = new OutPort(this, "triggerOut", typeof(ControlTrigger));
         }
 

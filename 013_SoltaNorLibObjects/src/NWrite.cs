@@ -5,7 +5,6 @@ using System.Reflection;
 using SoltaNor.Persistence;
 using SoltaNor.Ext.Visual;
 using System.Windows.Forms;
-using SoltaNor.Ext.Data;
 
 namespace SoltaNor.Lib.Objects
 {
@@ -82,7 +81,7 @@ namespace SoltaNor.Lib.Objects
             this.AttachExtension(valueTypeProvider = new InPortSingleDataTypeProvider());
             valueIP = new InPort(this, "value", valueTypeProvider);
 
-            triggerIP = new InPort(this, "triggerIn");
+            triggerIP = new InPort(this, "triggerIn") { IsMandatory = false };
             triggerOP = new OutPort(this, "triggerOut", typeof(ControlTrigger));
         }
 
@@ -107,10 +106,10 @@ namespace SoltaNor.Lib.Objects
             {
                 instanceTypeProvider.SupportedDataType = fieldInfo.ReflectedType;
                 valueTypeProvider.SupportedDataType = fieldInfo.FieldType;
-                // Nodes on Component types switch to the maximum Parallelizing setting.
+                // Nodes on Component types switch to the MultiThreaded Parallelizing setting.
                 if (fieldInfo.ReflectedType.IsSubclassOf(typeof(System.ComponentModel.Component)))
                 {
-                    this.Parallelizing = Parallelizing.Max;
+                    this.Parallelizing = Parallelizing.MultiThreaded;
                 }
             }
             else

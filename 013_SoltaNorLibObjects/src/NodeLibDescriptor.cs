@@ -1,6 +1,9 @@
 using SoltaNor.Core;
 using SoltaNor.Ext.Objects;
 
+// The NodeFactory calls InitializeNodeLib when it loads this library.
+[assembly: NodeLibDescriptor(typeof(SoltaNor.Lib.Objects.NodeLibDescriptor), "InitializeNodeLib")]
+
 namespace SoltaNor.Lib.Objects
 {
 	/// <summary>
@@ -39,6 +42,8 @@ namespace SoltaNor.Lib.Objects
 				NStaticGet.Creator);
 			ObjectNodeRegistry.RegisterCreator(Interactions.StaticPropertySet,
 				NStaticSet.Creator);
+			ObjectNodeRegistry.RegisterCreator(Interactions.StaticEvent,
+				NEvent.Creator);
 		}
 	}
 }

@@ -11,6 +11,7 @@ namespace SoltaNor.Ext.Objects {
         private readonly TextBox txtName = new TextBox();
         private readonly TextBox txtCode = new TextBox();
         private readonly Button btnApply = new Button();
+        private readonly TextBox txtError = new TextBox { Multiline = true, ReadOnly = true, Height = 60, Dock = DockStyle.Bottom, ScrollBars = ScrollBars.Vertical };
         private NCode node;
 
         public CodeControlPanel() {
@@ -32,6 +33,7 @@ namespace SoltaNor.Ext.Objects {
             txtCode.Font = new Font(FontFamily.GenericMonospace, 9f);
             txtCode.Dock = DockStyle.Fill;
             Controls.Add(txtCode);
+            Controls.Add(txtError);
             Controls.Add(panelTop);
             Size = new Size(300, 200);
             Node = null;
@@ -46,6 +48,7 @@ namespace SoltaNor.Ext.Objects {
                 node = value;
                 txtName.Text = node != null ? node.CodeName : "";
                 txtCode.Text = node != null ? node.CodeSource : "";
+                ShowCompileError();
                 Enabled = node != null;
             }
         }
@@ -55,6 +58,15 @@ namespace SoltaNor.Ext.Objects {
                 return;
             node.CodeName = txtName.Text;
             node.CodeSource = txtCode.Text;
+            ShowCompileError();
+        }
+
+        /// <summary>
+        /// Zeigt die Meldung des Compilers, falls der Code des Knotens nicht übersetzt werden konnte.
+        /// </summary>
+        private void ShowCompileError() {
+            txtError.Text = node != null ? node.CompileError : "";
+            txtError.Visible = !String.IsNullOrEmpty(txtError.Text);
         }
     }
 }

@@ -101,7 +101,7 @@ namespace SoltaNor.Ext.Objects {
             base.Init();
 
             // Ein Triggereingang ...
-            triggerIP = new InPort(this, "triggerIn");
+            triggerIP = new InPort(this, "triggerIn") { IsMandatory = false };
             // Einzel-Typprovider für die instance-InPorts ...
             instanceTypeProvider = new InPortSingleDataTypeProvider();
             // einen Typbehälter für Metadaten für den Return-OutPort.

@@ -91,19 +91,19 @@ namespace SoltaNor.Ext.Objects {
         /// </summary>
         private void Update() {
             CodeCompilerResult result = Compile();
-            // On failure the previous method and its ports are kept and compiled stays false.
+            // On failure the previous method and its ports are kept and compiled stays false; the
+            // compiler's message is kept for the control panel to show.
+            CompileError = result.ErrorMessage;
             if (result.IsSuccess) {
                 compiled = true;
                 MethodInfo = result.Method;
             }
-			else {
-				// A compile error is reported in a modal dialog, which blocks the UI thread.
-				MessageBox.Show(result.ErrorMessage,
-				                "Fehler beim Kompilieren",
-				                MessageBoxButtons.OK,
-				                MessageBoxIcon.Hand);
-            }
         }
+
+        /// <summary>
+        /// Die Fehlermeldung der letzten Kompilierung, <c>null</c> nach Erfolg.
+        /// </summary>
+        public String CompileError { get; private set; }
 
         /// <summary>
         /// Prüft, ob es sich bei der übergebenen Methode um eine gültige
