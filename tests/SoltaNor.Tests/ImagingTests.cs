@@ -125,6 +125,32 @@ namespace SoltaNor.Tests {
 		}
 
 		[Fact]
+		public void ARawFileIsReadThroughItsDialog() {
+			string raw = Path.Combine(dir, "pic.raw");
+			File.WriteAllBytes(raw, new byte[] { 9, 9, 10, 20, 30, 40, 50, 60 });
+			// The user gives the size 2 x 1, leaves the header to be found and clears "invert", then OK.
+			EventHandler answer = (s, e) => {
+				Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "RAWReaderForm");
+				if (form == null) return;
+				Func<string, Control> c = name => form.Controls.Find(name, true).Single();
+				((NumericUpDown)c("numWidth")).Value = 2;
+				((NumericUpDown)c("numHeight")).Value = 1;
+				((CheckBox)c("chkInvert")).Checked = false;
+				((Button)c("btnOK")).PerformClick();
+			};
+			Application.Idle += answer;
+			INode src = Add("Imaging.NFileSource");
+			try {
+				Set(src, "file", new FileInfo(raw));
+			} finally {
+				Application.Idle -= answer;
+			}
+			var rgb = Out<RGBImage>(src, "RGB");
+			Assert.Equal(new[] { new byte[] { 10, 40 } }, Rows(rgb.R));
+			Assert.Equal(new[] { new byte[] { 30, 60 } }, Rows(rgb.B));
+		}
+
+		[Fact]
 		public void AColourImageSplitsIntoChannelsAndMergesBack() {
 			INode src = Source(new[] { 0x7F102030, unchecked((int)0xFFFFFFFF) }), split = Add("Imaging.NARGBSplitter"), merge = Add("Imaging.NARGBMerger");
 			Connect(src, "ARGB", split, "image");
