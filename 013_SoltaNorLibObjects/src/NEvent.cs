@@ -315,6 +315,16 @@ namespace SoltaNor.Lib.Objects
         }
 
         /// <summary>
+        /// Löst den Handler von einem statischen Ereignis, das den Knoten sonst überlebte.
+        /// </summary>
+        protected override void OnDisposing()
+        {
+            if (IsStatic(eventInfo))
+                eventInfo.RemoveEventHandler(null, handlerDelegate);
+            base.OnDisposing();
+        }
+
+        /// <summary>
         /// Schreibt das Ereignis in den Persistenzspeicher. 
         /// </summary>
         public override void OnStore(IPropertyWriter pw)

@@ -18,7 +18,12 @@ namespace SoltaNor.Tests {
 		public static string Label;
 		public static int Level { get; set; }
 		public static event EventHandler Pinged;
-		public static void Ping() { Pinged(null, EventArgs.Empty); }
+		/// <summary>Raises Pinged; gives the number of handlers reached.</summary>
+		public static int Ping() {
+			if (Pinged == null) return 0;
+			Pinged(null, EventArgs.Empty);
+			return Pinged.GetInvocationList().Length;
+		}
 	}
 
 	/// <summary>
@@ -91,7 +96,9 @@ namespace SoltaNor.Tests {
 		public void ConstructorMakesAnObjectAndAMethodPickedFromItsPortIsCalledOnIt() {
 			INode ctor = Drop(typeof(StringBuilder).GetConstructor(new[] { typeof(string) }));
 			Assert.Equal("NConstructor", ctor.GetType().Name);
-			INode call = Pick((OutPort)ctor["instance"], typeof(StringBuilder).GetMethod("ToString", new[] { typeof(int), typeof(int) }));
+			var port = (OutPort)ctor["instance"];
+			// The port's member menu lists the instance methods of the type the port carries.
+			INode call = Pick(port, ClrTools.GetMethods(port.SupportedType, false).Single(m => m.Name == "ToString" && m.GetParameters().Length == 2));
 			Assert.Equal("NMethod", call.GetType().Name);
 			Set(call, "in_startIndex", 1);
 			Set(call, "in_length", 2);
@@ -171,9 +178,12 @@ namespace SoltaNor.Tests {
 
 			INode pinged = Drop(typeof(ObjectsProbe).GetEvent("Pinged"));
 			Assert.Equal("NEvent", pinged.GetType().Name);
-			ObjectsProbe.Ping();
+			Assert.Equal(1, ObjectsProbe.Ping());
 			Assert.Same(EventArgs.Empty, Out(pinged, "eventArgs"));
 			Assert.Same(ControlTrigger.Instance, Out(pinged, "triggerOut"));
+			// A disposed node (its document closed) no longer listens.
+			pinged.Dispose();
+			Assert.Equal(0, ObjectsProbe.Ping());
 		}
 
 		[Fact]
