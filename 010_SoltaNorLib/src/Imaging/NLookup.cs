@@ -29,13 +29,13 @@ namespace SoltaNor.Lib.Imaging
 
     public NLookup() : base(true, false)
       {
-        transIP = new InPort(this, "transferFunction", typeof (Vector<byte>));
+        transIP = new InPort(this, "transferFunction", typeof (Vector<byte>)) { IsMandatory = false };
         srcIP = new InPort(this, "source", typeof (ARGBImage), typeof (RGBImage), typeof (Matrix<byte>));
         resOP = new OutPort(this, "result", srcIP);
         }
       protected override void InitVisualization(NodeVisualization nVis)
         {
-        transIP.AttachExtension(new PortVisualization(PortOrientation.Top, 0));
+        transIP.AttachExtension(new PortVisualization(PortOrientation.TOP, 0));
         }
       public override void Work(TokenSet ts)
         {
