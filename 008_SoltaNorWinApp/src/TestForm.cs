@@ -238,7 +238,8 @@ namespace SoltaNor.WinApp
 		}
 		
 		/// <summary>
-		/// Event types other than Info, Warning and Error are stored but never shown.
+		/// Event types other than Info, Warning and Error are stored but never shown. The group is
+		/// set again once the item is in the list, as clearing the list drops it.
 		/// </summary>
 		private void FilteredAddLogItem(EventItem li)
 		{
@@ -249,21 +250,21 @@ namespace SoltaNor.WinApp
 				if (chkInfo.Checked)
 				{
 					logListView.Items.Add(i);
-					logListView.Groups[0].Items.Add(i);
+					i.Group = logListView.Groups[0];
 				}
 				break;
 			case TestEventTyp.Warning:
 				if (chkWarning.Checked)
 				{
 					logListView.Items.Add(i);
-					logListView.Groups[1].Items.Add(i);
+					i.Group = logListView.Groups[1];
 				}
 				break;
 			case TestEventTyp.Error:
 				if (chkError.Checked)
 				{
 					logListView.Items.Add(i);
-					logListView.Groups[2].Items.Add(i);
+					i.Group = logListView.Groups[2];
 				}
 				break;
 			}

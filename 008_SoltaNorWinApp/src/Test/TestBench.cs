@@ -111,7 +111,8 @@ namespace SoltaNor.Test
 			});
 			AddInstanceTestCase("Bedienfeld", n =>
 			{
-				var cpe = n.GetExtension("DNVisual:NodeControlPanel") as NodeControlPanelExtension;
+				var cpe = n.HasExtension(NodeControlPanelExtension.EXT_ID)
+					? n.GetExtension(NodeControlPanelExtension.EXT_ID) as NodeControlPanelExtension : null;
 				if (cpe == null || visualTestPanel == null) return null;
 				visualTestPanel.Controls.Add(cpe.Control);
 				cpe.OnShow();
@@ -138,7 +139,9 @@ namespace SoltaNor.Test
 			Runtime.Children.Add(graph);
 			Run("Instanz erzeugen", nodeType, () =>
 			{
+				// The factory reports a failing constructor to the message bus and gives null.
 				node = factory.CreateNodeInstance(nodeType);
+				if (node == null) throw new InvalidOperationException("Der Knoten ließ sich nicht erzeugen.");
 				graph.Children.Add(node);
 				return null;
 			});
