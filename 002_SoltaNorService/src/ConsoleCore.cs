@@ -118,6 +118,8 @@ namespace SoltaNor.Service
             {
                 CON.ERRL(Properties.Resources.ProgramLoadingFailed);
                 CON.ERRL("\t" + programFile);
+                runtime.Dispose();
+                msgbus.Dispose();
                 return false;
             }
             // Activations stay blocked until Run, so inputs transferred below cannot start nodes
@@ -273,6 +275,10 @@ namespace SoltaNor.Service
             this.graph.ActivateNodes();
             if (!this.exitFlag)
                 this.exitEventHandle.WaitOne();
+            // The threads of the runtime and the message bus keep the process alive until they
+            // are disposed.
+            this.runtime.Dispose();
+            this.msgbus.Dispose();
         }
     }
 

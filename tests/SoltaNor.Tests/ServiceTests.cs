@@ -1,5 +1,8 @@
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
+using SoltaNor.Core;
+using SoltaNor.Core.Nodes;
 using Xunit;
 
 namespace SoltaNor.Tests {
@@ -16,10 +19,14 @@ namespace SoltaNor.Tests {
 			};
 			psi.EnvironmentVariables["MONO_IOMAP"] = "all";
 			using (var p = Process.Start(psi)) {
+				var output = p.StandardOutput.ReadToEndAsync();
 				var err = p.StandardError.ReadToEndAsync();
-				var output = p.StandardOutput.ReadToEnd();
-				Assert.True(p.WaitForExit(60000), "the program did not end");
-				return output + err.Result;
+				if (!p.WaitForExit(60000)) {
+					p.Kill();
+					Assert.True(false, "the program did not end");
+				}
+				Assert.True(p.ExitCode == 0, output.Result + err.Result);
+				return output.Result + err.Result;
 			}
 		}
 
@@ -46,6 +53,50 @@ namespace SoltaNor.Tests {
 			Assert.Contains("Exit Flag Name: done", output);
 			Assert.Contains("Input 'count' = '5'", output);
 			Assert.Contains("Program File: graph.xml", output);
+		}
+
+		/// <summary>
+		/// A graph as the editor stores it: a shell command node (010) running "touch" on its
+		/// graph input "file", its process out-port into the flag "done".
+		/// </summary>
+		static string StoreTouchGraph() {
+			var file = Path.Combine(Workspace, "touch.xml");
+			using (var bus = new MessageBus("service-test"))
+			using (var runtime = new Runtime(new DefaultConfiguration(BinFolder.Path, Workspace), bus)) {
+				runtime.NodeFactory.RegisterAllAvailableNodes(new string[0], new string[0], true, false);
+				var graph = new Graph();
+				runtime.Children.Add(graph);
+				INode shell = runtime.NodeFactory.LoadNode("SoltaNor.Lib.OS.NShellCommand"), flag = runtime.NodeFactory.LoadNode(typeof(NFlag));
+				foreach (var node in new[] { shell, flag }) {
+					node.OnInitPortDefaults();
+					graph.Children.Add(node);
+				}
+				((InPort)shell["command"]).UpdateToken(new Token("touch"));
+				((InPort)shell["trigger"]).UpdateToken(new Token(true));
+				shell["args"].IsSuperPort = true;
+				shell["args"].SuperName = "file";
+				((InPort)flag["name"]).UpdateToken(new Token("done"));
+				var died = new ManualResetEvent(false);
+				graph.Death += (s, e) => died.Set();
+				flag.Activate(); // takes its name
+				Assert.True(died.WaitOne(10000));
+				Assert.True(shell["process"].TryConnect(flag["flag"]));
+				new XmlGraphStorage(runtime, file).Store(graph);
+			}
+			return file;
+		}
+
+		[Theory]
+		[InlineData("")]
+		[InlineData("-exiton FLAG_VALID done")]
+		public void AGraphFileRunsWithItsInputUntilTheExitCondition(string exitOn) {
+			var graph = StoreTouchGraph();
+			var written = Path.Combine(Workspace, "written" + exitOn.Length + ".txt");
+			File.Delete(written);
+			var output = Run("-input file " + written + " " + exitOn + " " + graph);
+			Assert.True(File.Exists(written), output);
+			Assert.Contains("Flag changed: done = Valid", output);
+			Assert.Contains("Shutting down", output);
 		}
 
 		[Theory]

@@ -167,7 +167,8 @@ namespace SoltaNor.Core
         {
             if (afterActivationHandler != null)
             {
-                foreach (EventHandler handler in afterActivationHandler)
+                // A copy, as a handler may detach handlers (the Death of a graph that disposes it).
+                foreach (EventHandler handler in afterActivationHandler.ToArray())
                 {
                     handler(this, EventArgs.Empty);
                 }
