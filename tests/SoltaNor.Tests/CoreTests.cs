@@ -14,17 +14,13 @@ namespace SoltaNor.Tests {
 		readonly MessageBus bus = new MessageBus("test");
 		readonly Runtime rt;
 
+		/// <summary>As the console program starts: configuration on bin/, runtime, node libraries.</summary>
 		public CoreTests() {
-			rt = NewRuntime();
-		}
-
-		Runtime NewRuntime() {
 			var config = new DefaultConfiguration(BinFolder.Path, ws);
 			config.CheckFixConfiguration(bus);
-			var r = new Runtime(config, bus);
-			r.NodeFactory.RegisterAllAvailableNodes(new string[0], new string[0], true, true);
+			rt = new Runtime(config, bus);
+			rt.NodeFactory.RegisterAllAvailableNodes(new string[0], new string[0], true, true);
 			config.CheckVariableConfiguration(bus);
-			return r;
 		}
 
 		public void Dispose() {
@@ -110,6 +106,8 @@ namespace SoltaNor.Tests {
 			Assert.Same(pi["pi"], ((InPort)add["a"]).ConnectedOutPort);
 			Assert.Same(add["result"], ((InPort)sum2["a"]).ConnectedOutPort);
 			Assert.Equal(1.0, ((Port)add["b"]).CurrentTokenValue);
+			back.ActivateNodes(); // and it runs as it did: pi's value is its port default
+			Assert.True(SpinWait.SpinUntil(() => (Math.PI + 1).Equals(((Port)sum2["a"]).CurrentTokenValue), 5000));
 		}
 
 		[Theory]
@@ -128,6 +126,7 @@ namespace SoltaNor.Tests {
 		[Fact]
 		public void SettingsGroupsAreReadBackAfterARestart() {
 			rt.Configuration.HelpPath = Path.Combine(ws, "myhelp");
+			rt.ThreadManager.UseMultiThreading = false;
 			var sm = new SettingsManager(rt.Configuration.SettingsPath);
 			sm.RegisterGroup("runtime");
 			rt.OnStore(sm.GetWriter("runtime"));
@@ -139,6 +138,10 @@ namespace SoltaNor.Tests {
 			sm2.ReadAllGroups();
 			config.OnRestore(sm2.GetStorage("runtime"));
 			Assert.Equal(Path.Combine(ws, "myhelp"), config.HelpPath);
+			using (var rt2 = new Runtime(config, bus)) { // as the console program restores its runtime
+				rt2.OnRestore(sm2.GetReader("runtime"));
+				Assert.False(rt2.ThreadManager.UseMultiThreading);
+			}
 			Assert.Throws<InvalidOperationException>(() => sm2.RegisterGroup("runtime"));
 		}
 
@@ -172,18 +175,25 @@ namespace SoltaNor.Tests {
 
 		[Fact]
 		public void SubGraphNodeLoadsAStoredGraphAndOffersItsSuperPorts() {
-			var inner = new NFlag();
-			var port = inner.InPorts.First(p => p.Name == "name");
-			port.IsSuperPort = true;
-			port.SuperName = "title";
+			var inner = NewGraph();
+			var s = Add(inner, Sum);
+			((InPort)s["b"]).UpdateToken(new Token(10.0));
+			Port x = (Port)s["a"], y = (Port)s["result"];
+			x.IsSuperPort = y.IsSuperPort = true;
+			x.SuperName = "x";
+			y.SuperName = "y";
 			Directory.CreateDirectory(rt.Configuration.SubGraphLibraryPath);
-			new XmlGraphStorage(rt, Path.Combine(rt.Configuration.SubGraphLibraryPath, "sub.xml")).Store(NewGraph(inner));
+			new XmlGraphStorage(rt, Path.Combine(rt.Configuration.SubGraphLibraryPath, "sub.xml")).Store(inner);
 
-			var sub = new NSubGraph();
-			NewGraph(sub);
+			var g = NewGraph();
+			var pi = Add(g, Pi);
+			var sub = (NSubGraph)Add(g, typeof(NSubGraph).FullName);
+			var sum = Add(g, Sum);
 			sub.SubGraphFile = "sub.xml";
-			Assert.NotNull(sub.SubGraph);
-			Assert.Equal(new[] { "title" }, sub.InPorts.Select(p => p.Name));
+			Assert.Equal(new[] { "x", "y" }, sub.Children.Select(p => p.Name));
+			Assert.True(pi["pi"].TryConnect(sub["x"]) && sub["y"].TryConnect(sum["a"]));
+			g.ActivateNodes();
+			Assert.True(SpinWait.SpinUntil(() => (Math.PI + 10).Equals(((Port)sum["a"]).CurrentTokenValue), 5000));
 		}
 	}
 }

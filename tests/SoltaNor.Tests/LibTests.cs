@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using SoltaNor.Core;
 using SoltaNor.Ext.Visual;
@@ -14,13 +17,14 @@ namespace SoltaNor.Tests {
 	public class LibTests {
 		readonly Runtime runtime;
 		readonly Graph graph = new Graph();
+		readonly PaintSettings paint = new PaintSettings();
 
 		public LibTests() {
 			BinFolder.Init();
 			runtime = new Runtime(new DefaultConfiguration(BinFolder.Path, null), MessageBus.DefaultInstance);
 			runtime.ThreadManager.UseMultiThreading = false;
 			runtime.NodeFactory.RegisterAllAvailableNodes(new string[0], new string[0], true, false);
-			graph.AttachExtension(new GraphVisualization(new PaintSettings()));
+			graph.AttachExtension(new GraphVisualization(paint));
 			runtime.Children.Add(graph);
 		}
 
@@ -97,20 +101,23 @@ namespace SoltaNor.Tests {
 			Connect(trig, "value", gate, "trigger");
 			Connect(trig, "value", tm, "a");
 			Connect(gate, "out", tm, "b");
-			Set(sw, "in", 42);
 			Set(sel, "inTrue", "on");
 			Set(sel, "inFalse", "off");
 			Set(gate, "value", 2.5);
-			Assert.Equal(42, Out(sw, "outFalse").Value);
 			Assert.Equal(TokenState.NotSet, Out(gate, "out").State);
+			var routed = Record(sw, "outTrue");
 
 			trig.OnDefaultCommand();
 
-			Assert.Equal(42, Out(sw, "outTrue").Value);
+			// The switch's data input is mandatory: unconnected and without a value, the switch waits.
+			Assert.Empty(routed);
 			Assert.Equal("on", Out(sel, "out").Value);
 			Assert.Equal(2.5, Out(gate, "out").Value);
 			Assert.Same(ControlTrigger.Instance, Out(tm, "out").Value);
+			Set(sw, "in", 42);
+			Assert.Equal(new object[] { 42 }, routed);
 			trig.OnDefaultCommand();
+			Assert.Equal(42, Out(sw, "outFalse").Value);
 			Assert.Equal("off", Out(sel, "out").Value);
 		}
 
@@ -119,6 +126,7 @@ namespace SoltaNor.Tests {
 			var list = new List<string> { "x", "y" };
 			INode trig = Add("Basic.NTrigger"), it = Add("Basic.NIteration"), item = Add("Basic.NListItem");
 			Connect(trig, "value", it, "step");
+			Set(it, "reset", true);
 			Set(it, "iterable", list);
 			var items = Record(it, "item");
 			trig.OnDefaultCommand();
@@ -143,11 +151,13 @@ namespace SoltaNor.Tests {
 			Assert.Same(graph, Out(self, "graph").Value);
 			// The editor asks for the log's view port when the node is added.
 			var box = (TextBox)log.GetExtensions(typeof(ViewPortExtension)).Cast<ViewPortExtension>().Single().ViewPortControl;
+			var label = ((NodeControlPanelExtension)uni.GetExtension(NodeControlPanelExtension.EXT_ID)).Control;
 			Connect(ext, "out", log, "in");
 			Connect(ext, "out", uni, "input");
 			Connect(str, "stringOut", ext, "in");
 			Set(str, "stringIn", "hello");
 			Assert.Contains("V, -, 00000, \"hello\"", box.Text);
+			Assert.Equal("hello", label.Text);
 			log.OnDefaultCommand();
 			Assert.Equal("", box.Text);
 		}
@@ -213,6 +223,104 @@ namespace SoltaNor.Tests {
 			Assert.Equal(1.0, result.GetValue(2, 2), 6);
 			Assert.Equal(0.0, result.GetValue(1, 1), 6);
 			Assert.Equal(3, display.GetType().GetProperty("DataWidth").GetValue(display));
+		}
+
+		[Fact]
+		public void TextNodesTransformAndEncodeStrings() {
+			INode up = Add("Text.NStringToUpper"), rev = Add("Text.NStringReverse"), sub = Add("Text.NStringSubstring");
+			INode rep = Add("Text.NStringReplace"), trim = Add("Text.NStringTrim"), match = Add("Text.NStringMatch");
+			Connect(up, "result", rev, "source");
+			Connect(rev, "result", sub, "source");
+			Connect(sub, "result", rep, "haystack");
+			Set(sub, "start", 1);
+			Set(sub, "length", 3);
+			Set(rep, "needle", "L");
+			Set(rep, "replace", "l");
+			Set(up, "source", "Hello");
+			Assert.Equal("OLLEH", Out(rev, "result").Value);
+			Assert.Equal("llE", Out(rep, "result").Value);
+			Set(trim, "chars", "*");
+			Set(trim, "source", "**ab*");
+			Assert.Equal("ab", Out(trim, "result").Value);
+			Set(match, "needle", "[0-9]+");
+			Set(match, "regex", true);
+			Set(match, "haystack", "abc123def");
+			Assert.Equal("123", Out(match, "match").Value);
+
+			INode enc = Add("Text.NStringEncode"), b64 = Add("Text.NEncodeToBase64"), unb64 = Add("Text.NDecodeFromBase64"), dec = Add("Text.NStringDecode");
+			foreach (INode n in new[] { enc, dec }) Set(n, "encoding", Enum.Parse(((InPort)n["encoding"]).SupportedTypes[0], "UTF8"));
+			Connect(up, "result", enc, "string");
+			Connect(enc, "bytes", b64, "data");
+			Connect(b64, "string", unb64, "string");
+			Connect(unb64, "data", dec, "bytes");
+			Assert.Equal("SEVMTE8=", Out(b64, "string").Value);
+			Assert.Equal("HELLO", Out(dec, "string").Value);
+
+			// A source that is no string gives no result.
+			Set(up, "source", 42);
+			Assert.Equal(TokenState.NotSet, Out(up, "result").State);
+		}
+
+		[Fact]
+		public void ShellCommandRunsACommandAndHandsOutItsProcess() {
+			INode trig = Add("Basic.NTrigger"), shell = Add("OS.NShellCommand");
+			Connect(trig, "value", shell, "trigger");
+			trig.OnDefaultCommand();
+			// Without a command the node stays idle.
+			Assert.Equal(TokenState.NotSet, Out(shell, "process").State);
+			Set(shell, "command", "sh");
+			Set(shell, "args", "-c \"exit 3\"");
+			Assert.Equal(TokenState.NotSet, Out(shell, "process").State);
+
+			trig.OnDefaultCommand();
+
+			var process = (Process)Out(shell, "process").Value;
+			Assert.True(process.WaitForExit(10000));
+			Assert.Equal(3, process.ExitCode);
+			Assert.Same(ControlTrigger.Instance, Out(shell, "triggerOut").Value);
+		}
+
+		[Fact]
+		public void TransmitterSendsAValueThatTheReceiverHandsOn() {
+			int port = new Random().Next(30000, 40000);
+			INode rx = Add("Network.NReceiver"), tx = Add("Network.NTransmitter");
+			var received = new List<Token>();
+			var arrived = new ManualResetEvent(false);
+			((Port)rx["data"]).TokenUpdate += (p, t) => { received.Add(t); arrived.Set(); };
+			foreach (INode n in new[] { rx, tx }) {
+				Set(n, "host", "localhost");
+				Set(n, "port", port);
+				Set(n, "channel", "lib");
+			}
+			try {
+				Set(tx, "data", new List<int> { 1, 2 });
+				Assert.True(arrived.WaitOne(10000));
+				Assert.Equal(new List<int> { 1, 2 }, received[0].Value);
+				Assert.Equal(TokenState.Valid, received[0].State);
+			} finally {
+				graph.Dispose();
+			}
+		}
+
+		[Fact]
+		public void NoteIsDrawnInTheEditorInTheThemesNoteColour() {
+			paint.Info = Color.Lime;
+			INode note = Add("Basic.NNote");
+			NodeVisualization.GetFrom(note).SetPosition(20, 20);
+			var doc = new GraphDocument(graph);
+			doc.Editor = new Editor(new EditorControl { Dock = DockStyle.Fill }, paint);
+			using (var form = new Form { ClientSize = new Size(400, 300) }) {
+				form.Controls.Add(doc.Editor.Control);
+				form.Show();
+				Control view = doc.Editor.Control.ViewControl;
+				var bmp = new Bitmap(view.Width, view.Height);
+				view.DrawToBitmap(bmp, new Rectangle(Point.Empty, view.Size));
+				int lime = 0;
+				for (int x = 0; x < bmp.Width; x++)
+					for (int y = 0; y < bmp.Height; y++)
+						if (bmp.GetPixel(x, y).ToArgb() == Color.Lime.ToArgb()) lime++;
+				Assert.True(lime > 150 * 75 / 2, "note pixels: " + lime);
+			}
 		}
 	}
 }

@@ -31,11 +31,12 @@ namespace SoltaNor.Lib.Imaging
       colorIPs[2] = new SoltaNor.Core.InPort (this, "G", typeof (MatrixOfByte));
       colorIPs[3] = new SoltaNor.Core.InPort (this, "B", typeof (MatrixOfByte));
 
+      foreach (SoltaNor.Core.InPort ip in colorIPs) ip.IsMandatory = false;
       argbOP = new SoltaNor.Core.OutPort (this, "ARGB", typeof (ARGBImage));
       
       // The user may change the synchronization mode; minimal-token mode is the starting value.
       IsSynchronizationModeChangeable = true;
-      SynchronizationMode = SynchronizationMode.UseMinimalToken;
+      SynchronizationMode = SynchronizationMode.No;
     }
 
     /// <summary>
@@ -67,9 +68,9 @@ namespace SoltaNor.Lib.Imaging
       nVis.ShowName = false;
 
       for (int i = 0; i < colorIPs.Length; i++)
-        colorIPs[i].AttachExtension (new PortVisualization (PortOrientation.Left, i));
+        colorIPs[i].AttachExtension (new PortVisualization (PortOrientation.LEFT, i));
 
-      argbOP.AttachExtension (new PortVisualization (PortOrientation.Right, 0));
+      argbOP.AttachExtension (new PortVisualization (PortOrientation.RIGHT, 0));
     }
     #endregion 
     #region WORK
