@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using SoltaNor.Core;
 using SoltaNor.Ext.Visual;
+using SoltaNor.WinApp.Tools;
 using Xunit;
 
 namespace SoltaNor.Tests {
@@ -130,6 +131,73 @@ namespace SoltaNor.Tests {
 				object handled = typeof(Control).GetMethod("ProcessKeyMessage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, new object[] { msg });
 				Assert.Equal(Keys.Left, seen);
 				Assert.Equal(true, handled);
+			}
+		}
+
+		/// <summary>A press at one workspace point, a drag to another and the release there, with the given button.</summary>
+		static void Drag(IEditor ed, MouseButtons button, PointF from, PointF to) {
+			Control view = ed.Control.ViewControl;
+			Point a = new Point(ed.WorkspaceToPixelX(from.X), ed.WorkspaceToPixelY(from.Y));
+			Point b = new Point(ed.WorkspaceToPixelX(to.X), ed.WorkspaceToPixelY(to.Y));
+			Raise(view, "OnMouseDown", new MouseEventArgs(button, 1, a.X, a.Y, 0));
+			Raise(view, "OnMouseMove", new MouseEventArgs(button, 0, (a.X + b.X) / 2, (a.Y + b.Y) / 2, 0));
+			Raise(view, "OnMouseMove", new MouseEventArgs(button, 0, b.X, b.Y, 0));
+			Raise(view, "OnMouseUp", new MouseEventArgs(button, 1, b.X, b.Y, 0));
+		}
+
+		static PointF At(IPort p) {
+			PortVisualization pv = PortVisualization.GetFrom(p);
+			return new PointF(pv.PosX, pv.PosY);
+		}
+
+		[Fact]
+		public void SelectToolSelectsAndMovesANode() {
+			INode a = Node(Division);
+			using (var form = new Form()) {
+				var doc = Open(form, new PaintSettings(), a);
+				doc.Editor.RegisterTools(new ToolDefault(), new ToolLayout());
+				NodeVisualization nv = NodeVisualization.GetFrom(a);
+				nv.SetPosition(48, 40);
+				Drag(doc.Editor, MouseButtons.Left, new PointF(60, 50), new PointF(124, 130));
+				Assert.Same(a, doc.SelectedNode);
+				Assert.Equal(new PointF(112, 120), new PointF(nv.PosX, nv.PosY));
+			}
+		}
+
+		[Fact]
+		public void DragFromOutPortToInPortConnects() {
+			INode a = Node(Division), b = Node(Division);
+			using (var form = new Form()) {
+				var doc = Open(form, new PaintSettings(), a, b);
+				doc.Editor.RegisterTools(new ToolDefault(), new ToolLayout());
+				NodeVisualization.GetFrom(a).SetPosition(20, 20);
+				NodeVisualization.GetFrom(b).SetPosition(200, 150);
+				Drag(doc.Editor, MouseButtons.Left, At(a["result"]), At(b["a"]));
+				Assert.Same(a["result"], ((InPort)b["a"]).ConnectedOutPort);
+				Assert.False(doc.IsConnectingInProgress);
+			}
+		}
+
+		[Fact]
+		public void LayoutToolAddsAPinToTheSelectedConnection() {
+			INode a = Node(Division), b = Node(Division);
+			using (var form = new Form()) {
+				var doc = Open(form, new PaintSettings(), a, b);
+				doc.Editor.RegisterTools(new ToolDefault(), new ToolLayout());
+				NodeVisualization.GetFrom(a).SetPosition(20, 20);
+				NodeVisualization.GetFrom(b).SetPosition(200, 150);
+				((OutPort)a["result"]).TryConnect(b["a"]);
+
+				ToolStrip bar = doc.Editor.Control.Controls.OfType<ToolStrip>().Single();
+				bar.Items.Cast<ToolStripItem>().Single(i => i.Tag is ToolLayout).PerformClick();
+				Assert.IsType<ToolLayout>(doc.Editor.CurrentTool);
+				Assert.True(doc.IsPinVisible);
+
+				Drag(doc.Editor, MouseButtons.Left, At(b["a"]), At(b["a"]));
+				Assert.Same(b["a"], doc.SelectedPort);
+				Drag(doc.Editor, MouseButtons.Right, new PointF(100, 200), new PointF(100, 200));
+				Pin pin = PortVisualization.GetFrom(b["a"]).Pins.Single();
+				Assert.Equal(new PointF(100, 200), new PointF(pin.PosX, pin.PosY));
 			}
 		}
 	}
