@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using SoltaNor.Core;
 using SoltaNor.Ext.Visual;
+using SoltaNor.Persistence;
+using SoltaNor.WinApp;
 using SoltaNor.WinApp.Tools;
 using Xunit;
 
@@ -198,6 +201,53 @@ namespace SoltaNor.Tests {
 				Drag(doc.Editor, MouseButtons.Right, new PointF(100, 200), new PointF(100, 200));
 				Pin pin = PortVisualization.GetFrom(b["a"]).Pins.Single();
 				Assert.Equal(new PointF(100, 200), new PointF(pin.PosX, pin.PosY));
+			}
+		}
+
+		/// <summary>The editor's main window on its GUICore, shown as the program starts it: a new graph is open.</summary>
+		GUICore StartEditor(out Form main) {
+			var core = new GUICore(runtime, new XmlPropertyStorage(), new Dictionary<string, object>());
+			main = new MainForm(core);
+			main.Show();
+			return core;
+		}
+
+		[Fact]
+		public void ClickedNodeShowsItsControlPanel() {
+			Form main;
+			using (GUICore core = StartEditor(out main))
+			using (main) {
+				Document doc = core.CurrentDoc;
+				INode note = Node("SoltaNor.Lib.Basic.NNote");
+				doc.Graph.Children.Add(note);
+				NodeVisualization nv = NodeVisualization.GetFrom(note);
+				nv.SetPosition(40, 40);
+				Drag(doc.Editor, MouseButtons.Left, new PointF(nv.PosX + 8, nv.PosY + 8), new PointF(nv.PosX + 8, nv.PosY + 8));
+				Assert.Same(note, doc.SelectedNode);
+				var panel = (NodeControlPanelExtension)note.GetExtension(NodeControlPanelExtension.EXT_ID);
+				Assert.Same(core.GetView("View.NodeControlPanel"), panel.Control.Parent);
+
+				Drag(doc.Editor, MouseButtons.Left, new PointF(300, 300), new PointF(300, 300));
+				Assert.Null(panel.Control.Parent);
+			}
+		}
+
+		[Fact]
+		public void NodeWithAViewPortOpensItsWindow() {
+			Form main;
+			runtime.ThreadManager.UseMultiThreading = false;
+			using (GUICore core = StartEditor(out main))
+			using (main) {
+				INode log = Node("SoltaNor.Lib.Basic.NLog");
+				core.CurrentDoc.Graph.Children.Add(log);
+				var ext = (ViewPortExtension)log.GetExtensions(typeof(ViewPortExtension)).Single();
+				Control window = core.ViewPortManager.Single();
+				Assert.Same(window, ext.ViewPortControl.Parent);
+				Assert.True(ext.Visible && window.Visible);
+
+				((InPort)log["in"]).UpdateToken(new Token("hello"));
+				log.Activate();
+				Assert.Contains("\"hello\"", ext.ViewPortControl.Text);
 			}
 		}
 	}
