@@ -1,10 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using SoltaNor.Core;
 using SoltaNor.Ext.Visual;
+using SoltaNor.Persistence;
+using SoltaNor.WinApp;
+using SoltaNor.WinApp.Tools;
 using Xunit;
 
 namespace SoltaNor.Tests {
@@ -130,6 +134,120 @@ namespace SoltaNor.Tests {
 				object handled = typeof(Control).GetMethod("ProcessKeyMessage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, new object[] { msg });
 				Assert.Equal(Keys.Left, seen);
 				Assert.Equal(true, handled);
+			}
+		}
+
+		/// <summary>A press at one workspace point, a drag to another and the release there, with the given button.</summary>
+		static void Drag(IEditor ed, MouseButtons button, PointF from, PointF to) {
+			Control view = ed.Control.ViewControl;
+			Point a = new Point(ed.WorkspaceToPixelX(from.X), ed.WorkspaceToPixelY(from.Y));
+			Point b = new Point(ed.WorkspaceToPixelX(to.X), ed.WorkspaceToPixelY(to.Y));
+			Raise(view, "OnMouseDown", new MouseEventArgs(button, 1, a.X, a.Y, 0));
+			Raise(view, "OnMouseMove", new MouseEventArgs(button, 0, (a.X + b.X) / 2, (a.Y + b.Y) / 2, 0));
+			Raise(view, "OnMouseMove", new MouseEventArgs(button, 0, b.X, b.Y, 0));
+			Raise(view, "OnMouseUp", new MouseEventArgs(button, 1, b.X, b.Y, 0));
+		}
+
+		static PointF At(IPort p) {
+			PortVisualization pv = PortVisualization.GetFrom(p);
+			return new PointF(pv.PosX, pv.PosY);
+		}
+
+		[Fact]
+		public void SelectToolSelectsAndMovesANode() {
+			INode a = Node(Division);
+			using (var form = new Form()) {
+				var doc = Open(form, new PaintSettings(), a);
+				doc.Editor.RegisterTools(new ToolDefault(), new ToolLayout());
+				NodeVisualization nv = NodeVisualization.GetFrom(a);
+				nv.SetPosition(48, 40);
+				Drag(doc.Editor, MouseButtons.Left, new PointF(60, 50), new PointF(124, 130));
+				Assert.Same(a, doc.SelectedNode);
+				Assert.Equal(new PointF(112, 120), new PointF(nv.PosX, nv.PosY));
+			}
+		}
+
+		[Fact]
+		public void DragFromOutPortToInPortConnects() {
+			INode a = Node(Division), b = Node(Division);
+			using (var form = new Form()) {
+				var doc = Open(form, new PaintSettings(), a, b);
+				doc.Editor.RegisterTools(new ToolDefault(), new ToolLayout());
+				NodeVisualization.GetFrom(a).SetPosition(20, 20);
+				NodeVisualization.GetFrom(b).SetPosition(200, 150);
+				Drag(doc.Editor, MouseButtons.Left, At(a["result"]), At(b["a"]));
+				Assert.Same(a["result"], ((InPort)b["a"]).ConnectedOutPort);
+				Assert.False(doc.IsConnectingInProgress);
+			}
+		}
+
+		[Fact]
+		public void LayoutToolAddsAPinToTheSelectedConnection() {
+			INode a = Node(Division), b = Node(Division);
+			using (var form = new Form()) {
+				var doc = Open(form, new PaintSettings(), a, b);
+				doc.Editor.RegisterTools(new ToolDefault(), new ToolLayout());
+				NodeVisualization.GetFrom(a).SetPosition(20, 20);
+				NodeVisualization.GetFrom(b).SetPosition(200, 150);
+				((OutPort)a["result"]).TryConnect(b["a"]);
+
+				ToolStrip bar = doc.Editor.Control.Controls.OfType<ToolStrip>().Single();
+				bar.Items.Cast<ToolStripItem>().Single(i => i.Tag is ToolLayout).PerformClick();
+				Assert.IsType<ToolLayout>(doc.Editor.CurrentTool);
+				Assert.True(doc.IsPinVisible);
+
+				Drag(doc.Editor, MouseButtons.Left, At(b["a"]), At(b["a"]));
+				Assert.Same(b["a"], doc.SelectedPort);
+				Drag(doc.Editor, MouseButtons.Right, new PointF(100, 200), new PointF(100, 200));
+				Pin pin = PortVisualization.GetFrom(b["a"]).Pins.Single();
+				Assert.Equal(new PointF(100, 200), new PointF(pin.PosX, pin.PosY));
+			}
+		}
+
+		/// <summary>The editor's main window on its GUICore, shown as the program starts it: a new graph is open.</summary>
+		GUICore StartEditor(out Form main) {
+			var core = new GUICore(runtime, new XmlPropertyStorage(), new Dictionary<string, object>());
+			main = new MainForm(core);
+			main.Show();
+			return core;
+		}
+
+		[Fact]
+		public void ClickedNodeShowsItsControlPanel() {
+			Form main;
+			using (GUICore core = StartEditor(out main))
+			using (main) {
+				Document doc = core.CurrentDoc;
+				INode note = Node("SoltaNor.Lib.Basic.NNote");
+				doc.Graph.Children.Add(note);
+				NodeVisualization nv = NodeVisualization.GetFrom(note);
+				nv.SetPosition(40, 40);
+				Drag(doc.Editor, MouseButtons.Left, new PointF(nv.PosX + 8, nv.PosY + 8), new PointF(nv.PosX + 8, nv.PosY + 8));
+				Assert.Same(note, doc.SelectedNode);
+				var panel = (NodeControlPanelExtension)note.GetExtension(NodeControlPanelExtension.EXT_ID);
+				Assert.Same(core.GetView("View.NodeControlPanel"), panel.Control.Parent);
+
+				Drag(doc.Editor, MouseButtons.Left, new PointF(300, 300), new PointF(300, 300));
+				Assert.Null(panel.Control.Parent);
+			}
+		}
+
+		[Fact]
+		public void NodeWithAViewPortOpensItsWindow() {
+			Form main;
+			runtime.ThreadManager.UseMultiThreading = false;
+			using (GUICore core = StartEditor(out main))
+			using (main) {
+				INode log = Node("SoltaNor.Lib.Basic.NLog");
+				core.CurrentDoc.Graph.Children.Add(log);
+				var ext = (ViewPortExtension)log.GetExtensions(typeof(ViewPortExtension)).Single();
+				Control window = core.ViewPortManager.Single();
+				Assert.Same(window, ext.ViewPortControl.Parent);
+				Assert.True(ext.Visible && window.Visible);
+
+				((InPort)log["in"]).UpdateToken(new Token("hello"));
+				log.Activate();
+				Assert.Contains("\"hello\"", ext.ViewPortControl.Text);
 			}
 		}
 	}
