@@ -207,15 +207,14 @@ namespace SoltaNor.WinApp.PropertyWrapper
 		}
 
 		/// <summary>
-		/// Director node.
+		/// Der Wrapper selbst: die Port-Deskriptoren lesen ihren Port direkt, und Monos
+		/// PropertyGrid ersetzt das gezeigte Objekt durch den Besitzer.
 		/// </summary>
 		/// <param name="pd"></param>
 		/// <returns></returns>
 		public object GetPropertyOwner(PropertyDescriptor pd)
 		{
-			// das übergebene Objekt ist eigentlich dieses selbst, d.h. es ist egal,
-			// welches PD übergeben wird - zurückgegeben wird appropriate das node
-			return node;
+			return this;
 		}
 		#endregion
 
