@@ -36,6 +36,8 @@ namespace SoltaNor.Ext.Objects {
             Controls.Add(txtError);
             Controls.Add(panelTop);
             Size = new Size(300, 200);
+            // NCode hands the panel over as it is (the selectors get Dock set by their nodes).
+            Dock = DockStyle.Fill;
             Node = null;
         }
 
