@@ -122,13 +122,27 @@ namespace WeifenLuo.WinFormsUI.Docking
 				var newPane = new DockPane(docked) { Dock = vertical ? DockStyle.Bottom : DockStyle.Right };
 				if (side.Controls.Count == 0)
 					newPane.Dock = DockStyle.Fill;
-				else if (beside != null)
+				else
 				{
-					if (vertical) newPane.Height = (int)(beside.Height * proportion);
-					else newPane.Width = (int)(beside.Width * proportion);
+					// The pane beside takes what the other panes leave (layout may still be
+					// suspended, so that is worked out from the panel's size); the new pane gets
+					// the given share of it, below or right of a splitter.
+					var others = side.Controls.OfType<DockPane>().Where(c => c.Dock != DockStyle.Fill);
+					if (beside != null && beside.Dock != DockStyle.Fill)
+					{
+						if (vertical) beside.Height -= newPane.Height = (int)(beside.Height * proportion);
+						else beside.Width -= newPane.Width = (int)(beside.Width * proportion);
+					}
+					else
+					{
+						double share = beside != null ? proportion : 1.0 / (others.Count() + 2);
+						if (vertical) newPane.Height = (int)((Height - others.Sum(c => c.Height)) * share);
+						else newPane.Width = (int)((Width - others.Sum(c => c.Width)) * share);
+					}
+					var splitter = new Splitter { Dock = newPane.Dock };
+					newPane.Tag = splitter;
+					side.Controls.Add(splitter);
 				}
-				else if (vertical) newPane.Height = side.Height / (side.Controls.Count + 1);
-				else newPane.Width = side.Width / (side.Controls.Count + 1);
 				side.Controls.Add(newPane);
 				pane = newPane;
 			}
@@ -146,9 +160,16 @@ namespace WeifenLuo.WinFormsUI.Docking
 			{
 				Control side = pane.Parent;
 				side.Controls.Remove(pane);
+				if (pane.Tag is Splitter) side.Controls.Remove((Splitter)pane.Tag);
 				pane.Dispose();
-				if (side.Controls.Count == 0) side.Visible = false;
-				else if (side.Controls.Cast<Control>().All(c => c.Dock != DockStyle.Fill)) side.Controls[0].Dock = DockStyle.Fill;
+				var rest = side.Controls.OfType<DockPane>().ToList();
+				if (rest.Count == 0) side.Visible = false;
+				else if (rest.All(c => c.Dock != DockStyle.Fill))
+				{
+					rest[0].Dock = DockStyle.Fill;
+					if (rest[0].Tag is Splitter) side.Controls.Remove((Splitter)rest[0].Tag);
+					rest[0].Tag = null;
+				}
 			}
 		}
 
