@@ -300,8 +300,11 @@ namespace WeifenLuo.WinFormsUI.Docking
 			}
 			if (!shown && Visible)
 			{
+				// As with a Form, Shown comes once the window is displayed: posted to the
+				// message loop, not raised while the layout is still being built.
 				shown = true;
-				if (Shown != null) Shown(this, EventArgs.Empty);
+				if (IsHandleCreated) BeginInvoke(new MethodInvoker(OnShown));
+				else HandleCreated += (s, e) => BeginInvoke(new MethodInvoker(OnShown));
 			}
 			if (dockState != state)
 			{
@@ -335,6 +338,11 @@ namespace WeifenLuo.WinFormsUI.Docking
 			if (page != null) ((TabControl)page.Parent).SelectedTab = page;
 			else if (floatWindow != null) floatWindow.Activate();
 			Focus();
+		}
+
+		void OnShown()
+		{
+			if (Shown != null) Shown(this, EventArgs.Empty);
 		}
 
 		public new void Hide()

@@ -1,6 +1,11 @@
 using System;
 using System.IO;
 using System.Reflection;
+using Xunit;
+
+// The test classes share the program's static registries and WinForms; they run one at a time,
+// as the program uses them.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace SoltaNor.Tests {
 	/// <summary>
