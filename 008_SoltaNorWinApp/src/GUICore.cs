@@ -393,7 +393,7 @@ namespace SoltaNor.WinApp
 			vh.HelpView.ShowNodeHelp(e.Node.GetType());
 			if (!vh.Visible)
 			{
-				vh.Visible = true;
+				vh.Show(MainForm.DockPanel);
 			}
 		}
 		

@@ -207,7 +207,7 @@ namespace SoltaNor.WinApp.Views
                         ViewHelp vh = (ViewHelp)core.GetView(ViewHelp.ID);
                         vh.HelpView.ShowNodeHelp((Type)tn.Tag);
                         if (!vh.Visible)
-                            vh.Visible = true;
+                            vh.Show(core.MainForm.DockPanel);
                     };
                 cm.Items.Add(mi);
 
@@ -286,7 +286,7 @@ namespace SoltaNor.WinApp.Views
                 ViewHelp vh = (ViewHelp)core.GetView(ViewHelp.ID);
                 vh.HelpView.ShowNodeHelp(nodeType);
                 if (!vh.Visible)
-                    vh.Visible = true;
+                    vh.Show(core.MainForm.DockPanel);
             }
         }
 
