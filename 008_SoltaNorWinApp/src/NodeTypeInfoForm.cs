@@ -48,7 +48,7 @@ namespace SoltaNor.WinApp
       }
       // Help file path is <HelpPath>\nodes\<full type name>.xml, e.g. type My.Ns.Filter gives
       // ...\nodes\My.Ns.Filter.xml.
-      refFile = Path.Combine(helpPath, "nodes\\" + nt.FullName + ".xml"); 
+      refFile = Path.Combine(helpPath, "nodes", nt.FullName + ".xml");
 
       LoadNodeInfo(nt);
       Show();

@@ -1,11 +1,20 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Drawing;
 using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using de.torriren.shell;
 using SoltaNor.Core;
 using SoltaNor.Core.Nodes;
+using SoltaNor.Ext.Visual;
+using SoltaNor.Persistence;
+using SoltaNor.Shell;
 using SoltaNor.Test;
 using SoltaNor.WinApp;
+using SoltaNor.WinApp.PropertyWrapper;
+using SoltaNor.WinApp.Views;
 using Xunit;
 
 namespace SoltaNor.Tests {
@@ -13,9 +22,40 @@ namespace SoltaNor.Tests {
 	/// The editor's other screens, each through its own classes as the editor joins them, on the
 	/// runtime of bin/ (its help folder, its node libraries).
 	/// </summary>
-	public class ScreensTests {
+	public class ScreensTests : IDisposable {
+		readonly Runtime runtime;
+
 		public ScreensTests() {
 			BinFolder.Init();
+			runtime = new Runtime(new DefaultConfiguration(BinFolder.Path, null), MessageBus.DefaultInstance);
+			runtime.ThreadManager.UseMultiThreading = false;
+			runtime.NodeFactory.RegisterAllAvailableNodes(new string[0], new string[0], true, false);
+		}
+
+		public void Dispose() {
+			runtime.Dispose();
+		}
+
+		/// <summary>The editor's main window on its GUICore, as the program starts it.</summary>
+		GUICore StartEditor(out Form main, IPropertyStorage ps = null, Dictionary<string, object> assets = null) {
+			var core = new GUICore(runtime, ps ?? new XmlPropertyStorage(), assets ?? new Dictionary<string, object>());
+			main = new MainForm(core);
+			main.Show();
+			return core;
+		}
+
+		/// <summary>Runs the message loop until the condition holds or the time is up.</summary>
+		static bool Pump(Func<bool> done, int ms = 5000) {
+			DateTime end = DateTime.Now.AddMilliseconds(ms);
+			while (!done() && DateTime.Now < end) {
+				Application.DoEvents();
+				Thread.Sleep(10);
+			}
+			return done();
+		}
+
+		static IEnumerable<string> Texts(Control c) {
+			return new[] { c.Text }.Concat(c.Controls.Cast<Control>().SelectMany(Texts));
 		}
 
 		/// <summary>A node type whose constructor throws, for the test bench.</summary>
@@ -59,6 +99,128 @@ namespace SoltaNor.Tests {
 			TestEventArgs error = events.Single(e => e.EventType == TestEventTyp.Error);
 			Assert.Equal(typeof(NBroken), error.NodeType);
 			Assert.Equal("Instanz erzeugen", error.TestName);
+		}
+	
+		[Fact]
+		public void LogListShowsBusMessagesAsTheyAreSent() {
+			using (var bus = new MessageBus("log"))
+			using (var form = new Form()) {
+				var list = new LogList { Dock = DockStyle.Fill, MessageBus = bus };
+				form.Controls.Add(list);
+				form.Show();
+				DataGridView grid = list.Controls.OfType<DataGridView>().Single();
+				bus.SendError(1, "broken\nsecond line");
+				Assert.True(Pump(() => grid.Rows.Count == 1));
+				Assert.StartsWith("broken", (string)grid.Rows[0].Cells[3].FormattedValue);
+			}
+		}
+
+		[Fact]
+		public void InPortInfoShowsThePortsCurrentValue() {
+			INode round = runtime.NodeFactory.LoadNode("SoltaNor.Lib.Mathematics.Operators.NRound");
+			round.OnInitPortDefaults();
+			((InPort)round["value"]).UpdateToken(new Token(2.5));
+			var panel = new InPortInfoPanel();
+			panel.ShowInPort((InPort)round["value"]);
+			Assert.Contains("value", Texts(panel));
+			Assert.Contains(2.5.ToString(), Texts(panel));
+		}
+
+		[Fact]
+		public void PerformancePanelSamplesOnlyWhileActive() {
+			using (var form = new Form()) {
+				var panel = new CPUUsagePanel();
+				form.Controls.Add(panel);
+				form.Show();
+				Label usage = panel.Controls.OfType<Label>().Single();
+				panel.Active = true;
+				Assert.True(Pump(() => usage.Text.StartsWith("System:")));
+				panel.Active = false;
+				usage.Text = "";
+				Assert.False(Pump(() => usage.Text != "", 1500));
+			}
+		}
+
+		[Fact]
+		public void SettingsChangedInTheDialogPersistAfterRestart() {
+			string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "settings-" + Guid.NewGuid())).FullName;
+			Form main;
+			using (GUICore core = StartEditor(out main))
+			using (main)
+			using (var dlg = new SettingsDialog(core)) {
+				TreeView tree = dlg.Controls.OfType<TreeView>().Single();
+				((ThreadManagerWrapper)tree.Nodes[0].Nodes[2].Tag).UseMultiThreading = false;
+				((PSWrapper)tree.Nodes[1].Tag).Info = Color.FromArgb(255, 0, 0);
+				// Stored as the editor stores them on exit.
+				var sm = new SettingsManager(dir);
+				sm.RegisterGroup("runtime");
+				sm.RegisterGroup("paintsettings");
+				runtime.OnStore(sm.GetWriter("runtime"));
+				core.PaintSettings.OnStore(sm.GetWriter("paintsettings"));
+				sm.WriteAllGroups();
+			}
+			var sm2 = new SettingsManager(dir);
+			sm2.RegisterGroup("runtime");
+			sm2.RegisterGroup("paintsettings");
+			sm2.ReadAllGroups();
+			using (var rt = new Runtime(new DefaultConfiguration(BinFolder.Path, null), MessageBus.DefaultInstance)) {
+				rt.OnRestore(sm2.GetReader("runtime"));
+				Assert.False(rt.ThreadManager.UseMultiThreading);
+			}
+			var ps = new PaintSettings();
+			ps.OnRestore(sm2.GetReader("paintsettings"));
+			Assert.Equal(Color.FromArgb(255, 0, 0).ToArgb(), ps.Info.ToArgb());
+		}
+
+		[Fact]
+		public void NodeTypeInfoShowsTheReportAndEditsWithTheXmlEditorSetting() {
+			string help = Path.Combine(Path.GetTempPath(), "help-" + Guid.NewGuid());
+			Directory.CreateDirectory(Path.Combine(help, "nodes"));
+			runtime.Configuration.HelpPath = help;
+			var ps = new XmlPropertyStorage();
+			ps.WriteProperty("xmlEditor", "rm");
+			var core = new GUICore(runtime, ps, new Dictionary<string, object>());
+			using (var form = new NodeTypeInfoForm(core)) {
+				form.ShowFor(typeof(NFlag));
+				string report = form.Controls.OfType<TextBox>().Single().Text;
+				Assert.Contains("Node:        " + typeof(NFlag).FullName, report);
+				Assert.Contains("- Name:         flag", report);
+				// Edit makes the missing page and opens it in the editor, here one that removes it.
+				form.Controls.OfType<Button>().Single(b => b.Text.Contains("b&earbeiten")).PerformClick();
+				string page = Path.Combine(help, "nodes", typeof(NFlag).FullName + ".xml");
+				Assert.True(Pump(() => !File.Exists(page)));
+			}
+		}
+
+		[Fact]
+		public void ShellViewHostsTheCoreShell() {
+			var shell = new GraphicalShell();
+			shell.StartShell(typeof(DNShell).Assembly);
+			Form main;
+			using (GUICore core = StartEditor(out main, null,
+				new Dictionary<string, object> { { APDevelopmentEnvironment.APP_CORE_SHELL_ASSET, shell } }))
+			using (main) {
+				Assert.Same(core.GetView(ViewShell.ID), shell.Parent);
+			}
+		}
+
+		[Fact]
+		public void ViewPortWindowDocksAndCloses() {
+			Form main;
+			using (GUICore core = StartEditor(out main))
+			using (main) {
+				INode log = runtime.NodeFactory.LoadNode("SoltaNor.Lib.Basic.NLog");
+				log.OnInitPortDefaults();
+				core.CurrentDoc.Graph.Children.Add(log);
+				var ext = (ViewPortExtension)log.GetExtensions(typeof(ViewPortExtension)).Single();
+				NodeViewPort window = core.ViewPortManager.Single();
+				Assert.Equal(ViewPosition.Bottom, window.ViewPosition);
+				window.Close();
+				Assert.False(ext.Visible);
+				core.CurrentDoc.Graph.Children.Remove(log);
+				log.Dispose();
+				Assert.Empty(core.ViewPortManager);
+			}
 		}
 	}
 }
