@@ -80,6 +80,19 @@ namespace WeifenLuo.WinFormsUI.Docking
 		void Add(DockState state, DockStyle dock)
 		{
 			var side = new Panel { Dock = dock, Width = 230, Height = 160, Visible = false };
+			// The panes keep their shares when the panel's size changes; they were sized against
+			// this panel's full size (Place).
+			side.Resize += (s, e) =>
+			{
+				var last = (Size)side.Tag;
+				foreach (DockPane p in side.Controls.OfType<DockPane>().Where(c => c.Dock != DockStyle.Fill))
+				{
+					if (dock == DockStyle.Left || dock == DockStyle.Right) p.Height = p.Height * side.Height / last.Height;
+					else p.Width = p.Width * side.Width / last.Width;
+				}
+				side.Tag = side.Size;
+			};
+			side.Tag = Size;
 			var splitter = new Splitter { Dock = dock };
 			Controls.Add(splitter);
 			Controls.Add(side);
@@ -144,6 +157,7 @@ namespace WeifenLuo.WinFormsUI.Docking
 					side.Controls.Add(splitter);
 				}
 				side.Controls.Add(newPane);
+				side.Tag = Size;
 				pane = newPane;
 			}
 			pane.Add(content);
