@@ -72,7 +72,7 @@ namespace SoltaNor.WinApp.Views {
             lblIdCaption.Location = new Point(9, 37);
             lblIdCaption.Margin = new Padding(3, 2, 3, 0);
             lblIdCaption.Name = "label1";
-            lblIdCaption.Size = new Size(24, 13);
+            lblIdCaption.Size = new Size(24, 14);
             lblIdCaption.TabIndex = 1;
             lblIdCaption.Text = "ID:";
 
@@ -80,7 +80,7 @@ namespace SoltaNor.WinApp.Views {
             lblNameCaption.Location = new Point(9, 52);
             lblNameCaption.Margin = new Padding(3, 2, 3, 0);
             lblNameCaption.Name = "label2";
-            lblNameCaption.Size = new Size(43, 13);
+            lblNameCaption.Size = new Size(43, 14);
             lblNameCaption.TabIndex = 2;
             lblNameCaption.Text = "Name:";
 
@@ -88,7 +88,7 @@ namespace SoltaNor.WinApp.Views {
             lblTypCaption.Location = new Point(9, 131);
             lblTypCaption.Margin = new Padding(3, 2, 3, 0);
             lblTypCaption.Name = "label4";
-            lblTypCaption.Size = new Size(32, 13);
+            lblTypCaption.Size = new Size(32, 14);
             lblTypCaption.TabIndex = 4;
             lblTypCaption.Text = "Typ:";
 
@@ -138,7 +138,7 @@ namespace SoltaNor.WinApp.Views {
             this.lblNodeName.AutoEllipsis = true;
             this.lblNodeName.Location = new Point(58, 52);
             this.lblNodeName.Name = "lblNodeName";
-            this.lblNodeName.Size = new Size(157, 13);
+            this.lblNodeName.Size = new Size(157, 14);
             this.lblNodeName.TabIndex = 8;
             this.lblNodeName.Text = "<Name>";
 
@@ -146,7 +146,7 @@ namespace SoltaNor.WinApp.Views {
             this.lblNodeID.AutoEllipsis = true;
             this.lblNodeID.Location = new Point(58, 37);
             this.lblNodeID.Name = "lblNodeID";
-            this.lblNodeID.Size = new Size(163, 13);
+            this.lblNodeID.Size = new Size(163, 14);
             this.lblNodeID.TabIndex = 9;
             this.lblNodeID.Text = "<NodeID>";
 
@@ -154,7 +154,7 @@ namespace SoltaNor.WinApp.Views {
             this.lblTypName.AutoEllipsis = true;
             this.lblTypName.Location = new Point(58, 131);
             this.lblTypName.Name = "lblTypName";
-            this.lblTypName.Size = new Size(163, 13);
+            this.lblTypName.Size = new Size(163, 14);
             this.lblTypName.TabIndex = 10;
             this.lblTypName.Text = "<TypName>";
 

@@ -96,7 +96,7 @@ namespace SoltaNor.WinApp.Views {
             lblIdCaption.Location = new Point(9, 37);
             lblIdCaption.Margin = new Padding(3, 2, 3, 0);
             lblIdCaption.Name = "label1";
-            lblIdCaption.Size = new Size(24, 13);
+            lblIdCaption.Size = new Size(24, 14);
             lblIdCaption.TabIndex = 1;
             lblIdCaption.Text = "ID:";
 
@@ -104,7 +104,7 @@ namespace SoltaNor.WinApp.Views {
             lblNameCaption.Location = new Point(9, 52);
             lblNameCaption.Margin = new Padding(3, 2, 3, 0);
             lblNameCaption.Name = "label2";
-            lblNameCaption.Size = new Size(43, 13);
+            lblNameCaption.Size = new Size(43, 14);
             lblNameCaption.TabIndex = 2;
             lblNameCaption.Text = "Name:";
 
@@ -112,7 +112,7 @@ namespace SoltaNor.WinApp.Views {
             lblStatusCaption.Location = new Point(9, 67);
             lblStatusCaption.Margin = new Padding(3, 2, 3, 0);
             lblStatusCaption.Name = "label4";
-            lblStatusCaption.Size = new Size(47, 13);
+            lblStatusCaption.Size = new Size(47, 14);
             lblStatusCaption.TabIndex = 4;
             lblStatusCaption.Text = "Status:";
 
@@ -142,7 +142,7 @@ namespace SoltaNor.WinApp.Views {
             lblDataTypeCaption.Location = new Point(9, 97);
             lblDataTypeCaption.Margin = new Padding(3, 2, 3, 0);
             lblDataTypeCaption.Name = "label5";
-            lblDataTypeCaption.Size = new Size(62, 13);
+            lblDataTypeCaption.Size = new Size(62, 14);
             lblDataTypeCaption.TabIndex = 14;
             lblDataTypeCaption.Text = "Datentyp:";
 
@@ -150,7 +150,7 @@ namespace SoltaNor.WinApp.Views {
             lblStreamCaption.Location = new Point(9, 82);
             lblStreamCaption.Margin = new Padding(3, 2, 3, 0);
             lblStreamCaption.Name = "label3";
-            lblStreamCaption.Size = new Size(62, 13);
+            lblStreamCaption.Size = new Size(62, 14);
             lblStreamCaption.TabIndex = 14;
             lblStreamCaption.Text = "Stream:";
 
@@ -158,7 +158,7 @@ namespace SoltaNor.WinApp.Views {
             this.lblPortName.AutoEllipsis = true;
             this.lblPortName.Location = new Point(71, 52);
             this.lblPortName.Name = "lblPortName";
-            this.lblPortName.Size = new Size(150, 13);
+            this.lblPortName.Size = new Size(150, 14);
             this.lblPortName.TabIndex = 8;
             this.lblPortName.Text = "<PortName>";
 
@@ -166,7 +166,7 @@ namespace SoltaNor.WinApp.Views {
             this.lblPortID.AutoEllipsis = true;
             this.lblPortID.Location = new Point(71, 37);
             this.lblPortID.Name = "lblPortID";
-            this.lblPortID.Size = new Size(150, 13);
+            this.lblPortID.Size = new Size(150, 14);
             this.lblPortID.TabIndex = 9;
             this.lblPortID.Text = "<PortID>";
 
@@ -174,7 +174,7 @@ namespace SoltaNor.WinApp.Views {
             this.lblStatus.AutoEllipsis = true;
             this.lblStatus.Location = new Point(71, 67);
             this.lblStatus.Name = "lblStatus";
-            this.lblStatus.Size = new Size(150, 13);
+            this.lblStatus.Size = new Size(150, 14);
             this.lblStatus.TabIndex = 10;
             this.lblStatus.Text = "<Status>";
 
@@ -189,7 +189,7 @@ namespace SoltaNor.WinApp.Views {
             this.lblDataType.AutoEllipsis = true;
             this.lblDataType.Location = new Point(71, 97);
             this.lblDataType.Name = "lblDataType";
-            this.lblDataType.Size = new Size(150, 13);
+            this.lblDataType.Size = new Size(150, 14);
             this.lblDataType.TabIndex = 15;
             this.lblDataType.Text = "<Datentyp>";
 
@@ -197,7 +197,7 @@ namespace SoltaNor.WinApp.Views {
             this.lblStream.AutoEllipsis = true;
             this.lblStream.Location = new Point(71, 82);
             this.lblStream.Name = "lblStream";
-            this.lblStream.Size = new Size(150, 13);
+            this.lblStream.Size = new Size(150, 14);
             this.lblStream.TabIndex = 15;
             this.lblStream.Text = "<Stream>";
 
