@@ -17,44 +17,17 @@ namespace SoltaNor.Tests {
 	/// The imaging nodes of bin/nodelibs/SoltaNor.Lib in graphs run as the editor runs them, on images
 	/// written to files made for each job and read by the library's own file source.
 	/// </summary>
-	public class ImagingTests : IDisposable {
+	public class ImagingTests : LibraryGraph {
 		readonly string dir = Path.Combine(Path.GetTempPath(), "sn-imaging-" + Guid.NewGuid().ToString("N"));
-		readonly MessageBus bus = new MessageBus("imaging");
-		readonly Runtime runtime;
-		readonly Graph graph = new Graph();
 
-		public ImagingTests() {
-			BinFolder.Init();
+		public ImagingTests() : base(new MessageBus("imaging")) {
 			Directory.CreateDirectory(dir);
-			runtime = new Runtime(new DefaultConfiguration(BinFolder.Path, null), bus);
-			runtime.ThreadManager.UseMultiThreading = false;
-			runtime.NodeFactory.RegisterAllAvailableNodes(new string[0], new string[0], true, false);
-			graph.AttachExtension(new GraphVisualization(new PaintSettings()));
-			runtime.Children.Add(graph);
 		}
 
-		public void Dispose() {
-			runtime.Dispose();
+		public override void Dispose() {
+			base.Dispose();
 			bus.Dispose();
 			Directory.Delete(dir, true);
-		}
-
-		INode Add(string type) {
-			INode n = runtime.NodeFactory.LoadNode("SoltaNor.Lib." + type);
-			Assert.NotNull(n);
-			n.OnInitPortDefaults();
-			graph.Children.Add(n);
-			if (n.IsActivationRequired) n.Activate();
-			return n;
-		}
-
-		static void Connect(INode from, string outPort, INode to, string inPort) {
-			Assert.True(((OutPort)from[outPort]).TryConnect(to[inPort]), outPort + " -> " + inPort);
-		}
-
-		static void Set(INode n, string inPort, object value) {
-			((InPort)n[inPort]).UpdateToken(new Token(value));
-			n.Activate();
 		}
 
 		static T Out<T>(INode n, string outPort) {

@@ -10,42 +10,9 @@ using SoltaNor.Ext.Visual;
 using Xunit;
 
 namespace SoltaNor.Tests {
-	/// <summary>
-	/// Graphs of nodes from bin/nodelibs/SoltaNor.Lib, built and run through the runtime as the editor does
-	/// (a graph with its visualization, nodes from the NodeFactory, values typed into unconnected in-ports).
-	/// </summary>
-	public class LibTests {
-		readonly Runtime runtime;
-		readonly Graph graph = new Graph();
-		readonly PaintSettings paint = new PaintSettings();
-
-		public LibTests() {
-			BinFolder.Init();
-			runtime = new Runtime(new DefaultConfiguration(BinFolder.Path, null), MessageBus.DefaultInstance);
-			runtime.ThreadManager.UseMultiThreading = false;
-			runtime.NodeFactory.RegisterAllAvailableNodes(new string[0], new string[0], true, false);
-			graph.AttachExtension(new GraphVisualization(paint));
-			runtime.Children.Add(graph);
-		}
-
-		/// <summary>A node of the library, added as the editor adds a dropped one.</summary>
-		INode Add(string type) {
-			INode n = runtime.NodeFactory.LoadNode("SoltaNor.Lib." + type);
-			Assert.NotNull(n);
-			n.OnInitPortDefaults();
-			graph.Children.Add(n);
-			if (n.IsActivationRequired) n.Activate();
-			return n;
-		}
-
-		static void Connect(INode from, string outPort, INode to, string inPort) {
-			Assert.True(((OutPort)from[outPort]).TryConnect(to[inPort]), outPort + " -> " + inPort);
-		}
-
-		/// <summary>A value typed into an unconnected in-port, as the editor's property grid sets it.</summary>
-		static void Set(INode n, string inPort, object value) {
-			((InPort)n[inPort]).UpdateToken(new Token(value));
-			n.Activate();
+	/// <summary>The library's Basic, Mathematics, Text, OS and Network nodes in graphs run as the editor runs them.</summary>
+	public class LibTests : LibraryGraph {
+		public LibTests() : base(MessageBus.DefaultInstance) {
 		}
 
 		static Token Out(INode n, string outPort) {
