@@ -24,7 +24,6 @@ namespace SoltaNor.WinApp
 			Text = "SoltaNor";
 			Icon = Resources.ico_SoltaNors;
 			ClientSize = new System.Drawing.Size(1024, 720);
-			IsMdiContainer = false;
 
 			dockPanel = new DockPanel { Dock = DockStyle.Fill };
 

@@ -37,11 +37,6 @@ namespace WeifenLuo.WinFormsUI.Docking
 
 		public DockState DockState { get; }
 
-		internal IEnumerable<DockContent> Contents
-		{
-			get { return TabPages.Cast<TabPage>().Select(p => (DockContent)p.Controls[0]); }
-		}
-
 		internal void Add(DockContent content)
 		{
 			var page = new TabPage(content.TabText ?? content.Text);
@@ -97,11 +92,6 @@ namespace WeifenLuo.WinFormsUI.Docking
 			Controls.Add(splitter);
 			Controls.Add(side);
 			sides[state] = side;
-		}
-
-		public IEnumerable<DockContent> Contents
-		{
-			get { return contents; }
 		}
 
 		static DockState Docked(DockState state)

@@ -72,12 +72,12 @@ namespace SoltaNor.Test
 		/// <summary>
 		/// Ein Test liefert <c>null</c>, wenn er bestanden ist, sonst eine Warnung.
 		/// </summary>
-		public void AddTypeTestCase(string name, Func<Type, string> test)
+		private void AddTypeTestCase(string name, Func<Type, string> test)
 		{
 			typeTests.Add(new KeyValuePair<string, Func<Type, string>>(name, test));
 		}
 
-		public void AddInstanceTestCase(string name, Func<INode, string> test)
+		private void AddInstanceTestCase(string name, Func<INode, string> test)
 		{
 			instanceTests.Add(new KeyValuePair<string, Func<INode, string>>(name, test));
 		}
