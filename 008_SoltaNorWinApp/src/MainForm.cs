@@ -28,12 +28,13 @@ namespace SoltaNor.WinApp
 			dockPanel = new DockPanel { Dock = DockStyle.Fill };
 
 			var menu = new MenuStrip();
+			// Shortcut keys are set as a property: Mono's constructor that takes them drops them.
 			var file = new ToolStripMenuItem("&Datei");
-			file.DropDownItems.Add(new ToolStripMenuItem("&Neu", Resources.img_NewDocument, (s, e) => core.NewProject(), Keys.Control | Keys.N));
-			file.DropDownItems.Add(new ToolStripMenuItem("Ö&ffnen...", Resources.img_Open, (s, e) => core.Open(), Keys.Control | Keys.O));
-			file.DropDownItems.Add(new ToolStripMenuItem("&Speichern", Resources.img_Save, (s, e) => WithDocument(d => d.Save()), Keys.Control | Keys.S));
+			file.DropDownItems.Add(new ToolStripMenuItem("&Neu", Resources.img_NewDocument, (s, e) => core.NewProject()) { ShortcutKeys = Keys.Control | Keys.N });
+			file.DropDownItems.Add(new ToolStripMenuItem("Ö&ffnen...", Resources.img_Open, (s, e) => core.Open()) { ShortcutKeys = Keys.Control | Keys.O });
+			file.DropDownItems.Add(new ToolStripMenuItem("&Speichern", Resources.img_Save, (s, e) => WithDocument(d => d.Save())) { ShortcutKeys = Keys.Control | Keys.S });
 			file.DropDownItems.Add(new ToolStripMenuItem("Speichern &unter...", null, (s, e) => WithDocument(d => d.SaveAs())));
-			file.DropDownItems.Add(new ToolStripMenuItem("S&chließen", null, (s, e) => WithDocument(d => core.Close(d)), Keys.Control | Keys.F4));
+			file.DropDownItems.Add(new ToolStripMenuItem("S&chließen", null, (s, e) => WithDocument(d => core.Close(d))) { ShortcutKeys = Keys.Control | Keys.F4 });
 			file.DropDownItems.Add(new ToolStripSeparator());
 			file.DropDownItems.Add(new ToolStripMenuItem(Resources.Menu_Properties, Resources.img_Properties, (s, e) => WithDocument(ShowDocumentProperties)));
 			file.DropDownItems.Add(new ToolStripSeparator());
@@ -43,7 +44,7 @@ namespace SoltaNor.WinApp
 			{
 				ViewDescriptor descriptor = vd;
 				view.DropDownItems.Add(new ToolStripMenuItem(vd.Caption, vd.View.Icon == null ? null : vd.View.Icon.ToBitmap(),
-					(s, e) => descriptor.View.Show(dockPanel), vd.Shortcut));
+					(s, e) => descriptor.View.Show(dockPanel)) { ShortcutKeys = vd.Shortcut });
 			}
 			var extras = new ToolStripMenuItem("E&xtras");
 			extras.DropDownItems.Add(new ToolStripMenuItem("&Einstellungen...", null, (s, e) =>

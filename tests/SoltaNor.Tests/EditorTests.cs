@@ -64,11 +64,13 @@ namespace SoltaNor.Tests {
 			Assert.True(core.CurrentDoc.View.Visible);
 			foreach (string id in new[] { "View.NodeLibrary", "View.Info", "View.Ports", "View.NodeControlPanel" })
 				Assert.True(core.GetView(id).Visible, id);
-			var viewMenu = (ToolStripMenuItem)main.MainMenuStrip.Items[1];
+			MethodInfo processCmdKey = typeof(Form).GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance);
 			foreach (string id in new[] { ViewCockpit.ID, ViewObjectLibrary.ID, ViewLog.ID, ViewPerformance.ID }) {
 				AbstractView view = core.GetView(id);
 				Assert.False(view.Visible, id);
-				viewMenu.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == core.GetViewDescriptor(id).Caption).PerformClick();
+				// The view menu's shortcut key, as the main window gets it.
+				Keys key = core.GetViewDescriptor(id).Shortcut;
+				processCmdKey.Invoke(main, new object[] { System.Windows.Forms.Message.Create(main.Handle, 0x100, (IntPtr)key, IntPtr.Zero), key });
 				Assert.True(view.Visible, id);
 				Assert.NotEqual(ViewPosition.Hidden, view.ViewPosition);
 			}

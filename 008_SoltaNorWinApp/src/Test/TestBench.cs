@@ -187,6 +187,7 @@ namespace SoltaNor.Test
 		public void Dispose()
 		{
 			Runtime.Dispose();
+			Runtime.MsgBus.Dispose();
 		}
 	}
 }

@@ -58,6 +58,9 @@ namespace SoltaNor.Lib.Basic
                 appContext = new ApplicationContext();
                 Application.Run(appContext);
             }));
+            // Under Mono, ExitThread called from another thread does not end this loop; as a
+            // background thread it does not keep the program running after its last window.
+            t.IsBackground = true;
             // context stays null until the first tick, so a Work call before that returns without
             // doing anything.
             t.Start();
