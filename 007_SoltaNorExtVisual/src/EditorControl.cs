@@ -186,6 +186,17 @@ namespace SoltaNor.Ext.Visual
 			{
 				SetStyle(ControlStyles.Selectable | ControlStyles.OptimizedDoubleBuffer | ControlStyles.AllPaintingInWmPaint | ControlStyles.UserPaint, true);
 			}
+
+			/// <summary>Arrow keys move the selected node, so they must not move the focus.</summary>
+			protected override bool IsInputKey(Keys keyData)
+			{
+				switch (keyData & Keys.KeyCode)
+				{
+				case Keys.Left: case Keys.Right: case Keys.Up: case Keys.Down:
+					return true;
+				}
+				return base.IsInputKey(keyData);
+			}
 		}
 	}
 }

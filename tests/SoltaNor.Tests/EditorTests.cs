@@ -130,7 +130,11 @@ namespace SoltaNor.Tests {
 			Key(doc, Keys.Control | Keys.D);
 			Assert.Equal(2, doc.Graph.Children.Count);
 			doc.SelectedNode = pi;
-			Key(doc, Keys.Right);
+			// An arrow key as the canvas gets it: past the dialog keys, then to the window.
+			Control view = doc.EditorControl.Controls.OfType<Panel>().Single();
+			var right = System.Windows.Forms.Message.Create(view.Handle, 0x100, (IntPtr)Keys.Right, IntPtr.Zero);
+			Assert.False(view.PreProcessMessage(ref right));
+			typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, new object[] { right });
 			Assert.True(nv.PosX > 40);
 			Key(doc, Keys.Escape);
 			Assert.Null(doc.SelectedNode);
