@@ -83,6 +83,35 @@ namespace SoltaNor.Tests {
 			Assert.False(((InPort)sum2["b"]).IsConnected());
 		}
 
+		/// <summary>
+		/// Issue 21: add -> two parallel branches, run multi-threaded as the console program runs a
+		/// graph (activations blocked while it is built, then ActivateNodes), with AfterActivation
+		/// handlers that take a moment (as the console program's Death handler does); Death comes
+		/// once and only after both branches have worked.
+		/// </summary>
+		[Fact]
+		public void DeathComesOnceAfterParallelBranchesWorked() {
+			for (int run = 0; run < 50; run++) {
+				var g = NewGraph();
+				g.BlockActivations = true;
+				INode add = Add(g, Sum), left = Add(g, Sum), right = Add(g, Sum);
+				foreach (var n in new[] { add, left, right }) {
+					((InPort)n["b"]).UpdateToken(new Token(1.0));
+					n.AfterActivation += (s, e) => Thread.Sleep(1);
+				}
+				((InPort)add["a"]).UpdateToken(new Token(1.0));
+				Assert.True(add["result"].TryConnect(left["a"]) && add["result"].TryConnect(right["a"]));
+				Func<bool> worked = () => 3.0.Equals(((Port)left["result"]).CurrentTokenValue) && 3.0.Equals(((Port)right["result"]).CurrentTokenValue);
+				var deaths = new System.Collections.Concurrent.ConcurrentQueue<bool>();
+				g.Death += (s, e) => deaths.Enqueue(worked());
+				g.BlockActivations = false;
+				g.ActivateNodes();
+				Assert.True(SpinWait.SpinUntil(() => deaths.Count > 0 && worked(), 5000));
+				Thread.Sleep(20);
+				Assert.Equal(new[] { true }, deaths.ToArray());
+			}
+		}
+
 		[Fact]
 		public void ConnectionChoosesATypeAndConvertsValues() {
 			var g = NewGraph();

@@ -31,7 +31,8 @@ namespace SoltaNor.Core
         private readonly object instanceLock = new object();
 
         /// <summary>
-        /// Set under instanceLock in ActivationPhase1 and cleared at the end of ActivationPhase2.
+        /// Set under instanceLock in ActivationPhase1 and cleared under it when ActivationPhase2 ends
+        /// the chain; a rerun keeps it set.
         /// While it is true, further Activate calls are refused by CheckPreventions.
         /// </summary>
         private volatile bool active;
@@ -229,24 +230,25 @@ namespace SoltaNor.Core
         ///   Prüft, ob der Knoten aktiviert werden darf.
         /// </summary>
         /// <returns>true, wenn der Knoten nicht aktiv ist, zu einer Laufzeitumgebung gehört und nicht verworfen wurde.</returns>
-        private bool CheckPreventions()
+        private bool CheckPreventions(bool rerun)
         {
             // Called only while holding instanceLock, so checking active and setting it act as one
-            // step. Two concurrent Activate calls therefore cannot both start Work.
-            return !active && Parent != null && Parent.Runtime != null && !IsDisposed;
+            // step. Two concurrent Activate calls therefore cannot both start Work. A rerun holds
+            // the claim of the run before it.
+            return (rerun || !active) && Parent != null && Parent.Runtime != null && !IsDisposed;
         }
 
         /// <summary>
         ///   Erste Phase der Aktivierung, ausgelöst von einem der Eingabeports (AnkommendeMarke())
         /// </summary>
-        private void ActivationPhase1()
+        private void ActivationPhase1(bool rerun = false)
         {
             bool preventionsSucceeded;
             // Only the claim of the active flag is locked. The event raising and dispatching below
             // run outside the lock.
             lock (instanceLock)
             {
-                preventionsSucceeded = CheckPreventions();
+                preventionsSucceeded = CheckPreventions(rerun);
                 if (preventionsSucceeded) { active = true; }
             }
             if (preventionsSucceeded)
@@ -347,28 +349,33 @@ namespace SoltaNor.Core
                 }
 
                 wasReactivated = false;
-                // active is cleared before checking for more work. A token that arrives after this
-                // point is picked up either by that arrival's own Activate call or by the
-                // IsActivationRequired check below.
-                active = false;
+                bool rerun;
+                // The check for more work and the end of the chain are one step under instanceLock.
+                // A rerun keeps active set, so a token seen here is taken by the rerun alone; else
+                // active is cleared as the chain ends, and a token that arrives after that is picked
+                // up by that arrival's own Activate call, which starts a new chain.
+                lock (instanceLock)
+                {
+                    // Another run is needed if Reactivate was set or an input has a token queued.
+                    rerun = IsActivationRequired && Graph != null && Graph.Runtime != null;
+                    if (!rerun) { active = false; activeForEvents = false; }
+                }
 
-                // Another run is needed if Reactivate was set or an input has a token queued. The
-                // rerun is always dispatched through RunTask, whatever the Parallelizing mode.
-                if (IsActivationRequired && Graph != null && Graph.Runtime != null)
+                // The rerun is always dispatched through RunTask, whatever the Parallelizing mode.
+                if (rerun)
                 {
                     #region Eventhandler (BeforeReactivation)
                     OnBeforeReactivation();
                     #endregion
 
-                    ThreadManager.RunTask(ThreadManager.GetNewTaskId(), ActivationPhase1);
+                    ThreadManager.RunTask(ThreadManager.GetNewTaskId(), () => ActivationPhase1(true));
                 }
                 else
                 {
                     #region Eventhandler (AfterActivation)
-                    // Reached only when no rerun is pending. This ends the chain, so the next
-                    // activation raises BeforeActivation again.
+                    // Reached only when no rerun is pending. The chain ended under the lock, so
+                    // the next activation raises BeforeActivation again.
                     OnAfterActivation();
-                    activeForEvents = false;
                     #endregion
                 }
             }
