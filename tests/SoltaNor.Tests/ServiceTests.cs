@@ -56,11 +56,11 @@ namespace SoltaNor.Tests {
 		}
 
 		/// <summary>
-		/// A graph as the editor stores it: a shell command node (010) running "touch" on its
-		/// graph input "file", its process out-port into the flag "done".
+		/// A graph as the editor stores it: a shell command node (010) running the command (e.g.
+		/// "touch") on its graph input "file", its process out-port into the flag "done".
 		/// </summary>
-		static string StoreTouchGraph() {
-			var file = Path.Combine(Workspace, "touch.xml");
+		static string StoreTouchGraph(string command = "touch") {
+			var file = Path.Combine(Workspace, command + ".xml");
 			using (var bus = new MessageBus("service-test"))
 			using (var runtime = new Runtime(new DefaultConfiguration(BinFolder.Path, Workspace), bus)) {
 				runtime.NodeFactory.RegisterAllAvailableNodes(new string[0], new string[0], true, false);
@@ -71,7 +71,7 @@ namespace SoltaNor.Tests {
 					node.OnInitPortDefaults();
 					graph.Children.Add(node);
 				}
-				((InPort)shell["command"]).UpdateToken(new Token("touch"));
+				((InPort)shell["command"]).UpdateToken(new Token(command));
 				((InPort)shell["trigger"]).UpdateToken(new Token(true));
 				shell["args"].IsSuperPort = true;
 				shell["args"].SuperName = "file";
@@ -97,6 +97,14 @@ namespace SoltaNor.Tests {
 			Assert.True(File.Exists(written), output);
 			Assert.Contains("Flag changed: done = Valid", output);
 			Assert.Contains("Shutting down", output);
+		}
+
+		/// <summary>Issue 21: the warning of a node whose command does not exist is printed.</summary>
+		[Fact]
+		public void ANodesWarningIsPrinted() {
+			var output = Run("-input file x " + StoreTouchGraph("no-such-command"));
+			Assert.Contains("[Warning]", output);
+			Assert.Contains("Win32Exception", output);
 		}
 
 		[Theory]
