@@ -68,6 +68,16 @@ namespace SoltaNor.Tests {
 			}
 		}
 
+		/// <summary>A node type whose work takes a while, for the test bench.</summary>
+		public class NSlow : Node {
+			public static bool WorkDone;
+
+			public override void Work() {
+				Thread.Sleep(200);
+				WorkDone = true;
+			}
+		}
+
 		[Fact]
 		public void HelpListsTheShippedContentAndAGeneratedNodePage() {
 			string dir = Path.Combine(Path.GetTempPath(), "help-" + Guid.NewGuid());
@@ -99,6 +109,26 @@ namespace SoltaNor.Tests {
 			TestEventArgs error = events.Single(e => e.EventType == TestEventTyp.Error);
 			Assert.Equal(typeof(NBroken), error.NodeType);
 			Assert.Equal("Instanz erzeugen", error.TestName);
+		}
+
+		[Fact]
+		public void TestBenchLivesThroughEveryRegisteredNodeTypeAndEndsEachActivationFirst() {
+			var finished = new List<Type>();
+			using (var form = new Form())
+			using (var bench = new TestBench(BinFolder.Path, null, form)) {
+				form.Show();
+				// A slow node reports null if its test finished before its work.
+				bench.TestFinished += (s, e) => finished.Add(e.NodeType != typeof(NSlow) || NSlow.WorkDone ? e.NodeType : null);
+				bench.AddDefaultTestCases();
+				var factory = new NodeFactory(bench.Runtime);
+				factory.RegisterAllAvailableNodes(new string[0], new string[0], true, true);
+				factory.RegisterNode(typeof(NSlow));
+				// In the order of the editor's test bench list; the Message loop: see README.
+				Type[] types = factory.NodeTypeWrappers.OrderBy(t => t.ToString()).Select(t => t.Type).Where(t => t != typeof(SoltaNor.Lib.Basic.NAppMsgLoop)).ToArray();
+				foreach (Type t in types)
+					bench.Test(t);
+				Assert.Equal(types, finished);
+			}
 		}
 	
 		[Fact]

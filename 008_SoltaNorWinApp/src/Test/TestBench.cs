@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using SoltaNor.Core;
 using SoltaNor.Ext.Visual;
@@ -106,7 +107,11 @@ namespace SoltaNor.Test
 			});
 			AddInstanceTestCase("Aktivieren", n =>
 			{
+				// Activate hands the work to the thread pool; the test waits for its end (AfterActivation).
+				var done = new ManualResetEvent(false);
+				n.AfterActivation += (s, e) => done.Set();
 				n.Activate();
+				if (!done.WaitOne(10000)) throw new TimeoutException("Die Aktivierung endete nicht.");
 				return null;
 			});
 			AddInstanceTestCase("Bedienfeld", n =>
