@@ -29,10 +29,19 @@ namespace WeifenLuo.WinFormsUI.Docking
 	/// <summary>A tab group on one side of the panel, or the document area.</summary>
 	public class DockPane : TabControl
 	{
+		// Closes the active content: a button over the right end of the tab strip, in the pane's
+		// parent (a TabControl takes only tab pages).
+		internal readonly Button close = new Button { Text = "x", Size = new Size(22, 22) };
+
 		internal DockPane(DockState state)
 		{
 			DockState = state;
 			SelectedIndexChanged += (s, e) => { if (SelectedTab != null) SelectedTab.Controls[0].Focus(); };
+			close.Click += (s, e) => { if (SelectedTab != null) ((DockContent)SelectedTab.Controls[0]).Close(); };
+			ParentChanged += (s, e) => { if (Parent != null) { Parent.Controls.Add(close); close.BringToFront(); } };
+			LocationChanged += (s, e) => close.Location = new Point(Right - close.Width, Top);
+			SizeChanged += (s, e) => close.Location = new Point(Right - close.Width, Top);
+			Disposed += (s, e) => close.Dispose();
 		}
 
 		public DockState DockState { get; }
@@ -75,8 +84,8 @@ namespace WeifenLuo.WinFormsUI.Docking
 		void Add(DockState state, DockStyle dock)
 		{
 			var side = new Panel { Dock = dock, Width = 230, Height = 160, Visible = false };
-			// The panes keep their shares when the panel's size changes; they were sized against
-			// this panel's full size (Place).
+			// The panes keep their shares when the side's size changes; they were sized against
+			// the side's size (Place).
 			side.Resize += (s, e) =>
 			{
 				var last = (Size)side.Tag;
@@ -127,8 +136,8 @@ namespace WeifenLuo.WinFormsUI.Docking
 					newPane.Dock = DockStyle.Fill;
 				else
 				{
-					// The pane beside takes what the other panes leave (layout may still be
-					// suspended, so that is worked out from the panel's size); the new pane gets
+					// The pane beside takes what the other panes leave of the side (with layout
+					// suspended, of its last size; its Resize keeps the shares); the new pane gets
 					// the given share of it, below or right of a splitter.
 					var others = side.Controls.OfType<DockPane>().Where(c => c.Dock != DockStyle.Fill);
 					if (beside != null && beside.Dock != DockStyle.Fill)
@@ -139,15 +148,15 @@ namespace WeifenLuo.WinFormsUI.Docking
 					else
 					{
 						double share = beside != null ? proportion : 1.0 / (others.Count() + 2);
-						if (vertical) newPane.Height = (int)((Height - others.Sum(c => c.Height)) * share);
-						else newPane.Width = (int)((Width - others.Sum(c => c.Width)) * share);
+						if (vertical) newPane.Height = (int)((side.Height - others.Sum(c => c.Height)) * share);
+						else newPane.Width = (int)((side.Width - others.Sum(c => c.Width)) * share);
 					}
 					var splitter = new Splitter { Dock = newPane.Dock };
 					newPane.Tag = splitter;
 					side.Controls.Add(splitter);
 				}
 				side.Controls.Add(newPane);
-				side.Tag = Size;
+				side.Tag = side.Size;
 				pane = newPane;
 			}
 			pane.Add(content);
@@ -159,6 +168,7 @@ namespace WeifenLuo.WinFormsUI.Docking
 		{
 			DockPane pane = content.Pane;
 			if (pane == null) return;
+			bool focused = content.ContainsFocus || pane.close.Focused;
 			pane.Remove(content);
 			if (pane != documents && pane.TabCount == 0)
 			{
@@ -175,6 +185,7 @@ namespace WeifenLuo.WinFormsUI.Docking
 					rest[0].Tag = null;
 				}
 			}
+			if (focused) (pane.SelectedTab != null ? pane.SelectedTab.Controls[0] : FindForm()).Focus();
 		}
 
 		/// <summary>Writes each content's persist string, dock state and pane.</summary>

@@ -77,6 +77,16 @@ namespace SoltaNor.Tests {
 		}
 
 		[Fact]
+		public void LeftViewsShownAfterTheLogAllKeepAShareOfTheirSide() {
+			// The log at the bottom, then F6, F7 and F9, as the view menu shows them.
+			string[] left = { "View.NodeLibrary", ViewCockpit.ID, ViewObjectLibrary.ID, ViewPerformance.ID };
+			foreach (string id in new[] { ViewLog.ID }.Concat(left.Skip(1)))
+				core.GetView(id).Show(main.DockPanel);
+			foreach (string id in left)
+				Assert.True(core.GetView(id).Height > 0, id);
+		}
+
+		[Fact]
 		public void GraphIsSavedClosedAndReopenedAsItWas() {
 			INode pi;
 			INode round = PiToRound(out pi);
