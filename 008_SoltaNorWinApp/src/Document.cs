@@ -178,7 +178,8 @@ namespace SoltaNor.WinApp
                 d.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             }
             d.Filter = "SoltaNor Projekt (*.dyn)|*.dyn";
-            DialogResult res = d.ShowDialog();
+            DialogResult res = d.ShowDialog(core.MainForm);
+            core.MainForm.Focus();
             if (res == DialogResult.OK)
             {
                 Save(d.FileName);

@@ -609,7 +609,8 @@ namespace SoltaNor.WinApp
 					Environment.SpecialFolder.Personal);
 			}
 			dlg.Filter = "SoltaNor Projekt (*.dyn)|*.dyn";
-			DialogResult result = dlg.ShowDialog();
+			DialogResult result = dlg.ShowDialog(MainForm);
+			MainForm.Focus();
 			if (result == DialogResult.OK)
 			{
 				Open(dlg.FileName);
@@ -622,9 +623,9 @@ namespace SoltaNor.WinApp
 		public void Open(String file)
 		{
 			XmlGraphStorage gs = new XmlGraphStorage(runtime, file);
-			IGraph graph = gs.Restore(new IExtension<IGraph>[] {
+			IGraph graph = System.IO.File.Exists(file) ? gs.Restore(new IExtension<IGraph>[] {
 				new GraphVisualization(paintSettings)
-			});
+			}) : null;
 			if (graph == null)
 			{
 				CoreTrace.Error(722, "Der Graph konnte nicht geöffnet werden.");

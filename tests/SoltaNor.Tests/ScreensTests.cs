@@ -37,9 +37,9 @@ namespace SoltaNor.Tests {
 		}
 
 		/// <summary>The editor's main window on its GUICore, as the program starts it.</summary>
-		GUICore StartEditor(out Form main, IPropertyStorage ps = null, Dictionary<string, object> assets = null) {
+		GUICore StartEditor(out Form main, IPropertyStorage ps = null, Dictionary<string, object> assets = null, string file = null) {
 			var core = new GUICore(runtime, ps ?? new XmlPropertyStorage(), assets ?? new Dictionary<string, object>());
-			main = new MainForm(core);
+			main = new MainForm(core) { StartupFile = file };
 			main.Show();
 			return core;
 		}
@@ -201,6 +201,16 @@ namespace SoltaNor.Tests {
 				new Dictionary<string, object> { { APDevelopmentEnvironment.APP_CORE_SHELL_ASSET, shell } }))
 			using (main) {
 				Assert.Same(core.GetView(ViewShell.ID), shell.Parent);
+			}
+		}
+
+		[Fact]
+		public void EditorStartsWithAMissingFileGiven() {
+			Form main;
+			using (GUICore core = StartEditor(out main, file: Path.Combine(BinFolder.Path, "no-such-file.dyn")))
+			using (main) {
+				Assert.True(main.Visible);
+				Assert.Empty(core);
 			}
 		}
 
