@@ -24,20 +24,11 @@ namespace SoltaNor.WinApp
 		{
 		    IDictionary<string, List<Type>> types = nodeFactory.NodeIDsByGroup;
 		    GroupNode rootNode = new GroupNode(null, "root", "root");
-		    int depth = 0;
 		    foreach (KeyValuePair<string, List<Type>> e in types)
 		    {
-		        depth = Math.Max(depth, GetPathElements(e.Key).Length);
+		        
 		    }
-		    // Parents before children: level 1 holds "Math", level 2 "Math/Basic".
-		    for (int level = 1; level <= depth; level++)
-		    {
-		        BuildTreeStep(rootNode, types, level);
-		    }
-		    root = rootNode;
 		}
-
-		private GroupNode root;
 
 		private void BuildTreeStep(GroupNode root, IDictionary<string, List<Type>> groups,
 		    int level)
@@ -51,36 +42,9 @@ namespace SoltaNor.WinApp
 		        if (pathElements.Length >= level && pathElements.Length == level)
 		        {
 		            List<Type> nodeTypes = e.Value;
-		            GroupNode group = root;
-		            for (int i = 0; i < level; i++)
-		            {
-		                group = GetChild(group, pathElements[i], string.Join("/", pathElements, 0, i + 1));
-		            }
-		            foreach (Type nodeType in nodeTypes)
-		            {
-		                group.AddChild(new TypeNode(group, nodeType));
-		            }
+		            
 		        }
 		    }
-		}
-
-		/// <summary>
-		/// The direct group child of that name, added when there is none yet (a group such as
-		/// "Math/Basic" whose parent "Math" holds no types of its own).
-		/// </summary>
-		private static GroupNode GetChild(GroupNode parent, string name, string fullName)
-		{
-		    foreach (TreeNode child in parent)
-		    {
-		        GroupNode group = child as GroupNode;
-		        if (group != null && group.Name.Equals(name))
-		        {
-		            return group;
-		        }
-		    }
-		    GroupNode added = new GroupNode(parent, fullName, name);
-		    parent.AddChild(added);
-		    return added;
 		}
 
 		private string[] GetPathElements(string groupName)
