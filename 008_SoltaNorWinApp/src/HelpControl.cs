@@ -30,6 +30,7 @@ namespace SoltaNor.WinApp {
 				    Program.AppContext.StartupSettings.WorkspacePath);
 				SettingsManager sm = new SettingsManager(config.SettingsPath);
 				sm.RegisterGroup("runtime");
+				sm.ReadAllGroups();
 				// This must run before InitializeContentTree and Navigate, because both depend on
 				// config.HelpPath.
 				config.OnRestore(sm.GetReader("runtime"));

@@ -87,6 +87,25 @@ namespace SoltaNor.Tests {
 		}
 
 		[Fact]
+		public void StandaloneHelpListsTheFolderThatTheSettingsName() {
+			string ws = Path.Combine(Path.GetTempPath(), "ws-" + Guid.NewGuid()), help = Path.Combine(ws, "myhelp");
+			Directory.CreateDirectory(Path.Combine(help, "app", "Eigene Seiten"));
+			// HelpPath set and stored as the editor stores it on exit.
+			var config = new DefaultConfiguration(BinFolder.Path, ws) { HelpPath = help };
+			Directory.CreateDirectory(config.SettingsPath);
+			var sm = new SettingsManager(config.SettingsPath);
+			sm.RegisterGroup("runtime");
+			config.OnStore(sm.GetWriter("runtime"));
+			sm.WriteAllGroups();
+			// As "-h -wsp <ws>" starts the help browser.
+			typeof(Program).GetProperty("AppContext").SetValue(null, new SoltaNor.WinApp.ApplicationContext(new[] { "-h", "-sp", BinFolder.Path, "-wsp", ws }));
+			using (var form = new HelpForm(new XmlPropertyStorage())) {
+				TreeView tree = form.Controls[0].Controls.OfType<TreeView>().Single();
+				Assert.Equal("Eigene Seiten", tree.Nodes[1].Nodes.Cast<TreeNode>().Single().Text);
+			}
+		}
+
+		[Fact]
 		public void TestBenchRunsTheDefaultTestsAndReportsAThrowingTypeAsError() {
 			var events = new List<TestEventArgs>();
 			using (var bench = new TestBench(BinFolder.Path, null, null)) {
