@@ -48,7 +48,7 @@ namespace SoltaNor.Lib.Imaging {
 			// 
 			lblWidth.Location = new System.Drawing.Point(12, 41);
 			lblWidth.Name = "lblWidth";
-			lblWidth.Size = new System.Drawing.Size(62, 13);
+			lblWidth.Size = new System.Drawing.Size(70, 14);
 			lblWidth.TabIndex = 1;
 			lblWidth.Text = "Br&eite in px:";
 			// 
@@ -56,7 +56,7 @@ namespace SoltaNor.Lib.Imaging {
 			// 
 			lblHeight.Location = new System.Drawing.Point(12, 68);
 			lblHeight.Name = "lblHeight";
-			lblHeight.Size = new System.Drawing.Size(61, 13);
+			lblHeight.Size = new System.Drawing.Size(66, 14);
 			lblHeight.TabIndex = 3;
 			lblHeight.Text = "&Höhe in px:";
 			// 
@@ -65,7 +65,7 @@ namespace SoltaNor.Lib.Imaging {
 			lblColorMode.Enabled = false;
 			lblColorMode.Location = new System.Drawing.Point(12, 136);
 			lblColorMode.Name = "lblColorMode";
-			lblColorMode.Size = new System.Drawing.Size(62, 13);
+			lblColorMode.Size = new System.Drawing.Size(69, 14);
 			lblColorMode.TabIndex = 8;
 			lblColorMode.Text = "&Farbmodus:";
 			// 
@@ -74,7 +74,7 @@ namespace SoltaNor.Lib.Imaging {
 			lblInvert.Enabled = false;
 			lblInvert.Location = new System.Drawing.Point(12, 197);
 			lblInvert.Name = "lblInvert";
-			lblInvert.Size = new System.Drawing.Size(72, 13);
+			lblInvert.Size = new System.Drawing.Size(83, 14);
 			lblInvert.TabIndex = 14;
 			lblInvert.Text = "Interpretation:";
 			// 
@@ -83,7 +83,7 @@ namespace SoltaNor.Lib.Imaging {
 			this.lblHeader.Enabled = false;
 			this.lblHeader.Location = new System.Drawing.Point(12, 102);
 			this.lblHeader.Name = "lblHeader";
-			this.lblHeader.Size = new System.Drawing.Size(71, 13);
+			this.lblHeader.Size = new System.Drawing.Size(79, 14);
 			this.lblHeader.TabIndex = 5;
 			this.lblHeader.Text = "Header&länge:";
 			// 
@@ -150,7 +150,7 @@ namespace SoltaNor.Lib.Imaging {
 			this.chkAutoHeader.CheckState = System.Windows.Forms.CheckState.Checked;
 			this.chkAutoHeader.Location = new System.Drawing.Point(184, 102);
 			this.chkAutoHeader.Name = "chkAutoHeader";
-			this.chkAutoHeader.Size = new System.Drawing.Size(86, 17);
+			this.chkAutoHeader.Size = new System.Drawing.Size(99, 17);
 			this.chkAutoHeader.TabIndex = 7;
 			this.chkAutoHeader.Text = "&Auto-Header";
 			this.chkAutoHeader.UseVisualStyleBackColor = true;
@@ -192,7 +192,7 @@ namespace SoltaNor.Lib.Imaging {
 			this.chkInterleaved.CheckState = System.Windows.Forms.CheckState.Checked;
 			this.chkInterleaved.Location = new System.Drawing.Point(98, 165);
 			this.chkInterleaved.Name = "chkInterleaved";
-			this.chkInterleaved.Size = new System.Drawing.Size(79, 17);
+			this.chkInterleaved.Size = new System.Drawing.Size(92, 17);
 			this.chkInterleaved.TabIndex = 13;
 			this.chkInterleaved.Text = "I&nterleaved";
 			this.chkInterleaved.UseVisualStyleBackColor = true;
@@ -202,7 +202,7 @@ namespace SoltaNor.Lib.Imaging {
 			this.lblInterleaved.Enabled = false;
 			this.lblInterleaved.Location = new System.Drawing.Point(12, 166);
 			this.lblInterleaved.Name = "lblInterleaved";
-			this.lblInterleaved.Size = new System.Drawing.Size(51, 13);
+			this.lblInterleaved.Size = new System.Drawing.Size(55, 14);
 			this.lblInterleaved.TabIndex = 12;
 			this.lblInterleaved.Text = "Ordnung:";
 			// 
@@ -212,7 +212,7 @@ namespace SoltaNor.Lib.Imaging {
 			this.chkInvert.CheckState = System.Windows.Forms.CheckState.Checked;
 			this.chkInvert.Location = new System.Drawing.Point(98, 196);
 			this.chkInvert.Name = "chkInvert";
-			this.chkInvert.Size = new System.Drawing.Size(76, 17);
+			this.chkInvert.Size = new System.Drawing.Size(89, 17);
 			this.chkInvert.TabIndex = 15;
 			this.chkInvert.Text = "&Invertieren";
 			this.chkInvert.UseVisualStyleBackColor = true;
@@ -221,7 +221,7 @@ namespace SoltaNor.Lib.Imaging {
 			// 
 			this.lblInfo.Location = new System.Drawing.Point(12, 9);
 			this.lblInfo.Name = "lblInfo";
-			this.lblInfo.Size = new System.Drawing.Size(194, 13);
+			this.lblInfo.Size = new System.Drawing.Size(216, 14);
 			this.lblInfo.TabIndex = 0;
 			this.lblInfo.Text = "Bitte beschreiben Sie das RAW-Format.";
 			// 
