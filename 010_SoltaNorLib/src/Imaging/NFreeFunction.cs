@@ -66,6 +66,9 @@ namespace SoltaNor.Lib.Imaging
             editor.Values = trans;
             editor.ValuesChanged += editor_ValuesChanged;
             editor.Dock = DockStyle.Fill;
+            // The editor scrolls in a control panel smaller than its buttons reach.
+            editor.MinimumSize = Size.Empty;
+            editor.AutoScroll = true;
             ctrlPanelExt.Control = editor;
         }
 
