@@ -207,6 +207,16 @@ namespace SoltaNor.Tests {
 		}
 
 		[Fact]
+		public void HomogeneityOfAColourImageTakesAllThreeChannels() {
+			INode src = Source(new[] { unchecked((int)0xFF000000), unchecked((int)0xFF5A1E00) }), hom = Add("Imaging.NHomogeneity");
+			Connect(src, "RGB", hom, "source");
+			// The second pixel's mean differences in R, G and B are 45, 15 and 0.
+			Assert.Equal(new[] { new byte[] { 0, 20 } }, Rows(Out<Matrix<byte>>(hom, "result")));
+			Set(hom, "binary", true);
+			Assert.Equal(new[] { new byte[] { 255, 0 } }, Rows(Out<Matrix<byte>>(hom, "result")));
+		}
+
+		[Fact]
 		public void StatisticsOfAGreyImage() {
 			INode src = GraySource(new byte[] { 10, 20 }, new byte[] { 20, 250 }), stat = Add("Imaging.NStatistik8Bit");
 			Connect(src, "Gray", stat, "source");

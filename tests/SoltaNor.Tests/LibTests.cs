@@ -54,6 +54,7 @@ namespace SoltaNor.Tests {
 			// The stream node numbers the samples of its own stream one by one.
 			Assert.Equal(samples[0].Index + 2, samples[2].Index);
 			Assert.Equal(samples[2].Index, Out(info, "index").Value);
+			Assert.Equal(TokenState.Valid, Out(info, "state").Value);
 			Assert.StartsWith("Stream_", ((Stream)Out(info, "stream").Value).Name);
 			Assert.Equal(6, Out(strip, "out").Value);
 			Assert.Null(Out(strip, "out").Stream);
@@ -93,7 +94,6 @@ namespace SoltaNor.Tests {
 			var list = new List<string> { "x", "y" };
 			INode trig = Add("Basic.NTrigger"), it = Add("Basic.NIteration"), item = Add("Basic.NListItem");
 			Connect(trig, "value", it, "step");
-			Set(it, "reset", true);
 			Set(it, "iterable", list);
 			var items = Record(it, "item");
 			trig.OnDefaultCommand();
@@ -206,6 +206,10 @@ namespace SoltaNor.Tests {
 			Set(up, "source", "Hello");
 			Assert.Equal("OLLEH", Out(rev, "result").Value);
 			Assert.Equal("llE", Out(rep, "result").Value);
+			// Without chars, white space is trimmed.
+			Set(trim, "source", " **ab*\t");
+			Assert.Equal("**ab*", Out(trim, "result").Value);
+			Assert.Equal(TokenState.Valid, Out(trim, "result").State);
 			Set(trim, "chars", "*");
 			Set(trim, "source", "**ab*");
 			Assert.Equal("ab", Out(trim, "result").Value);

@@ -23,7 +23,7 @@ namespace SoltaNor.Lib.Basic
     public NIteration()
       : base( true, false )
     {
-      resetIp = new InPort( this, "reset" );
+      resetIp = new InPort( this, "reset" ) { IsMandatory = false };
       stepIp = new InPort( this, "step" );
       listIp = new InPort( this, "iterable" );
       listDataTypeManager = new GenericDataTypeManager( listIp, typeof( System.Collections.Generic.IEnumerable<> ) );

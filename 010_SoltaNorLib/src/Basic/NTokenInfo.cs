@@ -36,7 +36,7 @@ namespace SoltaNor.Lib.Basic
       Token t = iP.CurrentToken;
       // Every output carries the input's stream and index, so downstream nodes can match the three
       // values to the same token.
-      stateOP.UpdateToken(t.State, t.Stream, t.Index);
+      stateOP.UpdateToken((object)t.State, t.Stream, t.Index);
       streamOP.UpdateToken(t.Stream, t.Stream, t.Index);
       indexOP.UpdateToken(t.Index, t.Stream, t.Index);
 

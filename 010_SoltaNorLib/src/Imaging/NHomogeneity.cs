@@ -109,6 +109,9 @@ namespace SoltaNor.Lib.Imaging
             {
                 for (int x = 0; x < w; x++)
                 {
+                    res[x, y] = binary
+                        ? (byte)(CalculatePixelBinary(src, w, h, x, y, radius) & CalculatePixelBinary(src2, w, h, x, y, radius) & CalculatePixelBinary(src3, w, h, x, y, radius))
+                        : (byte)((CalculatePixel(src, w, h, x, y, radius) + CalculatePixel(src2, w, h, x, y, radius) + CalculatePixel(src3, w, h, x, y, radius)) / 3);
                 }
             }
 

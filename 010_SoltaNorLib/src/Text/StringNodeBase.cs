@@ -137,6 +137,12 @@ namespace SoltaNor.Lib.Text
             return new[] {srcIP, modeIP, charsIP};
         }
 
+        public override void Work(TokenSet ts)
+        {
+            ts.ExcludeFromMinMaxCalculation(charsIP.Name);
+            base.Work(ts);
+        }
+
         public override void OnInitPortDefaults()
         {
             base.OnInitPortDefaults();
