@@ -76,7 +76,7 @@ namespace SoltaNor.Lib.DirectShow
 
             this.active = false;
 
-            Thread thread = new Thread(new ThreadStart(this.DeliveryDataThread));
+            Thread thread = new Thread(new ThreadStart(this.DeliveryDataThread)) { IsBackground = true };
 
             thread.Start();
 
@@ -288,7 +288,7 @@ namespace SoltaNor.Lib.DirectShow
             base.OnRestore(pr);
 
             string file = pr.ReadPropertyAsString("file", null);
-            if (file != null)
+            if (!string.IsNullOrEmpty(file))
             {
                 // The path is restored as a file-input token, so it goes through the same
                 // existence check in Work as a connected file.
@@ -299,6 +299,7 @@ namespace SoltaNor.Lib.DirectShow
         protected override void OnDisposing()
         {
             base.OnDisposing();
+            this.player.Dispose();
             this.autoResetEvent.Set();
         }
     }

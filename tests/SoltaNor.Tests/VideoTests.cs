@@ -114,6 +114,16 @@ namespace SoltaNor.Tests {
 		}
 
 		[Fact]
+		public void AFilePlayerWithoutAFileIsSavedAndReopened() {
+			Add("SoltaNor.Lib.DirectShow.NVideoFilePlayer");
+			string file = Path.Combine(dir, "player.xml");
+			new XmlGraphStorage(runtime, file).Store(graph);
+			IGraph loaded = new XmlGraphStorage(runtime, file).Restore();
+			Assert.Equal("NVideoFilePlayer", loaded.Children.Single().GetType().Name);
+			loaded.Dispose();
+		}
+
+		[Fact]
 		public void SampleNodesPanelAnimatesWhileShown() {
 			INode node = Add("SoltaNor.Examples.NSampleNode");
 			var ext = (NodeControlPanelExtension)node.GetExtension("DNVisual:NodeControlPanel");
