@@ -82,6 +82,7 @@ namespace SoltaNor.Lib.Cockpit {
 
                 // Reads value and range from the old control before numStyle switches, then writes
                 // them to the new one. The hidden control keeps its own stale settings.
+                var block = blockValueChange;
                 blockValueChange = true;
                 var val = Value;
                 var min = Min;
@@ -90,7 +91,7 @@ namespace SoltaNor.Lib.Cockpit {
                 Min = min;
                 Max = max;
                 Value = val;
-                blockValueChange = false;
+                blockValueChange = block;
 
                 numUpDown.Visible = numStyle == NumericStyle.Textbox;
                 trackBar.Visible = numStyle == NumericStyle.Slider;

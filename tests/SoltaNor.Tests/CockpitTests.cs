@@ -132,6 +132,24 @@ namespace SoltaNor.Tests {
 		}
 
 		[Fact]
+		public void ANumberBoxAtItsMaximumIsRestoredAtItsMaximum() {
+			ExtSink sink;
+			INode numeric = Add("NNumeric", out sink);
+			Send(numeric, "style", Enum.Parse(((InPort)numeric["style"]).SupportedTypes[0], "Textbox"));
+			Send(numeric, "min", 10.0);
+			Send(numeric, "max", 30.0);
+			Part<NumericUpDown>(numeric, "numUpDown").Value = 30;
+
+			string file = Path.Combine(Path.GetTempPath(), "soltanor-numeric.xml");
+			new XmlGraphStorage(runtime, file).Store(graph);
+			IGraph loaded = new XmlGraphStorage(runtime, file).Restore();
+			panel.Graph = loaded;
+			INode node = loaded.Children.Single(n => n.HasExtension(CockpitExtension.EXT_ID));
+			Assert.Equal(30m, Part<NumericUpDown>(node, "numUpDown").Value);
+			Assert.Equal(30.0, ((Port)node["value"]).ReadCopy.Value);
+		}
+
+		[Fact]
 		public void WrongEntriesAreCaughtByTheControls() {
 			ExtSink sink;
 			INode numeric = Add("NNumeric", out sink);
