@@ -36,7 +36,7 @@ namespace WeifenLuo.WinFormsUI.Docking
 		internal DockPane(DockState state)
 		{
 			DockState = state;
-			SelectedIndexChanged += (s, e) => { if (SelectedTab != null) SelectedTab.Controls[0].Focus(); };
+			SelectedIndexChanged += (s, e) => { if (SelectedTab != null && SelectedTab.HasChildren) SelectedTab.Controls[0].Focus(); };
 			close.Click += (s, e) => { if (SelectedTab != null) ((DockContent)SelectedTab.Controls[0]).Close(); };
 			ParentChanged += (s, e) => { if (Parent != null) { Parent.Controls.Add(close); close.BringToFront(); } };
 			LocationChanged += (s, e) => close.Location = new Point(Right - close.Width, Top);
@@ -50,10 +50,12 @@ namespace WeifenLuo.WinFormsUI.Docking
 		{
 			var page = new TabPage(content.TabText ?? content.Text);
 			content.Dock = DockStyle.Fill;
-			page.Controls.Add(content);
-			TabPages.Add(page);
 			content.Visible = true;
+			TabPages.Add(page);
 			SelectedTab = page;
+			// Under Mono a content shown before and hidden again waits in the parking window; it
+			// joins its page once the page is shown, so that its window is moved there.
+			page.Controls.Add(content);
 		}
 
 		internal void Remove(DockContent content)
@@ -138,18 +140,27 @@ namespace WeifenLuo.WinFormsUI.Docking
 				{
 					// The pane beside takes what the other panes leave of the side (with layout
 					// suspended, of its last size; its Resize keeps the shares); the new pane gets
-					// the given share of it, below or right of a splitter.
+					// the given share of it, or without one an even share, below or right of a splitter.
 					var others = side.Controls.OfType<DockPane>().Where(c => c.Dock != DockStyle.Fill);
 					if (beside != null && beside.Dock != DockStyle.Fill)
 					{
 						if (vertical) beside.Height -= newPane.Height = (int)(beside.Height * proportion);
 						else beside.Width -= newPane.Width = (int)(beside.Width * proportion);
 					}
+					else if (beside != null)
+					{
+						if (vertical) newPane.Height = (int)((side.Height - others.Sum(c => c.Height)) * proportion);
+						else newPane.Width = (int)((side.Width - others.Sum(c => c.Width)) * proportion);
+					}
 					else
 					{
-						double share = beside != null ? proportion : 1.0 / (others.Count() + 2);
-						if (vertical) newPane.Height = (int)((side.Height - others.Sum(c => c.Height)) * share);
-						else newPane.Width = (int)((side.Width - others.Sum(c => c.Width)) * share);
+						// An even share of the side, the panes there giving up room in proportion.
+						int n = others.Count() + 2;
+						foreach (DockPane other in others)
+							if (vertical) other.Height -= other.Height / n;
+							else other.Width -= other.Width / n;
+						if (vertical) newPane.Height = side.Height / n;
+						else newPane.Width = side.Width / n;
 					}
 					var splitter = new Splitter { Dock = newPane.Dock };
 					newPane.Tag = splitter;
@@ -159,8 +170,8 @@ namespace WeifenLuo.WinFormsUI.Docking
 				side.Tag = side.Size;
 				pane = newPane;
 			}
-			pane.Add(content);
 			side.Visible = true;
+			pane.Add(content);
 			return pane;
 		}
 
