@@ -185,14 +185,14 @@ namespace WeifenLuo.WinFormsUI.Docking
 			{
 				Control side = pane.Parent;
 				side.Controls.Remove(pane);
-				if (pane.Tag is Splitter) side.Controls.Remove((Splitter)pane.Tag);
+				if (pane.Tag is Splitter) ((Splitter)pane.Tag).Dispose();
 				pane.Dispose();
 				var rest = side.Controls.OfType<DockPane>().ToList();
 				if (rest.Count == 0) side.Visible = false;
 				else if (rest.All(c => c.Dock != DockStyle.Fill))
 				{
 					rest[0].Dock = DockStyle.Fill;
-					if (rest[0].Tag is Splitter) side.Controls.Remove((Splitter)rest[0].Tag);
+					if (rest[0].Tag is Splitter) ((Splitter)rest[0].Tag).Dispose();
 					rest[0].Tag = null;
 				}
 			}
