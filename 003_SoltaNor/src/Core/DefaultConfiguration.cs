@@ -344,7 +344,7 @@ namespace SoltaNor.Core
             }
             // Flushes a trailing unquoted argument. For an unclosed quote it skips the opening
             // quote character.
-            if ((lastStart < cmd.Length - 1) && (lastStart != -1))
+            if ((lastStart < cmd.Length - (stringMode ? 1 : 0)) && (lastStart != -1))
             {
                 if (stringMode) lastStart++;
                 args.Add(cmd.Substring(lastStart, cmd.Length - lastStart));
