@@ -84,7 +84,7 @@ namespace SoltaNor.Core
             {
                 // The text is formatted on the tracing thread before it is queued. A format string
                 // that does not match args throws FormatException to the caller that traced.
-                msgBus.Process(new Message(eventType, source, id, String.Format(format, args)), TD);
+                msgBus.Process(new Message(eventType, source, id, args == null ? format : String.Format(format, args)), TD);
             }
 
             public override void Fail(string message)
@@ -164,6 +164,7 @@ namespace SoltaNor.Core
             // Handlers run on this below-normal thread, not on the thread that sent or traced the
             // message.
             dispatcherThread.Priority = ThreadPriority.BelowNormal;
+            dispatcherThread.IsBackground = true;
             dispatcherThread.Start();
         }
 
@@ -191,14 +192,17 @@ namespace SoltaNor.Core
         /// <value>
         /// Auflistung von <see cref="Message"/>-Objekten
         /// </value>
-        public IEnumerable<Message> History { get { return history; } }
+        public IEnumerable<Message> History { get { lock (history) { return history.ToArray(); } } }
 
         /// <summary>
         /// Löscht das Nachrichtenverzeichnis.
         /// </summary>
         public void ClearHistory()
         {
-            history.Clear();
+            lock (history)
+            {
+                history.Clear();
+            }
         }
 
         /// <summary>
@@ -281,9 +285,17 @@ namespace SoltaNor.Core
                 {
                     // The event field is read again for every message, so a handler subscribed
                     // while the queue drains receives the next message.
-                    if (Message != null)
+                    MessageHandler handler = Message;
+                    if (handler != null)
                     {
-                        Message(msg);
+                        try
+                        {
+                            handler(msg);
+                        }
+                        catch (Exception)
+                        {
+                            // A failing handler must not end the dispatcher thread.
+                        }
                     }
                 }
             }
@@ -341,7 +353,10 @@ namespace SoltaNor.Core
             // subscribed.
             if (storeHistory)
             {
-                history.Add(msg);
+                lock (history)
+                {
+                    history.Add(msg);
+                }
             }
 
             EnqueueForDispatch(msg);
