@@ -257,7 +257,10 @@ namespace SoltaNor.Core {
 			if (!CheckAssembly(assembly)) {
 				throw new ArgumentException("Kann das Assembly '" + assembly + "' nicht laden.");
 			}
-			Assembly asm = assemblies[assembly];
+			Assembly asm;
+			if (!assemblies.TryGetValue(assembly, out asm)) {
+				asm = assemblies[AssemblyName.GetAssemblyName(assembly).Name];
+			}
 			Type type = asm.GetType(typeName, false);
 			if (type == null) {
 				throw new ArgumentException("Kann den Typnamen '" + typeName + "' nicht auflösen.");
