@@ -85,6 +85,10 @@ namespace SoltaNor.Core
                 if (IsSingleThreadedTaskWaiting)
                 {
                     t = DequeueNextSingleThreadedTask();
+                    if (t == null)
+                    {
+                        continue;
+                    }
 
                     // With a context set, tasks are only posted and this thread moves on, so
                     // ordering and execution are up to that context.
@@ -264,7 +268,7 @@ namespace SoltaNor.Core
 
         /// <summary>
         /// Tracks the id while the task runs and raises start and end events. An exception from the
-        /// task skips the removal and the end event.
+        /// task still removes the id and raises the abort event instead of the end event.
         /// </summary>
         private void TaskWorker(string id, ThreadStart task)
         {
@@ -274,14 +278,29 @@ namespace SoltaNor.Core
             }
 
             OnTaskStart(id, Thread.CurrentThread);
-            task();
+            bool aborted = false;
+            try
+            {
+                task();
+            }
+            catch (Exception)
+            {
+                aborted = true;
+            }
 
             lock (workingIDs)
             {
                 workingIDs.Remove(id);
             }
 
-            OnTaskEnd(id, Thread.CurrentThread);
+            if (aborted)
+            {
+                OnTaskAbort(id, Thread.CurrentThread);
+            }
+            else
+            {
+                OnTaskEnd(id, Thread.CurrentThread);
+            }
         }
 
         /// <summary>
