@@ -85,8 +85,8 @@ namespace SoltaNor.Core
             {
                 TokenSetRejectionEventArgs args = new TokenSetRejectionEventArgs(tokenSet);
                 // Handlers run in subscription order. A handler that adds or removes a subscriber
-                // during this loop modifies the list and breaks the enumeration.
-                foreach (EventHandler<TokenSetRejectionEventArgs> handler in tokenSetRejectedHandler)
+                // during this loop changes the list but not the copy being enumerated.
+                foreach (EventHandler<TokenSetRejectionEventArgs> handler in tokenSetRejectedHandler.ToArray())
                 {
                     handler(this, args);
                 }
@@ -125,9 +125,9 @@ namespace SoltaNor.Core
             if (tokenRejectedHandler != null)
             {
                 TokenRejectionEventArgs args = new TokenRejectionEventArgs(token);
-                // Adding or removing a subscriber inside a handler changes the list being
-                // enumerated.
-                foreach (EventHandler<TokenRejectionEventArgs> handler in tokenRejectedHandler)
+                // Adding or removing a subscriber inside a handler changes the list, not the copy
+                // being enumerated.
+                foreach (EventHandler<TokenRejectionEventArgs> handler in tokenRejectedHandler.ToArray())
                 {
                     handler(this, args);
                 }
