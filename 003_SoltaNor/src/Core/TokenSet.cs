@@ -292,9 +292,9 @@ namespace SoltaNor.Core
             }
             set
             {
-                // Replaces the token without updating MinTokenState, MaxTokenState, IndexOfSet or
-                // StreamOfSet.
+                // Replaces the token without updating IndexOfSet or StreamOfSet.
                 dict[portId] = value;
+                RecalcMinAndMaxTokenStates();
             }
         }
 
