@@ -58,7 +58,7 @@ namespace SoltaNor.Core
             if (this.rejectionHandler != null)
             {
                 TokenSetRejectionEventArgs args = new TokenSetRejectionEventArgs(tokenSet);
-                foreach (EventHandler<TokenSetRejectionEventArgs> listener in this.rejectionHandler)
+                foreach (EventHandler<TokenSetRejectionEventArgs> listener in this.rejectionHandler.ToArray())
                 {
                     listener(this, args);
                 }
