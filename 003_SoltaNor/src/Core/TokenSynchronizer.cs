@@ -48,7 +48,7 @@ namespace SoltaNor.Core
             if (rejectionHandler != null)
             {
                 TokenRejectionEventArgs e = new TokenRejectionEventArgs(token);
-                foreach (EventHandler<TokenRejectionEventArgs> handler in rejectionHandler)
+                foreach (EventHandler<TokenRejectionEventArgs> handler in rejectionHandler.ToArray())
                     handler(this, e);
             }
         }
