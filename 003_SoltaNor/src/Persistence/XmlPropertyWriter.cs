@@ -143,6 +143,7 @@ namespace SoltaNor.Persistence {
             // The fragment is later embedded inside a property element, where an XML declaration
             // would be invalid.
             settings.OmitXmlDeclaration = true;
+            settings.ConformanceLevel = ConformanceLevel.Fragment;
             XmlWriter w = XmlWriter.Create(sb, settings);
             value.WriteXml(w);
             // Closing flushes the writer; without it the builder could still be incomplete.
