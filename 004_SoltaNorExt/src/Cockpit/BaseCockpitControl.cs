@@ -86,6 +86,7 @@ namespace SoltaNor.Ext.Cockpit
             // later changes.
             this.CockpitExtension_NameChanged(this.Extension, EventArgs.Empty);
             this.CockpitExtension_AutoPublishChanged(this.Extension, EventArgs.Empty);
+            this.UpdateChkAutoPublishVisibility();
             this.Extension.Name.ValueChanged += new EventHandler(this.CockpitExtension_NameChanged);
             this.Extension.AutoPublish.ValueChanged += new EventHandler(this.CockpitExtension_AutoPublishChanged);
             this.Extension.AutoPublish.IsInPortConnectedChanged += new EventHandler(AutoPublishIsInPortConnectedChanged);
