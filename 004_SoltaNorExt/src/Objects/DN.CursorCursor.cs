@@ -16,6 +16,8 @@ namespace SoltaNor.Ext.Objects
 					return;
 
 				this.type = value;
+				if (this.typeSelector.Type != value)
+					this.typeSelector.Type = value;
 				// May set Method to null when it is not in the new list, which raises
 				// MethodSelected.
 				this.InitMethods();
@@ -46,6 +48,8 @@ namespace SoltaNor.Ext.Objects
                     else
                         this.cmbMethod.SelectedItem = ClrTools.GetMethodCaption(this.methodInfo);
                 }
+                else
+                    this.cmbMethod.SelectedIndex = -1;
 
                 // Raised for null as well.
                 this.OnMethodSelected();
