@@ -263,6 +263,9 @@ namespace SoltaNor.Ext.Objects {
                 // return
                 if (returnOP != null)
                     returnOP.UpdateTokenNotSet(ts.StreamOfSet, ts.IndexOfSet);
+                foreach(var oP in outPortsByParam.Values) {
+                    oP.UpdateTokenNotSet(ts.StreamOfSet, ts.IndexOfSet);
+                }
                 triggerOP.UpdateTokenNotSet(ts.StreamOfSet, ts.IndexOfSet);
                 return;
             }
@@ -294,9 +297,9 @@ namespace SoltaNor.Ext.Objects {
                 // Mindestens eine Ausnahme wird als Stream beendet behandelt
                 if (returnOP != null) {
                     returnOP.UpdateTokenNotSet(ts.StreamOfSet, ts.IndexOfSet);
-                    foreach(var oP in outPortsByParam.Values) {
-                            oP.UpdateTokenNotSet(ts.StreamOfSet, ts.IndexOfSet);
-                    }
+                }
+                foreach(var oP in outPortsByParam.Values) {
+                        oP.UpdateTokenNotSet(ts.StreamOfSet, ts.IndexOfSet);
                 }
                 triggerOP.UpdateTokenNotSet(ts.StreamOfSet, ts.IndexOfSet);
             } catch (Exception e) {
