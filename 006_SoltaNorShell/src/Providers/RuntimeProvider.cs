@@ -619,7 +619,11 @@ namespace SoltaNor.Shell.Providers
         /// </summary>
         private IGraph GetGraph(ShellPath path)
         {
-            return GetGraph(GetRuntime(path), path);
+            IRuntime runtime = GetRuntime(path);
+            if (runtime == null)
+                return null;
+
+            return GetGraph(runtime, path);
         }
 
         private INode GetNode(IGraph graph, string name)
@@ -637,7 +641,11 @@ namespace SoltaNor.Shell.Providers
 
         private INode GetNode(ShellPath path)
         {
-            return GetNode(GetGraph(path), path);
+            IGraph graph = GetGraph(path);
+            if (graph == null)
+                return null;
+
+            return GetNode(graph, path);
         }
 
         private IPort GetPort(INode node, string name)
@@ -655,7 +663,11 @@ namespace SoltaNor.Shell.Providers
 
         private IPort GetPort(ShellPath path)
         {
-            return GetPort(GetNode(path), path);
+            INode node = GetNode(path);
+            if (node == null)
+                return null;
+
+            return GetPort(node, path);
         }
     }
 }
