@@ -211,12 +211,8 @@ namespace SoltaNor.Shell
                     if (!String.IsNullOrEmpty(Host))
                     {
                         sb.Append(Host);
-                        // A host gets a trailing '\' only when no segments will follow it, which
-                        // keeps "\\host\" distinguishable from a bare "\\host".
-                        if (ProviderPathParts.Length == 0 || toLevel == 0)
-                        {
-                            sb.Append(PATH_SEPARATOR);
-                        }
+                        // A host is always followed by '\', which separates it from any segments.
+                        sb.Append(PATH_SEPARATOR);
                     }
                 }
             }
@@ -245,11 +241,11 @@ namespace SoltaNor.Shell
 
         /// <summary>
         /// The child is appended directly after a path with no segments, so the original prefix,
-        /// for example "X:\" or "X:", is kept as it was typed.
+        /// for example "X:\" or "X:", is kept as it was typed. A bare "\\host" gets a '\' first.
         /// </summary>
         public ShellPath AppendChild(String name)
         {
-            if (ProviderPathParts.Length == 0)
+            if (ProviderPathParts.Length == 0 && (!IsDirect || Path.EndsWith(new String(PATH_SEPARATOR, 1))))
                 return new ShellPath(Path + name);
 
             return new ShellPath(Path + PATH_SEPARATOR + name);
