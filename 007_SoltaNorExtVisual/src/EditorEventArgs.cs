@@ -98,7 +98,8 @@ namespace SoltaNor.Ext.Visual
 		public EditorDragEventArgs(DragEventArgs e, IEditor editor) :
 			base(e.Data, e.KeyState, e.X, e.Y, e.AllowedEffect, e.Effect)
 		{
-			this.location = new PointF(editor.PixelToWorkspaceX(e.X), editor.PixelToWorkspaceY(e.Y));
+			Point client = editor.Control.ViewControl.PointToClient(new Point(e.X, e.Y));
+			this.location = new PointF(editor.PixelToWorkspaceX(client.X), editor.PixelToWorkspaceY(client.Y));
 		}
 
 		public PointF WorkspaceLocation
