@@ -661,8 +661,8 @@ namespace SoltaNor.Ext.Visual
         /// calls only {@link Dispose}.
         /// </summary>
         private void NotifyGraphDisposing(object sender, EventArgs e) {
-            // Disposing the graph disposes the document; the disposed flag keeps the later
-            // finalizer call from running the body again.
+            // Disposing the graph disposes the document; the disposed flag keeps a later
+            // Dispose call from running the body again.
             Dispose();
         }
 		
@@ -858,8 +858,8 @@ namespace SoltaNor.Ext.Visual
 
         #region IDisposable Impl 
         public virtual void Dispose() {
-            // Dispose can run from the graph's Disposing event, an explicit call and the
-            // finalizer; the flag makes only the first call do anything.
+            // Dispose can run from the graph's Disposing event and an explicit call; the flag
+            // makes only the first call do anything.
             if (this.disposed)
                 return;
             this.disposed = true;
@@ -876,11 +876,11 @@ namespace SoltaNor.Ext.Visual
             this.Editor = null;
         }
         /// <summary>
-        /// The finalizer calls the full Dispose, which raises events and touches the editor on the
-        /// finalizer thread.
+        /// The finalizer only marks the document disposed; it raises no events and does not touch
+        /// the editor, since it runs on the finalizer thread.
         /// </summary>
         ~GraphDocument() {
-            Dispose();
+            this.disposed = true;
         }
         #endregion
         #region accessors Properties 
