@@ -163,9 +163,10 @@ namespace SoltaNor.Ext.Visual {
                     nodeViz = (NodeVisualization)node.GetExtension("DNVisual:VisualNode");
                 }
 
-                // Only the custom-area repaint is hooked here; nodes added later also get
-                // NodeRepaint through graph_NodeAdded.
+                // Both repaint events are hooked here; nodes added later get the same
+                // handlers through graph_NodeAdded.
                 nodeViz.CustomAreaRepaint += new EventHandler(NodeVisualization_RepaintCustomArea);
+                nodeViz.NodeRepaint += NodeVisualization_NodeRepaint;
             }
 
             g.ChildAdded += graph_NodeAdded;
