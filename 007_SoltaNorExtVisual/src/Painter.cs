@@ -15,6 +15,7 @@ namespace SoltaNor.Ext.Visual
 		private ITheme theme;
 		private readonly BufferedGraphicsContext bgc = new BufferedGraphicsContext();
 		private BufferedGraphics currentBG;
+		private Graphics currentTarget;
 		private Bitmap buffer;
 		private bool animation;
 		
@@ -64,6 +65,8 @@ namespace SoltaNor.Ext.Visual
 			if(g != null)
 			{
 				PaintNodeWithGraphics(g, nVis);
+				if((currentBG == null) || (g != currentBG.Graphics))
+					g.Dispose();
 			}
 		}
 		
@@ -103,6 +106,7 @@ namespace SoltaNor.Ext.Visual
 					bg.Render();
 					bg.Dispose();
 				}
+				g.Dispose();
 			}
 		}
 		
@@ -114,6 +118,8 @@ namespace SoltaNor.Ext.Visual
 				PortVisualization pv = PortVisualization.GetFrom(p);
 				if(pv!=null)
 				theme.DrawConnection(g, pv, x, y);
+				if((currentBG == null) || (g != currentBG.Graphics))
+					g.Dispose();
 			}
 		}
 		
@@ -123,6 +129,8 @@ namespace SoltaNor.Ext.Visual
 			if(g != null)
 			{
 				theme.DrawConnection(g, PortVisualization.GetFrom(p1), PortVisualization.GetFrom(p2), true);
+				if((currentBG == null) || (g != currentBG.Graphics))
+					g.Dispose();
 			}
 		}
 		
@@ -187,7 +195,8 @@ namespace SoltaNor.Ext.Visual
 				animation = true;
 				// The snapshot is copied before TransformGraphics, because it is already in pixel
 				// coordinates. Anything drawn afterwards uses workspace coordinates.
-				currentBG = bgc.Allocate(p.CreateGraphics(), p.ClientRectangle);
+				currentTarget = p.CreateGraphics();
+				currentBG = bgc.Allocate(currentTarget, p.ClientRectangle);
 				Graphics g = currentBG.Graphics;
 				g.DrawImageUnscaled(buffer, 0, 0);
 				TransformGraphics(g);
@@ -201,6 +210,8 @@ namespace SoltaNor.Ext.Visual
 				currentBG.Render();
 				currentBG.Dispose();
 				currentBG = null;
+				currentTarget.Dispose();
+				currentTarget = null;
 			}
 		}
 		
