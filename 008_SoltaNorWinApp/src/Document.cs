@@ -188,7 +188,7 @@ namespace SoltaNor.WinApp
 
         /// <summary>
         /// FileName changes only after Store succeeds, so a failed save keeps the old name and
-        /// caption. Errors are only traced as a warning, and callers get no signal.
+        /// caption. Errors are traced as a warning and shown to the user in a message box.
         /// </summary>
         private void Save(String file)
         {
@@ -201,6 +201,8 @@ namespace SoltaNor.WinApp
             catch (Exception e)
             {
                 CoreTrace.Warning(622, "Fehler beim Speichern.", e);
+                MessageBox.Show("Fehler beim Speichern: " + e.Message, Caption,
+                    MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
