@@ -17,6 +17,7 @@ namespace SoltaNor.WinApp {
 			InitializeComponent();
 			// This runs after InitializeComponent so stored values override the designer defaults.
 			// The fallback values match those defaults.
+			StartPosition = FormStartPosition.Manual;
 			Location = new Point(
 			    ps.ReadPropertyAsInt32("HelpForm_X", 100),
 			    ps.ReadPropertyAsInt32("HelpForm_Y", 100));
