@@ -128,7 +128,7 @@ namespace SoltaNor.WinApp
                 sb.Append(RTF_C_LOC);
                 sb.Append(preLenAlignBlock);
                 sb.Append(" >> ");
-                sb.Append(msg.Location);
+                sb.Append(CorrectAndIndent(preLenAlignBlock, msg.Location.ToString()));
             }
 
             if (WriteAdditionalInfo && msg.Data != null)
@@ -168,7 +168,7 @@ namespace SoltaNor.WinApp
         private string CorrectAndIndent(string indent, string source)
         {
             string a = source.Replace(NL, "\n");
-            a = a.Replace(@"\", @"\\");
+            a = a.Replace(@"\", @"\\").Replace("{", @"\{").Replace("}", @"\}");
             return a.Replace("\n", RTF_NL + indent);
         }
         
