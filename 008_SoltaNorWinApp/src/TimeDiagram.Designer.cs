@@ -188,7 +188,7 @@ namespace SoltaNor.WinApp
         {
           dataValue += data[((dataIndex - j) % data.Length + data.Length) % data.Length];
         }
-        int y = (int)((dataValue / groupSize + min) * scale);
+        int y = (int)((dataValue / groupSize - min) * scale);
         if (y < 0)
         {
           y = 0;
@@ -209,7 +209,7 @@ namespace SoltaNor.WinApp
           {
             data2Value += data2[((dataIndex - j) % data2.Length + data2.Length) % data2.Length];
           }
-          int y2 = (int)((data2Value / GroupSize + min) * scale);
+          int y2 = (int)((data2Value / GroupSize - min) * scale);
           if (y2 < 0)
           {
             y2 = 0;
@@ -226,11 +226,11 @@ namespace SoltaNor.WinApp
       }
 
       // Balken rechts
-      int bar = (int)(data[pos] * scale);
+      int bar = (int)((data[pos] - min) * scale);
       g.FillRectangle(foreBrushC1, cDisplay + 4, yStart + height - bar, BeamWidth, bar);
       if (data2 != null)
       {
-        int bar2 = (int)(data2[pos] * scale);
+        int bar2 = (int)((data2[pos] - min) * scale);
         g.FillRectangle(foreBrushC2, cDisplay + 4, yStart + height - bar2, BeamWidth, bar2);
       }
       g.DrawRectangle(gridPen, xStart - 1, yStart - 1, cDisplay + 1, height + 1);
