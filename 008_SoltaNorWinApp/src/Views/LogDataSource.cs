@@ -35,11 +35,14 @@ namespace SoltaNor.WinApp.Views
 				filter[t.Key] = t.Value;
 			}
 			ClearItems();
-			foreach (LogMessageWrapper m in allMessageWrappers)
+			lock (allMessageWrappers)
 			{
-				if (filter[m.Typ])
+				foreach (LogMessageWrapper m in allMessageWrappers)
 				{
-					Add(m);
+					if (filter[m.Typ])
+					{
+						Add(m);
+					}
 				}
 			}
 		}
@@ -56,7 +59,10 @@ namespace SoltaNor.WinApp.Views
 		private void AddMessage(Message msg)
 		{
 			LogMessageWrapper i = new LogMessageWrapper(msg);
-			allMessageWrappers.Add(i);
+			lock (allMessageWrappers)
+			{
+				allMessageWrappers.Add(i);
+			}
 			if (filter[msg.Typ])
 			{
 				// If the add fails, the message still stays in allMessageWrappers and reappears on
