@@ -22,6 +22,7 @@ namespace SoltaNor.WinApp.Views {
 
         public void ShowOutPort(OutPort p) {
             this.lblPortName.Text = p.Name;
+            this.lblPortID.Text = p.Id.ToString();
 
             // Status, stream and index below are all read from this one token t.
             Token t = p.ReadCopy;
