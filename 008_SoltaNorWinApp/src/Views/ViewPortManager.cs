@@ -236,14 +236,14 @@ namespace SoltaNor.WinApp.Views
 			this.ResumeLayout(true);
 		}
 
-		~NodeViewPort()
+		protected override void Dispose(bool disposing)
 		{
-			Close();
-			if (lastControl != null)
+			if (disposing && lastControl != null)
 			{
 				this.Controls.Remove(lastControl);
 				lastControl = null;
 			}
+			base.Dispose(disposing);
 		}
 		#endregion
 	}
