@@ -101,7 +101,14 @@ namespace SoltaNor.WinApp.Views
 	        {
 	            // A new wrapper is built because the port set itself changed; refreshing the old
 	            // wrapper would not show added or removed ports.
-	            pg.SelectedObject = new SoltaNor.WinApp.PropertyWrapper.NodePortWrapper(this.CurrentNode);
+	            var wrapper = new SoltaNor.WinApp.PropertyWrapper.NodePortWrapper(this.CurrentNode);
+	            if (this.pg.SelectedObject is PropertyWrapper.NodePortWrapper)
+	            {
+	                ((PropertyWrapper.NodePortWrapper)this.pg.SelectedObject).PropertyChanged -= this.NotifyPropertyChanged;
+	                ((PropertyWrapper.NodePortWrapper)this.pg.SelectedObject).Dispose();
+	            }
+	            wrapper.PropertyChanged += this.NotifyPropertyChanged;
+	            pg.SelectedObject = wrapper;
 	        }
 	        catch(Exception ex)
 	        {
