@@ -25,6 +25,7 @@ namespace SoltaNor.Lib.Basic
     private readonly OutPort indexOp;
     private readonly OutPort countOp;
     private IList list;
+    private IEnumerable listRoot;
     private Stream stream;
     private int? index;
 
@@ -73,8 +74,9 @@ namespace SoltaNor.Lib.Basic
         IEnumerable newListRoot = part.GetValue<IEnumerable>();
         // Only a different instance counts as a new list; resending the same reference keeps the
         // current position.
-        if ( !ReferenceEquals( newListRoot, list ) )
+        if ( !ReferenceEquals( newListRoot, listRoot ) )
         {
+          listRoot = newListRoot;
           UseNewList( newListRoot );
           newList = true;
           TraceVerbose( 0, "NewList" );
