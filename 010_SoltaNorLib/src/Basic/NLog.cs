@@ -129,7 +129,7 @@ namespace SoltaNor.Lib.Basic
 
     public override void OnCommand(string command)
     {
-      if(command == CMD_RESET)
+      if(command == CMD_RESET && textBox != null)
       {
         textBox.SaveInvoke(() =>
                              {
