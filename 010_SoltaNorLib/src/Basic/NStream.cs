@@ -15,6 +15,7 @@ namespace SoltaNor.Lib.Basic
     
     private int streamCnt;
     private Stream stream;
+    private readonly object streamLock = new object();
 
     public NStream()
       : base( true, false )
@@ -41,22 +42,25 @@ namespace SoltaNor.Lib.Basic
 
     public override void Work(TokenSet ts)
     {
-      // A new token on the reset port closes the current stream before opening the next, so
-      // consumers see an end before the new stream starts.
-      if ( resetIP.IsCurrentTokenNew )
+      lock ( streamLock )
       {
-        stream.NotifyEndOfStream();
-        // The name is read only here; a changed name takes effect at the next reset, e.g.
-        // "Sensor_000002".
-        stream = new Stream( this, string.Format( "{0}_{1:000000}", nameIP.GetCurrentValue( DEF_NAME ), ++streamCnt ) );
+        // A new token on the reset port closes the current stream before opening the next, so
+        // consumers see an end before the new stream starts.
+        if ( resetIP.IsCurrentTokenNew )
+        {
+          stream.NotifyEndOfStream();
+          // The name is read only here; a changed name takes effect at the next reset, e.g.
+          // "Sensor_000002".
+          stream = new Stream( this, string.Format( "{0}_{1:000000}", nameIP.GetCurrentValue( DEF_NAME ), ++streamCnt ) );
+        }
+
+        stream.NotifyNextSample();
+
+        Token inToken = ts[iP];
+        // Value and state pass through unchanged; only the stream and its latest sample index are
+        // attached.
+        oP.UpdateToken( new Token( inToken.Value, inToken.State, stream, stream.LastPublishedIndex ) );
       }
-
-      stream.NotifyNextSample();
-
-      Token inToken = ts[iP];
-      // Value and state pass through unchanged; only the stream and its latest sample index are
-      // attached.
-      oP.UpdateToken( new Token( inToken.Value, inToken.State, stream, stream.LastPublishedIndex ) );
     }
 
     protected override void InitVisualization(NodeVisualization nVis)
