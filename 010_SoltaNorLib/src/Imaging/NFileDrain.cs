@@ -115,9 +115,8 @@ namespace SoltaNor.Lib.Imaging
 
                 // At most one of the three casts matches. GetBitmapFromImage takes the first
                 // non-null in the order ARGB, RGB, gray and returns null if none matches.
-                Bitmap img = GetBitmapFromImage(ts[imageIP].Value as ARGBImage, ts[imageIP].Value as RGBImage,
-                                                ts[imageIP].Value as Matrix<byte>);
-
+                using (Bitmap img = GetBitmapFromImage(ts[imageIP].Value as ARGBImage, ts[imageIP].Value as RGBImage,
+                                                ts[imageIP].Value as Matrix<byte>))
                 if (file != null && img != null)
                 {
                     ImageCodecInfo info = GetCodecInfo(GetMIME(typ));
