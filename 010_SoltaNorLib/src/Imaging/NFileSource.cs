@@ -28,6 +28,7 @@ namespace SoltaNor.Lib.Imaging {
 		private FileInfo file;
 		private Bitmap bitmap;
 		private Image thumb;
+		private readonly object thumbLock = new object();
 		private ARGBImage data;
 		private int bitmapWidth, bitmapHeight;
 
@@ -70,8 +71,10 @@ namespace SoltaNor.Lib.Imaging {
 				bitmapWidth = 0;
 				bitmapHeight = 0;
 				if (thumb != null) {
-					thumb.Dispose();
-					thumb = null;
+					lock (thumbLock) {
+						thumb.Dispose();
+						thumb = null;
+					}
 				}
 				data = null;
 			}
@@ -109,7 +112,10 @@ namespace SoltaNor.Lib.Imaging {
 					if (NodeVisualization != null) {
 						// A thumbnail is only built when the node is visualized. The callback
 						// never requests an abort.
-						thumb = bitmap.GetThumbnailImage(CLIENT_SIZE, CLIENT_SIZE, new Image.GetThumbnailImageAbort(ThumbnailImageAbort), IntPtr.Zero);
+						Image newThumb = bitmap.GetThumbnailImage(CLIENT_SIZE, CLIENT_SIZE, new Image.GetThumbnailImageAbort(ThumbnailImageAbort), IntPtr.Zero);
+						lock (thumbLock) {
+							thumb = newThumb;
+						}
 					}
 
 					data = new ARGBImage(bitmap);
@@ -139,19 +145,21 @@ namespace SoltaNor.Lib.Imaging {
 
 		protected override void PaintCustomArea(Graphics g, RectangleF area, IPaintProperties pp) {
 
-			if (thumb != null) {
-				try {
-					// Holds the thumbnail's monitor for the duration of the draw.
-					Monitor.Enter(thumb);
-					g.DrawImage(thumb, area);
-				} finally {
-					Monitor.Exit(thumb);
+			lock (thumbLock) {
+				if (thumb != null) {
+					try {
+						// Holds the thumbnail's monitor for the duration of the draw.
+						Monitor.Enter(thumb);
+						g.DrawImage(thumb, area);
+					} finally {
+						Monitor.Exit(thumb);
+					}
+				} else {
+					Pen p = new Pen(Color.Red, 1);
+					g.DrawLine(p, area.Left, area.Top, area.Right, area.Bottom);
+					g.DrawLine(p, area.Right, area.Top, area.Left, area.Bottom);
+					p.Dispose();
 				}
-			} else {
-				Pen p = new Pen(Color.Red, 1);
-				g.DrawLine(p, area.Left, area.Top, area.Right, area.Bottom);
-				g.DrawLine(p, area.Right, area.Top, area.Left, area.Bottom);
-				p.Dispose();
 			}
 		}
 
