@@ -180,9 +180,9 @@ namespace SoltaNor.Lib.Imaging
         {
         for (int x = 0; x < w; x++)
           {
-          int hue = noHue ? 0 : src[0][x, y];
-          int saturation = noSaturation ? 0 : src[1][x, y];
-          int brightness = noBrightness ? 0 : src[2][x, y];
+          int hue = (noHue || x >= src[0].GetLength(0) || y >= src[0].GetLength(1)) ? 0 : src[0][x, y];
+          int saturation = (noSaturation || x >= src[1].GetLength(0) || y >= src[1].GetLength(1)) ? 0 : src[1][x, y];
+          int brightness = (noBrightness || x >= src[2].GetLength(0) || y >= src[2].GetLength(1)) ? 0 : src[2][x, y];
           // All three inputs use a 0..255 scale, with hue 255 standing for 360 degrees. For
           // example, H=85, S=255, B=255 gives pure green.
           HSBColor hsb = new HSBColor(hue, saturation, brightness);
