@@ -66,7 +66,7 @@ namespace SoltaNor.Lib.Imaging {
                         // runtime type of the token value.
                         if(bmpIP.SupportedDataType == typeof(Matrix<byte>)) {
                             Matrix<byte> bmp = bmpT.GetValue((Matrix<byte>)null);
-                            bmpOP.UpdateToken(CalculateResult(bmp, rect), state);
+                            bmpOP.UpdateToken(CalculateResult(bmp, rect), state, ts.StreamOfSet, ts.IndexOfSet);
                             return;
                         } else if(bmpIP.SupportedDataType == typeof(RGBImage)) {
                             RGBImage bmp = (RGBImage)bmpT.GetValue((RGBImage)null);
