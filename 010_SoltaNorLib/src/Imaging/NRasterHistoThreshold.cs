@@ -129,6 +129,8 @@ namespace SoltaNor.Lib.Imaging {
                         if(rH > srcH/8) {//prevent small rasters
                             rH = srcH/8;
                         }
+                        if(rW < 1) { rW = 1; }
+                        if(rH < 1) { rH = 1; }
                         tVals = new byte[rH,rW];
                         // Each cell starts at (int)(g*dx) and is (int)dx wide, so truncation can
                         // leave the last columns outside every cell. With dx 8.33 the last cell
