@@ -169,8 +169,8 @@ namespace SoltaNor.Lib.Imaging {
 		}
 
 		/// <summary>
-		/// Weights each grey value by its share p. stdAbw sums p·(i−mean)², m3 sums the cubes and
-		/// m4 the fourth powers, all around the truncated byte mean.
+		/// Weights each grey value by its share p. stdAbw is the square root of the sum of p·(i−mean)²,
+		/// m3 sums the cubes and m4 the fourth powers, all around the truncated byte mean.
 		/// </summary>
 		private void BuildForeignProperties(long cnt) {
 			entropie = 0.0;
@@ -186,6 +186,7 @@ namespace SoltaNor.Lib.Imaging {
 				m3 += Math.Pow((double)(i - mean), 3) * p;
 				m4 += Math.Pow((double)(i - mean), 4) * p;
 			}
+			stdAbw = Math.Sqrt(stdAbw);
 		}
 
 		private void BuildMeanValue(long cnt) {
