@@ -120,10 +120,15 @@ namespace SoltaNor.Lib.Network
                 this.httpListener.BeginGetContext(this.HttpListenerGetContextCallback, this.httpListener);
             }
 
-            if (this.receivedTokens.Count > 0)
+            Token? rto = null;
+            lock (this.receivedTokens)
             {
-                Token rto = this.receivedTokens.Dequeue();
-                this.opData.UpdateToken(rto);
+                if (this.receivedTokens.Count > 0)
+                    rto = this.receivedTokens.Dequeue();
+            }
+            if (rto != null)
+            {
+                this.opData.UpdateToken(rto.Value);
                 base.Reactivate = true; // must be called after assigning output token
             }
         }
@@ -168,7 +173,8 @@ namespace SoltaNor.Lib.Network
                     inputStream.Close();
                 }
 
-                this.receivedTokens.Enqueue(new Token(value, tokenState, stream, index));
+                lock (this.receivedTokens)
+                    this.receivedTokens.Enqueue(new Token(value, tokenState, stream, index));
                 base.Activate(); // activate after assignment of received token
 
                 HttpListenerResponse response = context.Response;
@@ -185,6 +191,22 @@ namespace SoltaNor.Lib.Network
             {
                 if (this.Graph != null && this.Graph.Runtime != null)
                     base.TraceError(456, Resources.NReceiver_ReceivingFailed, e);
+            }
+            catch (FormatException e)
+            {
+                base.TraceError(456, Resources.NReceiver_ReceivingFailed, e);
+            }
+            catch (ArgumentException e)
+            {
+                base.TraceError(456, Resources.NReceiver_ReceivingFailed, e);
+            }
+            catch (OverflowException e)
+            {
+                base.TraceError(456, Resources.NReceiver_ReceivingFailed, e);
+            }
+            catch (System.IO.InvalidDataException e)
+            {
+                base.TraceError(456, Resources.NReceiver_ReceivingFailed, e);
             }
 
             if (listener.IsListening && !base.IsDisposed)
