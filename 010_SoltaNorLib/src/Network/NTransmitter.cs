@@ -94,7 +94,19 @@ namespace SoltaNor.Lib.Network
 
 			if (data.Value != null)
 			{
-				System.IO.Stream dataStream = webReq.GetRequestStream();
+				System.IO.Stream dataStream;
+				try
+				{
+					dataStream = webReq.GetRequestStream();
+				}
+				catch (System.Net.WebException e)
+				{
+					if ((Graph != null) && (Graph.Runtime != null))
+					{
+						TraceError(451, Resources.NTransmitter_NetworkTransmissionFailed, e);
+					}
+					return;
+				}
 
 				System.IO.Compression.DeflateStream serializedDataStream =
 					new System.IO.Compression.DeflateStream(dataStream, System.IO.Compression.CompressionMode.Compress);
