@@ -244,7 +244,9 @@ namespace SoltaNor.Lib.DirectShow
                 DsCAUUID cauuid;
                 hr = page.GetPages(out cauuid);
                 DsError.ThrowExceptionForHR(hr);
-                object obj = dev;
+                IntPtr unk = Marshal.GetIUnknownForObject(dev);
+                object obj = Marshal.GetUniqueObjectForIUnknown(unk);
+                Marshal.Release(unk);
                 // The property frame is modal. The page CLSID array from GetPages is freed only
                 // after the frame closes.
                 hr = DsTools.OleCreatePropertyFrame(parent.Handle, 0, 0, filterInfo.achName, 1, ref obj, cauuid.cElems, cauuid.pElems, 0, 0, IntPtr.Zero);
@@ -268,7 +270,9 @@ namespace SoltaNor.Lib.DirectShow
             DsCAUUID cauuid;
             hr = page.GetPages(out cauuid);
             DsError.ThrowExceptionForHR(hr);
-            object obj = pin;
+            IntPtr unk = Marshal.GetIUnknownForObject(pin);
+            object obj = Marshal.GetUniqueObjectForIUnknown(unk);
+            Marshal.Release(unk);
             hr = DsTools.OleCreatePropertyFrame(parent.Handle, 0, 0, pinInfo.name, 1, ref obj, cauuid.cElems, cauuid.pElems, 0, 0, IntPtr.Zero);
             DsError.ThrowExceptionForHR(hr);
             Marshal.ReleaseComObject(obj);

@@ -24,6 +24,18 @@ namespace SoltaNor.Lib.DirectShow {
             return System.Runtime.InteropServices.Marshal.ReadInt32(ptr);
         }
 
+        public static IntPtr GetIUnknownForObject(object o) {
+            return System.Runtime.InteropServices.Marshal.GetIUnknownForObject(o);
+        }
+
+        public static object GetUniqueObjectForIUnknown(IntPtr unknown) {
+            return System.Runtime.InteropServices.Marshal.GetUniqueObjectForIUnknown(unknown);
+        }
+
+        public static int Release(IntPtr pUnk) {
+            return System.Runtime.InteropServices.Marshal.Release(pUnk);
+        }
+
         public static void FreeCoTaskMem(IntPtr ptr) {
             System.Runtime.InteropServices.Marshal.FreeCoTaskMem(ptr);
         }
