@@ -194,10 +194,12 @@ namespace SoltaNor.Lib.DirectShow {
 
     public void Pause() {
       if (!initialized) throw new InvalidOperationException();
-      if (running) return;
+      if (!running) return;
 
       int hr = mediaControl.Pause();
       DsError.ThrowExceptionForHR(hr);
+
+      running = false;
     }
 
     public void SeekStart() {
