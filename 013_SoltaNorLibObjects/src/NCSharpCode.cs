@@ -76,8 +76,8 @@ static class SoftNode
                 };
                 var cr = cscp.CompileAssemblyFromSource(cp, src);
 
-                // Any entry in Errors fails compilation, and warnings are counted here as well.
-                if (cr.Errors.Count > 0)
+                // Only real errors fail compilation; warnings alone do not.
+                if (cr.Errors.HasErrors)
                     // Falls Compilerfehler aufgetreten sind, die Fehlermeldungen zusammensetzen.
                 {
                     StringBuilder sb = new StringBuilder();
