@@ -77,9 +77,8 @@ namespace SoltaNor.Lib.OpenCV
             // parameter port stops the output.
             if (minTS != TokenState.NotSet && img != null)
             {
-                // The result buffer is created from the input image, so it has the input's type
-                // even though the port says 8-bit gray.
-                IImage res = ImageTypeHelper.CreateImage(img);
+                // The result buffer is an 8-bit gray image of the input's size, as the port says.
+                IImage res = new Image<Gray, byte>(img.Size);
 
                 CvInvoke.cvCmpS(img.Ptr, valueVal, res.Ptr, methodVal);
                 oP.UpdateToken(res, minTS, ts.StreamOfSet, ts.IndexOfSet);
