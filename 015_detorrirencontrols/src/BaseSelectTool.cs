@@ -67,6 +67,7 @@ namespace de.torriren.controls
             {
                 IsMouseDown = true;
                 MouseDownPoint = point;
+                MousePoint = point;
             }
         }
 
