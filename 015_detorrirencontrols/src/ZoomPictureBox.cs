@@ -459,7 +459,7 @@ namespace de.torriren.controls
                     float z = z1 < z2 ? z1 : z2;
                     Rectangle r = new Rectangle(
                         -(int)Math.Round(cr.X * z),
-                        -(int)Math.Round(cr.Y * z) + 20,
+                        -(int)Math.Round(cr.Y * z),
                         (int)Math.Round(box.Image.Width * z),
                         (int)Math.Round(box.Image.Height * z));
                     box.ImageRegion = r;
@@ -1587,6 +1587,8 @@ namespace de.torriren.controls
                     Commands.ForEach(c => PaintButton(g, c));
             }
             bufferG.Render();
+            bufferG.Dispose();
+            context.Dispose();
             base.OnPaint(e);
         }
 
