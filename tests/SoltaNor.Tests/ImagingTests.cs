@@ -225,6 +225,7 @@ namespace SoltaNor.Tests {
 			Assert.Equal(250, Out<byte>(stat, "maximum"));
 			Assert.Equal(240, Out<byte>(stat, "spread"));
 			Assert.Equal(75, Out<byte>(stat, "meanValue"));
+			Assert.Equal(Math.Sqrt((65 * 65 + 2 * 55 * 55 + 175 * 175) / 4.0), Out<double>(stat, "standardDegression"), 6);
 			Assert.Equal(new byte[] { 20 }, Out<byte[]>(stat, "modes"));
 			Assert.Equal(2, Out<Vector<int>>(stat, "histogram")[20]);
 			Assert.Equal(3, Out<Vector<int>>(stat, "akkuHistogram")[20]);

@@ -127,6 +127,14 @@ namespace SoltaNor.Tests {
 			Set(lookup, "instance", new Dictionary<string, int> { { "a", 1 }, { "b", 2 } });
 			Assert.Equal(true, Out(lookup, "return"));
 			Assert.Equal(2, Out(lookup, "out_02"));
+
+			INode enter = Drop(typeof(Monitor).GetMethod("TryEnter", new[] { typeof(object), typeof(bool).MakeByRefType() }));
+			Set(enter, "in_lockTaken", false);
+			Set(enter, "in_obj", new object());
+			Assert.Equal(true, Out(enter, "out_lockTaken"));
+			// A void method that throws (lockTaken must come in false) leaves its ref parameter not set.
+			Set(enter, "in_lockTaken", true);
+			Assert.Equal(TokenState.NotSet, ((Port)enter["out_lockTaken"]).ReadCopy.State);
 		}
 
 		[Fact]
@@ -202,6 +210,11 @@ namespace SoltaNor.Tests {
 			// The last method that compiled still runs.
 			Set(code, "in_a", 4);
 			Assert.Equal(7, Out(code, "result"));
+			// A warning (an unused variable) does not keep the code from running.
+			code.CodeSource = "static class SoftNode { static public int Work(int a, int b) { int unused; return a * b; } }";
+			Set(code, "in_b", 3);
+			Set(code, "in_a", 5);
+			Assert.Equal(15, Out(code, "result"));
 		}
 	}
 }

@@ -53,6 +53,7 @@ namespace SoltaNor.Tests {
 			Assert.Contains("Exit Flag Name: done", output);
 			Assert.Contains("Input 'count' = '5'", output);
 			Assert.Contains("Program File: graph.xml", output);
+			Assert.Contains("Input 'n' = '7'", Run("-ss -in n 7"));
 		}
 
 		/// <summary>

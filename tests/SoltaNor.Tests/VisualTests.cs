@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -200,6 +201,14 @@ namespace SoltaNor.Tests {
 				Assert.Same(b["a"], doc.SelectedPort);
 				Drag(doc.Editor, MouseButtons.Right, new PointF(100, 200), new PointF(100, 200));
 				Pin pin = PortVisualization.GetFrom(b["a"]).Pins.Single();
+				Assert.Equal(new PointF(100, 200), new PointF(pin.PosX, pin.PosY));
+
+				// Stored and opened again as the editor opens a file, the connection keeps its pin.
+				string file = Path.Combine(Path.GetTempPath(), "sn-pin-" + Guid.NewGuid().ToString("N") + ".xml");
+				new XmlGraphStorage(runtime, file).Store(doc.Graph);
+				IGraph back = new XmlGraphStorage(runtime, file).Restore(new GraphVisualization(new PaintSettings()));
+				File.Delete(file);
+				pin = PortVisualization.GetFrom(back[b.Name]["a"]).Pins.Single();
 				Assert.Equal(new PointF(100, 200), new PointF(pin.PosX, pin.PosY));
 			}
 		}
