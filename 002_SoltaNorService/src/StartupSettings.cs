@@ -205,10 +205,10 @@ namespace SoltaNor.Service
             workspacePath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             workspacePath = Path.Combine(workspacePath, "SoltaNors");
 
-            var envold2 = Environment.GetEnvironmentVariable(ENV_VAR_WORKSPACE_PATH);
-            if (envold2 != null)
+            var envWorkspace = Environment.GetEnvironmentVariable(ENV_VAR_WORKSPACE_PATH);
+            if (envWorkspace != null)
             {
-                workspacePath = envold2;
+                workspacePath = envWorkspace;
             }
 
             if (args.Length == 0)

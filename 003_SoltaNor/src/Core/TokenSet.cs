@@ -356,10 +356,10 @@ namespace SoltaNor.Core
             // arrayIndex 3 leave 2 slots, so the call throws.
             if (dict.Count > array.Length - arrayIndex)
                 throw new ArgumentException("Die Größe von array passt nicht zur Größe des TokenSets.");
-            int badc = arrayIndex;
+            int index = arrayIndex;
             foreach (KeyValuePair<string, Token> kvp in dict)
             {
-                array[badc++] = kvp;
+                array[index++] = kvp;
             }
         }
 

@@ -63,11 +63,11 @@ namespace SoltaNor.Lib.Imaging {
 			Token token = ts[argbIP];
 			TokenState ts2 = token.State;
 			Stream tsStream = token.Stream;
-			long street = token.Index;
+			long index = token.Index;
 
 			if (ts2 == TokenState.NotSet) {
 				foreach (OutPort op in colorOPs) {
-					op.UpdateTokenNotSet(tsStream, street);
+					op.UpdateTokenNotSet(tsStream, index);
 				}
 			} else {
 				if (token.Value != null) {
@@ -77,10 +77,10 @@ namespace SoltaNor.Lib.Imaging {
 					if (argbIP.SupportedDataType == typeof(ARGBImage)) {
 						/* ARGB */
 						ARGBImage argb = token.GetValue<ARGBImage>(null);
-						colorOPs[0].UpdateToken(argb.A, ts2, tsStream, street);
-						colorOPs[1].UpdateToken(argb.R, ts2, tsStream, street);
-						colorOPs[2].UpdateToken(argb.G, ts2, tsStream, street);
-						colorOPs[3].UpdateToken(argb.B, ts2, tsStream, street);
+						colorOPs[0].UpdateToken(argb.A, ts2, tsStream, index);
+						colorOPs[1].UpdateToken(argb.R, ts2, tsStream, index);
+						colorOPs[2].UpdateToken(argb.G, ts2, tsStream, index);
+						colorOPs[3].UpdateToken(argb.B, ts2, tsStream, index);
 					} else if (argbIP.SupportedDataType == typeof(RGBImage)) {
 						/* RGB */
 						RGBImage rgb = token.GetValue<RGBImage>(null);
@@ -89,14 +89,14 @@ namespace SoltaNor.Lib.Imaging {
 						Matrix<byte> a = new Matrix<byte>(rgb.G.Width, rgb.R.Height, 255);
 						a.Fill(255);
 
-						colorOPs[0].UpdateToken(a, ts2, tsStream, street);
-						colorOPs[1].UpdateToken(rgb.R, ts2, tsStream, street);
-						colorOPs[2].UpdateToken(rgb.G, ts2, tsStream, street);
-						colorOPs[3].UpdateToken(rgb.B, ts2, tsStream, street);
+						colorOPs[0].UpdateToken(a, ts2, tsStream, index);
+						colorOPs[1].UpdateToken(rgb.R, ts2, tsStream, index);
+						colorOPs[2].UpdateToken(rgb.G, ts2, tsStream, index);
+						colorOPs[3].UpdateToken(rgb.B, ts2, tsStream, index);
 					}
 				} else { //bei NotSet (NULL)
 					foreach (OutPort op in colorOPs) {
-						op.UpdateTokenNotSet(tsStream, street);
+						op.UpdateTokenNotSet(tsStream, index);
 					}
 				}
 			}
