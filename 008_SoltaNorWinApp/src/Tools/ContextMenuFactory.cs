@@ -125,7 +125,7 @@ namespace SoltaNor.WinApp.Tools
         /// <summary>
         /// Genera un menu relativo ad un port specifico dello schema di riferimento, compreso di parametri dinamici. Permette la creazione di nodi di interoperabilita'.
         /// </summary>
-        public static ContextMenuStrip GeneratePortMenu2(IGraphDocument doc, OutPort p)
+        public static ContextMenuStrip GenerateMemberMenu(IGraphDocument doc, OutPort p)
         {
             ContextMenuStrip cms = new ContextMenuStrip();
 
@@ -147,13 +147,13 @@ namespace SoltaNor.WinApp.Tools
         /// Links a member chosen from the menu to the port it came from, and later to the node the
         /// factory creates, so the node can be wired to that port once it reaches the graph.
         /// </summary>
-        private class PortMenu2NodeCreationDescriptor
+        private class MemberNodeCreationDescriptor
         {
             public MemberInfo Member { get; private set; }
             public IGraphDocument Doc { get; private set; }
             public OutPort Port { get; private set; }
             public INode Node { get; set; }
-            public PortMenu2NodeCreationDescriptor(MemberInfo member, IGraphDocument doc, OutPort port)
+            public MemberNodeCreationDescriptor(MemberInfo member, IGraphDocument doc, OutPort port)
             {
                 Member = member; Doc = doc; Port = port;
             }
@@ -163,8 +163,8 @@ namespace SoltaNor.WinApp.Tools
         /// Pending drag-and-drop creations keyed by factory; an entry leaves only when its node is
         /// added to a graph.
         /// </summary>
-        private static readonly Dictionary<ICustomNodeFactory, PortMenu2NodeCreationDescriptor> creations =
-            new Dictionary<ICustomNodeFactory, PortMenu2NodeCreationDescriptor>();
+        private static readonly Dictionary<ICustomNodeFactory, MemberNodeCreationDescriptor> creations =
+            new Dictionary<ICustomNodeFactory, MemberNodeCreationDescriptor>();
 
         private static void FillMenuStrip<T>(IGraphDocument doc, OutPort p, ToolStrip cms, IEnumerable<T> member) where T : MemberInfo
         {
@@ -174,9 +174,9 @@ namespace SoltaNor.WinApp.Tools
                 ToolStripMenuItem item = new ToolStripMenuItem(
                     ClrTools.GetMemberCaption(mem),
                     objectsImageList.Images[ClrTools.ImageIndex(mem)],
-                    PortMenu2Item_Click);
-                item.Tag = new PortMenu2NodeCreationDescriptor(mem, doc, p);
-                item.MouseDown += PortMenu2Item_MouseDown;
+                    MemberMenuItem_Click);
+                item.Tag = new MemberNodeCreationDescriptor(mem, doc, p);
+                item.MouseDown += MemberMenuItem_MouseDown;
                 toBeSorted.Add(item);
             }
             // Sorted by caption with the current culture's string comparison.
@@ -187,14 +187,14 @@ namespace SoltaNor.WinApp.Tools
         /// <summary>
         /// Intentionally empty: the item acts on mouse down so that a drag can start from it.
         /// </summary>
-        private static void PortMenu2Item_Click(object sender, EventArgs e)
+        private static void MemberMenuItem_Click(object sender, EventArgs e)
         {
 
         }
-        private static void PortMenu2Item_MouseDown(object sender, MouseEventArgs e)
+        private static void MemberMenuItem_MouseDown(object sender, MouseEventArgs e)
         {
             ToolStripMenuItem item = (ToolStripMenuItem)sender;
-            PortMenu2NodeCreationDescriptor desc = (PortMenu2NodeCreationDescriptor)item.Tag;
+            MemberNodeCreationDescriptor desc = (MemberNodeCreationDescriptor)item.Tag;
             ObjectMemberNodeFactory fact = new ObjectMemberNodeFactory(desc.Member);
             // Each press makes a new factory, so an entry is added every time; a drag that is
             // cancelled leaves its entry here.
@@ -210,7 +210,7 @@ namespace SoltaNor.WinApp.Tools
         private static void ObjectMemberNodeFactory_NodeCreated(object sender, ObjectMemberNodeFactory.FactoryEventArgs e)
         {
             ObjectMemberNodeFactory fact = (ObjectMemberNodeFactory)sender;
-            PortMenu2NodeCreationDescriptor desc = creations[fact];
+            MemberNodeCreationDescriptor desc = creations[fact];
             // Subscribes only when a node is created; the handler unsubscribes after finding the
             // node it waits for.
             desc.Doc.Graph.ChildAdded += Graph_NodeAdded;
@@ -218,9 +218,9 @@ namespace SoltaNor.WinApp.Tools
         }
         private static void Graph_NodeAdded(object sender, SoltaNor.Model.ChildEventArgs<IGraph, INode> e)
         {
-            PortMenu2NodeCreationDescriptor desc = null;
+            MemberNodeCreationDescriptor desc = null;
             ICustomNodeFactory fact = null;
-            foreach (KeyValuePair<ICustomNodeFactory, PortMenu2NodeCreationDescriptor> kvp in creations)
+            foreach (KeyValuePair<ICustomNodeFactory, MemberNodeCreationDescriptor> kvp in creations)
             {
                 if (kvp.Value.Node == e.Child)
                 {

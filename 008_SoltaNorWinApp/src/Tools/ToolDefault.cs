@@ -147,7 +147,7 @@ namespace SoltaNor.WinApp.Tools
             {
                 if (e.Port != null && e.Port is OutPort)
                 {
-                    ContextMenuFactory.GeneratePortMenu2(doc, (OutPort)e.Port).Show(Cursor.Position);
+                    ContextMenuFactory.GenerateMemberMenu(doc, (OutPort)e.Port).Show(Cursor.Position);
                 }
             }
         }
