@@ -198,8 +198,8 @@ namespace SoltaNor.WinApp {
 				LoadGroup(n, igd);
 			}
 			// Subgroups come first, then nodes, matching the order HelpContentReader read them.
-			foreach (NodeDescriptor iny in gd.Nodes) {
-				tn.Nodes.Add(Path.Combine(NodesHP, iny.File), iny.Name, "node", "node_sel");
+			foreach (NodeDescriptor nd in gd.Nodes) {
+				tn.Nodes.Add(Path.Combine(NodesHP, nd.File), nd.Name, "node", "node_sel");
 			}
 		}
 		

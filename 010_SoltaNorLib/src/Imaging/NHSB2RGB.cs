@@ -143,18 +143,18 @@ namespace SoltaNor.Lib.Imaging
     /// </summary>
     private static ARGBImage Transform(Matrix<byte>[] channels, int w, int h)
       {
-      Matrix<byte>[] promised = new Matrix<byte>[4];
+      Matrix<byte>[] planes = new Matrix<byte>[4];
 
       //a channel is special case - by default it is 255 - meaning no transparency
       if (channels[0] != null)
         {
-        promised[0] = channels[0];
+        planes[0] = channels[0];
         }
       else
         {
         // Without an alpha channel, every pixel is fully opaque (255).
-        promised[0] = new Matrix<byte>(w, h, 255);
-        promised[0].Fill(255);
+        planes[0] = new Matrix<byte>(w, h, 255);
+        planes[0].Fill(255);
         }
 
       byte[][,] dest = new byte[3][,];
@@ -162,13 +162,13 @@ namespace SoltaNor.Lib.Imaging
       byte[][,] src = new byte[3][,];
 
       //the rest of the components for default is black
-      for (int i = 1; i < promised.Length; i++)
+      for (int i = 1; i < planes.Length; i++)
         {
         // The index shifts by one: H, S and B go into src[0..2], and the R, G and B results go
         // into dest[0..2].
         src[i - 1] = channels[i];
-        promised[i] = new Matrix<byte>(w, h, 0);
-        dest[i - 1] = promised[i];
+        planes[i] = new Matrix<byte>(w, h, 0);
+        dest[i - 1] = planes[i];
         }
       // A missing H, S or B reads as 0. Without saturation the pixel is grey, and without
       // brightness it is black.
@@ -192,7 +192,7 @@ namespace SoltaNor.Lib.Imaging
           dest[2][x, y] = color.B;
           }
         }
-      return new ARGBImage(promised[0], promised[1], promised[2], promised[3]);
+      return new ARGBImage(planes[0], planes[1], planes[2], planes[3]);
       }
 
 
