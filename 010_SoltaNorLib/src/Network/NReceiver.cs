@@ -69,7 +69,7 @@ namespace SoltaNor.Lib.Network
 
             // sensible port default values
             this.ipHost.UpdateToken(new Token("+") /* AllAdressesPlaceholder */);
-            this.ipPort.UpdateToken(new Token(17486));
+            this.ipPort.UpdateToken(new Token(NetworkTools.PORT));
         }
 
         protected override void InitVisualization(NodeVisualization nVis)
@@ -95,7 +95,7 @@ namespace SoltaNor.Lib.Network
             Token ipHostToken = ts[this.ipHost];
             string host = ipHostToken.GetValue("localhost", true);
             Token ipPortToken = ts[this.ipPort];
-            int port = ipPortToken.GetValue(17486, true);
+            int port = ipPortToken.GetValue(NetworkTools.PORT, true);
             string channel = ts[this.ipChannel].GetValue("default", true);
 
             ListenEndPoint ep = BuildEndPoint(host, port, channel);

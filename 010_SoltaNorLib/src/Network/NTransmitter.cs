@@ -43,7 +43,7 @@ namespace SoltaNor.Lib.Network
 		{
 			base.OnInitPortDefaults();
 			// Keep this default equal to the fallback used in Work.
-			ipPort.UpdateToken(new Token((Int32)17486));
+			ipPort.UpdateToken(new Token(NetworkTools.PORT));
 		}
 
 		private static Boolean CheckSerializable(OutPort oP, out Type selectedType)
@@ -72,7 +72,7 @@ namespace SoltaNor.Lib.Network
 
 			// b) read inputs
 			String host = ts[ipHost].GetValue("localhost");
-			Int32 port = ts[ipPort].GetValue(17486);
+			Int32 port = ts[ipPort].GetValue(NetworkTools.PORT);
 			String channel = ts[ipChannel].GetValue("default");
 			Token data = ts[ipData];
 
