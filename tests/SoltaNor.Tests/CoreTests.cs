@@ -84,7 +84,7 @@ namespace SoltaNor.Tests {
 		}
 
 		/// <summary>
-		/// Issue 21: add -> two parallel branches, run multi-threaded as the console program runs a
+		/// Add -> two parallel branches, run multi-threaded as the console program runs a
 		/// graph (activations blocked while it is built, then ActivateNodes), with AfterActivation
 		/// handlers that take a moment (as the console program's Death handler does); Death comes
 		/// once and only after both branches have worked.

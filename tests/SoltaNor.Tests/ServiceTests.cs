@@ -100,7 +100,7 @@ namespace SoltaNor.Tests {
 			Assert.Contains("Shutting down", output);
 		}
 
-		/// <summary>Issue 21: the warning of a node whose command does not exist is printed.</summary>
+		/// <summary>The warning of a node whose command does not exist is printed.</summary>
 		[Fact]
 		public void ANodesWarningIsPrinted() {
 			var output = Run("-input file x " + StoreTouchGraph("no-such-command"));
