@@ -281,8 +281,7 @@ namespace SoltaNor.Ext.Visual
                 if (nVis.IsMouseInside(x, y, true)) {
                     //the mouse is within the border but not the node.
                     //so maybe it is within a port?
-                    GC.IPort port = nVis.GetPortByMouse(x, y);
-                    return port; //found
+                    return nVis.GetPortByMouse(x, y); //found
                 }
             }
     	    return null; //none found

@@ -263,8 +263,7 @@ namespace SoltaNor.Ext.Visual
                 // Otherwise the list is a read-only view.
                 if (pins == null)
                 {
-                    IList<Pin> r = new List<Pin>();
-                    return r;
+                    return new List<Pin>();
                 }
                 else
                 {

@@ -63,8 +63,7 @@ namespace SoltaNor.Ext.Visual {
         /// </summary>
         public static string StartDragAndDrop(ICustomNodeFactory factory) {
             string ticket = NodeFactory.RegisterCustomFactory(factory);
-            string data = DRAG_DROP_ID + Environment.NewLine + ticket;
-            return data;
+            return DRAG_DROP_ID + Environment.NewLine + ticket;
         }
 
         /// <summary>
