@@ -299,7 +299,7 @@ namespace SoltaNor.Ext.Objects {
                     returnOP.UpdateTokenNotSet(ts.StreamOfSet, ts.IndexOfSet);
                 }
                 foreach(var oP in outPortsByParam.Values) {
-                        oP.UpdateTokenNotSet(ts.StreamOfSet, ts.IndexOfSet);
+                    oP.UpdateTokenNotSet(ts.StreamOfSet, ts.IndexOfSet);
                 }
                 triggerOP.UpdateTokenNotSet(ts.StreamOfSet, ts.IndexOfSet);
             } catch (Exception e) {
