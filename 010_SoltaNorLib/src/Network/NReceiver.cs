@@ -192,19 +192,7 @@ namespace SoltaNor.Lib.Network
                 if (this.Graph != null && this.Graph.Runtime != null)
                     base.TraceError(456, Resources.NReceiver_ReceivingFailed, e);
             }
-            catch (FormatException e)
-            {
-                base.TraceError(456, Resources.NReceiver_ReceivingFailed, e);
-            }
-            catch (ArgumentException e)
-            {
-                base.TraceError(456, Resources.NReceiver_ReceivingFailed, e);
-            }
-            catch (OverflowException e)
-            {
-                base.TraceError(456, Resources.NReceiver_ReceivingFailed, e);
-            }
-            catch (System.IO.InvalidDataException e)
+            catch (Exception e) when (e is FormatException || e is ArgumentException || e is OverflowException || e is System.IO.InvalidDataException)
             {
                 base.TraceError(456, Resources.NReceiver_ReceivingFailed, e);
             }
