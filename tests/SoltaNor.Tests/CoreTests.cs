@@ -77,10 +77,19 @@ namespace SoltaNor.Tests {
 			var box = Add(g, "SoltaNor.Lib.Mathematics.NMatrixBox3x3");
 			Assert.False(box["matrix"].TryConnect(sum2["b"])); // a matrix is no double
 			Assert.False(add["result"].TryConnect(add["b"])); // nor is a node wired to itself
+			// A handler that detaches itself while the activation raises it.
+			EventHandler once = null;
+			once = (s, e) => add.BeforeActivation -= once;
+			add.BeforeActivation += once;
 			((InPort)add["b"]).UpdateToken(new Token(2.0));
 			g.ActivateNodes();
 			Assert.True(SpinWait.SpinUntil(() => (Math.PI + 2).Equals(((Port)sum2["a"]).CurrentTokenValue), 5000));
 			Assert.False(((InPort)sum2["b"]).IsConnected());
+			// Disposed once, even when a Disposing handler disposes it again.
+			int disposings = 0;
+			g.Disposing += (s, e) => { if (++disposings < 3) g.Dispose(); };
+			g.Dispose();
+			Assert.Equal(1, disposings);
 		}
 
 		/// <summary>

@@ -104,7 +104,7 @@ namespace SoltaNor.Core
             // exception from one handler stops the rest and reaches the caller of Activate.
             if (beforeActivationHandler != null)
             {
-                foreach (EventHandler handler in beforeActivationHandler)
+                foreach (EventHandler handler in beforeActivationHandler.ToArray())
                 {
                     handler(this, EventArgs.Empty);
                 }
@@ -136,7 +136,7 @@ namespace SoltaNor.Core
         {
             if (beforeReactivationHandler != null)
             {
-                foreach (EventHandler handler in beforeReactivationHandler)
+                foreach (EventHandler handler in beforeReactivationHandler.ToArray())
                 {
                     handler(this, EventArgs.Empty);
                 }

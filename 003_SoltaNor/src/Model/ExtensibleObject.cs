@@ -175,13 +175,14 @@ namespace SoltaNor.Model {
         }
 
         /// <summary>
-        /// Guarded by IsDisposed, but the flag is set only at the end, so a Dispose called again
-        /// from inside a handler runs the whole sequence again.
+        /// Guarded by IsDisposed, which is set first, so a Dispose called again from inside a
+        /// handler does nothing.
         /// </summary>
         public void Dispose() {
             if (IsDisposed) {
                 return;
             }
+            IsDisposed = true;
             OnDisposing();
 
             // Alle Extensions entfernen
@@ -191,16 +192,14 @@ namespace SoltaNor.Model {
                     DetachExtension(value);
                 }
             }
-
-            IsDisposed = true;
         }
 
         /// <summary>
-        /// The finalizer runs the full Dispose, including handlers and extension callbacks, on the
-        /// finalizer thread.
+        /// The finalizer only marks the object disposed; it raises no events and calls no
+        /// extensions, since it runs on the finalizer thread.
         /// </summary>
         ~ExtensibleObject() {
-            Dispose();
+            IsDisposed = true;
         }
     }
 }
