@@ -48,23 +48,21 @@ namespace SoltaNor.WinApp
             if (args.Length == 0)
                 return;
 
-            // Each Parse call returns the next position. The loop ends when a call makes no
-            // progress or the arguments run out.
+            // Each Parse call returns the next position. An argument without a leading dash makes
+            // no progress: it is taken as the startup file and parsing goes on after it, so with
+            // {"a.dn", "-log"} StartupFile = "a.dn" and the log switch applies. The last such
+            // argument wins.
             int i, i2 = 0;
+            string file = null;
             do
             {
                 i = i2; 
                 i2 = this.Parse(args, i2);
+                if (i2 == i)
+                    file = args[i2++];
             }
             while (i2 > i && i2 < args.Length);
-            
-            // Parsing stopped at an argument without a leading dash. The last argument, not the
-            // one at i2, becomes the startup file. For example, with {"-log", "a.dn"}, Parse(0)
-            // returns 1 and Parse(1) returns 1, so the loop ends and StartupFile = "a.dn".
-            if (i2 < args.Length)
-            {
-                 this.startupFile = args[args.Length - 1]; 
-            }
+            this.startupFile = file;
         }
 
         #region parse
@@ -160,8 +158,8 @@ namespace SoltaNor.WinApp
                     return pos + 1;
 
                 default:
-                    // Unknown dash switches and null entries are skipped. Anything else stops
-                    // parsing.
+                    // Unknown dash switches and null entries are skipped. Anything else is a
+                    // positional argument.
                     if (args[pos] != null && !args[pos].StartsWith("-"))
                         return pos;
                     return pos + 1;

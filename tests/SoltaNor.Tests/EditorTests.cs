@@ -74,6 +74,10 @@ namespace SoltaNor.Tests {
 				Assert.True(view.Visible, id);
 				Assert.NotEqual(ViewPosition.Hidden, view.ViewPosition);
 			}
+			// The command line as the program reads it: a graph file, then a switch.
+			var settings = new StartupSettings(new[] { "a.dn", "-log" });
+			Assert.Equal("a.dn", settings.StartupFile);
+			Assert.True(settings.Log);
 		}
 
 		[Fact]

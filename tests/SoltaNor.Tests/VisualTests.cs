@@ -202,6 +202,10 @@ namespace SoltaNor.Tests {
 				Drag(doc.Editor, MouseButtons.Right, new PointF(100, 200), new PointF(100, 200));
 				Pin pin = PortVisualization.GetFrom(b["a"]).Pins.Single();
 				Assert.Equal(new PointF(100, 200), new PointF(pin.PosX, pin.PosY));
+				// The pin's menu (right click), then a drag on empty space leaves the pin.
+				Drag(doc.Editor, MouseButtons.Right, new PointF(100, 200), new PointF(100, 200));
+				Drag(doc.Editor, MouseButtons.Left, new PointF(300, 60), new PointF(330, 90));
+				Assert.Equal(new PointF(100, 200), new PointF(pin.PosX, pin.PosY));
 
 				// Stored and opened again as the editor opens a file, the connection keeps its pin.
 				string file = Path.Combine(Path.GetTempPath(), "sn-pin-" + Guid.NewGuid().ToString("N") + ".xml");

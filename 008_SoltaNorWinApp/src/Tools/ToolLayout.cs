@@ -83,8 +83,8 @@ namespace SoltaNor.WinApp.Tools {
 					lastPosY = gdv.PosY;
 				} else {
 					Pin pin = e.Pin;
+					doc.SelectedPin = pin;
 					if (pin != null) {
-						doc.SelectedPin = pin;
 						lastPosX = pin.PosX;
 						lastPosY = pin.PosY;
 					}
