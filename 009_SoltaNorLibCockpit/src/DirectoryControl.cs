@@ -49,6 +49,8 @@ namespace SoltaNor.Lib.Cockpit {
             }
             catch (ArgumentException) {
             }
+            catch (NotSupportedException) {
+            }
             catch (SecurityException ex) {
                 Extension.Node.TraceWarning(0, "Zugriff verweigert.", ex);
             }
