@@ -93,13 +93,21 @@ namespace SoltaNor.Lib.Objects
                     // Null is accepted without a check and clears the event.
                     if (value != null)
                         CheckEventInfo(value);
+                    // The handler takes the event's own delegate type.
+                    Delegate handler = value == null ? handlerDelegate
+                        : Delegate.CreateDelegate(value.EventHandlerType, this, typeof(NEvent).GetMethod("Handler"));
                     // An event that fails the check leaves the old event in place; only the
                     // warning is written.
                     // A static event has no instance to come in: the handler moves from the old
-                    // static event to the new one here.
+                    // static event to the new one here. From an instance's event it is removed,
+                    // and the next Work attaches it to the new event.
                     if (IsStatic(eventInfo))
                         eventInfo.RemoveEventHandler(null, handlerDelegate);
+                    else if (lastInstance != null)
+                        eventInfo.RemoveEventHandler(lastInstance, handlerDelegate);
+                    lastInstance = null;
                     eventInfo = value;
+                    handlerDelegate = handler;
                     if (IsStatic(eventInfo))
                         eventInfo.AddEventHandler(null, handlerDelegate);
 
@@ -146,9 +154,8 @@ namespace SoltaNor.Lib.Objects
             argsTypeProvider = new OutPortDataTypeProvider();
             argsOP = new OutPort(this, "eventArgs", argsTypeProvider);
 
-            // A single delegate is created once, so Work can remove exactly the handler it added
-            // earlier. Binding to EventHandler means an event whose handler type differs makes
-            // AddEventHandler throw.
+            // A single delegate per event, so Work can remove exactly the handler it added
+            // earlier. The EventInfo setter makes it again with the event's handler type.
             handlerDelegate = (EventHandler)Delegate.CreateDelegate(
                 typeof(EventHandler), this, "Handler");
         }
@@ -395,7 +402,7 @@ namespace SoltaNor.Lib.Objects
         /// <summary>
         /// Der Handler für das zu überwachende Ereignis.
         /// </summary>
-        EventHandler handlerDelegate;
+        Delegate handlerDelegate;
 
 
         /// <summary>

@@ -86,10 +86,10 @@ namespace SoltaNor.Lib.Objects
             {
                 instanceTypeProvider.SupportedDataType = propertyInfo.ReflectedType;
                 valueTypeProvider.SupportedDataType = propertyInfo.PropertyType;
-                // Component-derived types get the MultiThreaded Parallelizing setting.
+                // Component-derived types are not thread-safe: the node runs Synchron.
                 if (propertyInfo.ReflectedType.IsSubclassOf(typeof(System.ComponentModel.Component)))
                 {
-                    this.Parallelizing = Parallelizing.MultiThreaded;
+                    this.Parallelizing = Parallelizing.Synchron;
                 }
             }
             else

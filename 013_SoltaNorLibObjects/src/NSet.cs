@@ -95,7 +95,7 @@ namespace SoltaNor.Lib.Objects
                 valueTypeProvider.SupportedDataType = propertyInfo.PropertyType;
                 if (propertyInfo.ReflectedType.IsSubclassOf(typeof(System.ComponentModel.Component)))
                 {
-                    this.Parallelizing = Parallelizing.MultiThreaded;
+                    this.Parallelizing = Parallelizing.Synchron;
                 }
             }
             else

@@ -106,10 +106,10 @@ namespace SoltaNor.Lib.Objects
             {
                 instanceTypeProvider.SupportedDataType = fieldInfo.ReflectedType;
                 valueTypeProvider.SupportedDataType = fieldInfo.FieldType;
-                // Nodes on Component types switch to the MultiThreaded Parallelizing setting.
+                // Nodes on Component types switch to the Synchron Parallelizing setting.
                 if (fieldInfo.ReflectedType.IsSubclassOf(typeof(System.ComponentModel.Component)))
                 {
-                    this.Parallelizing = Parallelizing.MultiThreaded;
+                    this.Parallelizing = Parallelizing.Synchron;
                 }
             }
             else

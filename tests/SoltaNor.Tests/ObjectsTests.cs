@@ -148,6 +148,9 @@ namespace SoltaNor.Tests {
 			Set(get, "instance", text);
 			Assert.Equal(1, Out(get, "value"));
 
+			// A component is not thread-safe: its property nodes run synchronously.
+			Assert.Equal(Parallelizing.Synchron, ((Node)Drop(typeof(System.Windows.Forms.Timer).GetProperty("Interval"), "Eigenschaft schreiben")).Parallelizing);
+
 			PropertyInfo level = typeof(ObjectsProbe).GetProperty("Level");
 			Set(Drop(level, "Statische Eigenschaft schreiben"), "value", 5);
 			Assert.Equal(5, ObjectsProbe.Level);
@@ -192,6 +195,17 @@ namespace SoltaNor.Tests {
 			// A disposed node (its document closed) no longer listens.
 			pinged.Dispose();
 			Assert.Equal(0, ObjectsProbe.Ping());
+
+			// An event with its own handler type; another event chosen in the panel takes over on the same instance.
+			var list = new BindingList<StringBuilder>();
+			INode changed = Drop(typeof(BindingList<StringBuilder>).GetEvent("ListChanged"));
+			Set(changed, "instance", list);
+			list.Add(new StringBuilder());
+			Assert.IsType<ListChangedEventArgs>(Out(changed, "eventArgs"));
+			changed.GetType().GetProperty("EventInfo", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(changed, typeof(BindingList<StringBuilder>).GetEvent("AddingNew"));
+			Set(changed, "instance", list);
+			list.AddNew();
+			Assert.IsType<AddingNewEventArgs>(Out(changed, "eventArgs"));
 		}
 
 		[Fact]
