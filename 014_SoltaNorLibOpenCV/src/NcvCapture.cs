@@ -73,6 +73,14 @@ namespace SoltaNor.Lib.OpenCV
 			}
 		}
 
+		protected override void OnDisposing()
+		{
+			// Stops the grabbing and releases the camera when the node is removed.
+			timer.Dispose();
+			((IDisposable)capture).Dispose();
+			base.OnDisposing();
+		}
+
 		#endregion
 	}
 }

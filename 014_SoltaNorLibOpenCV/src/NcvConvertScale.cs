@@ -28,7 +28,7 @@ namespace SoltaNor.Lib.OpenCV
         {
             iP = new InPort(this, "img", ImageTypeHelper.allTypes);
             scaleIP = new InPort(this, "scale", typeof (double));
-            shiftIP = new InPort(this, "shift", typeof (double));
+            shiftIP = new InPort(this, "shift", typeof (double)) { IsMandatory = false };
 
             // The output type follows whatever type arrives on the image port.
             oP = new OutPort(this, "result", iP);
@@ -64,8 +64,9 @@ namespace SoltaNor.Lib.OpenCV
 
         public override void Work(TokenSet ts)
         {
-            // Because shift starts unset, this minimum is NotSet until a shift value arrives, and
-            // nothing is produced until then.
+            // Shift starts unset and is left out of the minimum, so an image and a scale are
+            // enough; an unset shift falls back to SHIFT_DEF below.
+            ts.ExcludeFromMinMaxCalculation("shift");
             TokenState minTS = ts.MinTokenState;
             IImage img = ts[iP].GetValue<IImage>();
             double scaleVal = ts[scaleIP].GetValue<double>(SCALE_DEF);

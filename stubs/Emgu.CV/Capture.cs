@@ -7,7 +7,7 @@ namespace Emgu.CV
     }
 
     /// <summary>Opens no camera and does not throw; it never has a frame.</summary>
-    public class Capture : ICapture
+    public class Capture : ICapture, System.IDisposable
     {
         private readonly int camera;
 
@@ -20,6 +20,11 @@ namespace Emgu.CV
         public Image<Bgr, byte> QuerySmallFrame()
         {
             return null;
+        }
+
+        /// <summary>No camera was opened, so there is nothing to release.</summary>
+        public void Dispose()
+        {
         }
     }
 }

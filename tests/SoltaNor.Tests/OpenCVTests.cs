@@ -129,6 +129,7 @@ namespace SoltaNor.Tests {
 		[InlineData("NcvMaxS", "value", 50, 200, 60, 255)]
 		[InlineData("NcvMinS", "value", 10, 50, 50, 50)]
 		[InlineData("NcvConvertScale", "shift", 60, 250, 110, 255)]
+		[InlineData("NcvConvertScale", null, 10, 200, 60, 255)]
 		[InlineData("NcvNot", null, 245, 55, 195, 0)]
 		public void AnImageIsCombinedWithAScalar(string node, string port, params int[] pixels) {
 			double[] expected = pixels.Select(v => (double)v).ToArray();
