@@ -49,6 +49,7 @@ namespace SoltaNor.Lib.DirectShow
         private Stream stream;
 
         private readonly AutoResetEvent autoResetEvent = new AutoResetEvent(false);
+        private readonly object frameLock = new object();
 
         /// <summary>
         /// The delivery thread is started here and runs until the node is disposed. OnDisposing
@@ -135,19 +136,24 @@ namespace SoltaNor.Lib.DirectShow
 
         private void player_Frame(double sampleTime, IntPtr pBuffer, int bufferLength)
         {
-            this.width = this.player.Width;
-            this.height = this.player.Height;
-            // If grabbing fails, the previous image stays in place and is published with this
-            // frame's size and time.
-            try
+            lock (this.frameLock)
             {
-                this.image = DsTools.GrabImage(pBuffer, bufferLength, this.width, this.height, this.player.Line);
+                // A failed grab drops this frame with a warning; size and time are set only with
+                // the image, so a pending frame keeps its own.
+                try
+                {
+                    this.image = DsTools.GrabImage(pBuffer, bufferLength, this.player.Width, this.player.Height, this.player.Line);
+                }
+                catch (Exception exc)
+                {
+                    this.TraceWarning(0, Properties.Resources.NVideoFilePlayer_GrabImageFailed, exc);
+                    return;
+                }
+                this.width = this.player.Width;
+                this.height = this.player.Height;
+                this.time = sampleTime;
+                this.newData = true;
             }
-            catch (Exception)
-            {
-            }
-            this.time = sampleTime;
-            this.newData = true;
             this.autoResetEvent.Set();
         }
 
@@ -257,6 +263,20 @@ namespace SoltaNor.Lib.DirectShow
 
             if (this.newData)
             {
+                // The frame is taken under the callback's lock, and the flag cleared there, so
+                // its fields belong together and a frame arriving meanwhile waits for the next
+                // Work.
+                int width, height;
+                double time;
+                RGBImage image;
+                lock (this.frameLock)
+                {
+                    width = this.width;
+                    height = this.height;
+                    time = this.time;
+                    image = this.image;
+                    this.newData = false;
+                }
                 // All five outputs carry the same stream and sample index, so downstream nodes can
                 // match them as one frame.
                 this.stream.NotifyNextSample();
@@ -269,8 +289,6 @@ namespace SoltaNor.Lib.DirectShow
                 // The grey output is the G channel of the same RGB image, not a separately
                 // computed luminance.
                 grayImgOP.UpdateToken(image.G, TokenState.Valid, stream, publishedIdx);
-
-                this.newData = false;
             }
         }
 

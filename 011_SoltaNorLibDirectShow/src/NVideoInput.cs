@@ -45,6 +45,7 @@ namespace SoltaNor.Lib.DirectShow
         private Stream stream;
 
         private readonly AutoResetEvent autoResetEvent = new AutoResetEvent(false);
+        private readonly object frameLock = new object();
 
         public NVideoInput()
             : base(true, true)
@@ -110,19 +111,24 @@ namespace SoltaNor.Lib.DirectShow
 
         private void grabber_Frame(double sampleTime, IntPtr pBuffer, int bufferLength)
         {
-            this.width = this.grabber.Width;
-            this.height = this.grabber.Height;
-            // A failed grab leaves the previous image, which is then published with this frame's
-            // size and time.
-            try
+            lock (this.frameLock)
             {
-                this.image = DsTools.GrabImage(pBuffer, bufferLength, this.width, this.height, this.grabber.Line);
+                // A failed grab drops this frame with a warning; size and time are set only with
+                // the image, so a pending frame keeps its own.
+                try
+                {
+                    this.image = DsTools.GrabImage(pBuffer, bufferLength, this.grabber.Width, this.grabber.Height, this.grabber.Line);
+                }
+                catch (Exception exc)
+                {
+                    this.TraceWarning(0, Properties.Resources.NVideoInput_GrabImageFailed, exc);
+                    return;
+                }
+                this.width = this.grabber.Width;
+                this.height = this.grabber.Height;
+                this.time = sampleTime;
+                this.newData = true;
             }
-            catch (Exception)
-            {
-            }
-            this.time = sampleTime;
-            this.newData = true;
             this.autoResetEvent.Set();
         }
 
@@ -200,6 +206,20 @@ namespace SoltaNor.Lib.DirectShow
 
             if (this.newData)
             {
+                // The frame is taken under the callback's lock, and the flag cleared there, so
+                // its fields belong together and a frame arriving meanwhile waits for the next
+                // Work.
+                int width, height;
+                double time;
+                RGBImage image;
+                lock (this.frameLock)
+                {
+                    width = this.width;
+                    height = this.height;
+                    time = this.time;
+                    image = this.image;
+                    this.newData = false;
+                }
                 // Every output shares this stream and index so downstream nodes can pair them as
                 // one frame.
                 this.stream.NotifyNextSample();
@@ -210,8 +230,6 @@ namespace SoltaNor.Lib.DirectShow
                 timeOP.UpdateToken(time, TokenState.Valid, stream, publishedIdx);
                 rgbImgOP.UpdateToken(image, TokenState.Valid, stream, publishedIdx);
                 grayImgOP.UpdateToken(image.G, TokenState.Valid, stream, publishedIdx);
-
-                this.newData = false;
             }
         }
 
@@ -242,6 +260,7 @@ namespace SoltaNor.Lib.DirectShow
         protected override void OnDisposing()
         {
             base.OnDisposing();
+            this.grabber.Dispose();
             this.autoResetEvent.Set();
         }
     }

@@ -151,6 +151,13 @@ namespace SoltaNor.Lib.DirectShow {
             initialized = false;
         }
 
+        /// <summary>Stops capture and releases the device.</summary>
+        public void Dispose() {
+            if (initialized) {
+                DisposeGraph();
+            }
+        }
+
         public void Start() {
             if (!initialized) {
                 throw new InvalidOperationException();

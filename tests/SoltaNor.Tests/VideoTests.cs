@@ -3,10 +3,12 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using SoltaNor.Core;
 using SoltaNor.Ext.Visual;
+using SoltaNor.Lib.DirectShow;
 using SoltaNor.Types.Imaging;
 using Xunit;
 
@@ -73,6 +75,12 @@ namespace SoltaNor.Tests {
 			object last = Out(input, "time");
 			Thread.Sleep(200);
 			Assert.Equal(last, Out(input, "time"));
+
+			// Removed while capturing, the node lets the device go.
+			Set(input, "rec", true);
+			var grabber = (VideoInputGrabber)input.GetType().GetField("grabber", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(input);
+			input.Dispose();
+			Assert.False(grabber.IsInitialized);
 		}
 
 		[Fact]

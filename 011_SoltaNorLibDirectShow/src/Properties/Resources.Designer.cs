@@ -72,6 +72,15 @@ namespace SoltaNor.Lib.DirectShow.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Grabbing the image of a frame failed!.
+        /// </summary>
+        internal static string NVideoFilePlayer_GrabImageFailed {
+            get {
+                return ResourceManager.GetString("NVideoFilePlayer_GrabImageFailed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Waiting for new data failed!.
         /// </summary>
         internal static string NVideoFilePlayer_WaitForDataFailed {
@@ -137,6 +146,15 @@ namespace SoltaNor.Lib.DirectShow.Properties {
         internal static string NVideoInput_time_Caption {
             get {
                 return ResourceManager.GetString("NVideoInput_time_Caption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Grabbing the image of a frame failed!.
+        /// </summary>
+        internal static string NVideoInput_GrabImageFailed {
+            get {
+                return ResourceManager.GetString("NVideoInput_GrabImageFailed", resourceCulture);
             }
         }
         
